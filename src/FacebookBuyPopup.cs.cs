@@ -1,0 +1,7 @@
+using UnityEngine;
+
+using Soldat;
+
+public class FacebookBuyPopup : MonoBehaviour
+{
+}
