@@ -497,6 +497,11 @@ private const MultiMode MaxMultiModeAvailable = MultiMode.Online;
       ShowInfoTextWithDifferentTextForClient( bIsShow, Dlg, sTxtId, sTxtId, bIsTxtId );
    }
 
+   public void ShowInfoText( bool bIsShow, DelegateOnInfoBtnPress Dlg )
+   {
+      ShowInfoText( bIsShow, Dlg, string.Empty, false, false, true );
+   }
+
    public void ShowInfoTextWithDifferentTextForClient( bool bIsShow, DelegateOnInfoBtnPress Dlg, string sTxtId, string sTxtIdClient, bool bIsTxtId )
    {
       if( infoPopup == null )
@@ -642,6 +647,16 @@ private const MultiMode MaxMultiModeAvailable = MultiMode.Online;
    public void ShowYesNoPopup( bool bIsShow, string sTxt, DelegateOnInfoBtnPress Dlg, DelegateOnInfoBtnPress DlgCancel, bool bIsTxtId, bool bOnlyOwner, bool bServerOwner )
    {
       ShowYesNoPopupWithSeparateTextForClient( bIsShow, sTxt, sTxt, Dlg, DlgCancel, bIsTxtId, bOnlyOwner, bServerOwner );
+   }
+
+   public void ShowYesNoPopup( bool bIsShow )
+   {
+      ShowYesNoPopup( bIsShow, string.Empty, null, null, false, false, true );
+   }
+
+   public void ShowYesNoPopup( bool bIsShow, string sTxt, DelegateOnInfoBtnPress Dlg, DelegateOnInfoBtnPress DlgCancel )
+   {
+      ShowYesNoPopup( bIsShow, sTxt, Dlg, DlgCancel, false, false, true );
    }
 
    public void ShowYesNoPopupWithSeparateTextForClient( bool bIsShow, string sTxt, string sTxtClient, DelegateOnInfoBtnPress Dlg, DelegateOnInfoBtnPress DlgCancel, bool bIsTxtId, bool bOnlyOwner, bool bServerOwner )

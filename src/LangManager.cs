@@ -235,7 +235,7 @@ public class LangManager : MonoBehaviour
     public string GetString(string sId)
     {
         string result = string.Empty;
-        if(m_texts != null)
+        if(m_texts != null && m_texts.Count > 0)
             m_texts[m_nCurrentLanguage].TryGetValue(sId, out result);
         return result == null ? string.Empty : result;
     }

@@ -1,0 +1,4 @@
+namespace Soldat
+{
+	public delegate void FacebookEventDelegate(int nEvent, bool bSuccess, string sData);
+}

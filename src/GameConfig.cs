@@ -1,0 +1,34 @@
+using UnityEngine;
+
+[System.Serializable]
+public class MapBonusInfo
+{
+	public int nPrice;
+}
+
+/// <summary>
+/// Game data, on the Resources prefab "GameConfig". StartGoldArray is indexed by GameDifficulty,
+/// MapBonusInfoArray by ShopItemList; the Battle*UnitsCount make a standard army.
+/// </summary>
+public class GameConfig : MonoBehaviour
+{
+	public int[] StartGoldArray = { 10, 10, 10 };
+
+	public int BattleArtUnitsCount = 2;
+	public int BattleCavUnitsCount = 3;
+	public int BattleInfUnitsCount = 6;
+
+	public MapBonusInfo[] MapBonusInfoArray = {
+		new MapBonusInfo { nPrice = 5 },
+		new MapBonusInfo { nPrice = 3 },
+		new MapBonusInfo { nPrice = 3 },
+		new MapBonusInfo { nPrice = 3 },
+		new MapBonusInfo { nPrice = 2 },
+		new MapBonusInfo { nPrice = 2 }
+	};
+
+	public int CannonBallAdd = 5;
+	public int CannonBallMax = 20;
+	public int AmmunitionSpeedMax = 3;
+	public int LifeMax = 5;
+}

@@ -1,0 +1,5 @@
+public class GameSetting
+{
+	public bool bIsSplash = false;
+	public bool bIsDebugMenu = false;
+}

@@ -1,0 +1,7 @@
+public enum NetworkBehavior
+{
+	None = 0,
+	Server,
+	Client,
+	NetworkOff = None
+}
