@@ -10,7 +10,7 @@ public static class HostScreen
 		sb.AppendLine("== " + StandIn.LoadedScene);
 		foreach (GameObject go in (GameObject[])Object.FindObjectsOfType(typeof(GameObject)))
 		{
-			if (!go.active) continue;
+			if (!OnScreen(go)) continue;
 			StringBuilder line = new StringBuilder(go.name);
 			SpriteText st = go.GetComponent<SpriteText>();
 			if (st != null) line.Append(" text=\"" + st.Text + "\"");
@@ -19,19 +19,29 @@ public static class HostScreen
 			else
 			{
 				PackedSprite ps = go.GetComponent<PackedSprite>();
-				if (ps != null && ps.CurAnimIndex >= 0) line.Append(" anim=" + ps.CurAnimIndex);
+				UVAnimation anim = ps != null ? ps.GetCurAnim() : null;
+				if (anim != null) line.Append(" anim=" + (string.IsNullOrEmpty(anim.name) ? anim.index.ToString() : anim.name));
 			}
-			AudioSource src = go.GetComponent<AudioSource>();
-			if (src != null && src.isPlaying && src.clip != null) line.Append(" playing=" + src.clip.name);
+			foreach (AudioSource src in go.GetComponents<AudioSource>())
+			{
+				if (src.isPlaying && src.clip != null) line.Append(" playing=" + src.clip.name);
+			}
 			sb.AppendLine(line.ToString());
 		}
 		return sb.ToString();
 	}
 
+	// Active and not parked off the screen (a dismissed panel, a hidden popup).
+	public static bool OnScreen(GameObject go)
+	{
+		Vector3 v = go.transform.position;
+		return go.active && go.renderer.enabled && Mathf.Abs(v.x) < UIPanel.OFF_SCREEN / 2 && Mathf.Abs(v.y) < UIPanel.OFF_SCREEN / 2;
+	}
+
 	public static bool Press(string sName)
 	{
 		GameObject go = GameObject.Find(sName);
-		UIButton btn = go != null ? go.GetComponent<UIButton>() : null;
+		UIButton btn = go != null && OnScreen(go) ? go.GetComponent<UIButton>() : null;
 		if (btn == null) return false;
 		POINTER_INFO ptr = new POINTER_INFO();
 		ptr.evt = POINTER_INFO.INPUT_EVENT.TAP;

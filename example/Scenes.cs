@@ -2,11 +2,12 @@
 // blank placeholders named after the field and wired as the editor would wire them.
 using UnityEngine;
 
-public static class Scenes
+public static partial class Scenes
 {
 	public static void Register()
 	{
 		StandIn.RegisterScene("Title", BuildTitle);
+		RegisterMenus();
 		StandIn.RegisterResource("AssetHolder", AssetHolderPrefab());
 		StandIn.RegisterResource("GameConfig", Asset(Prefab<GameConfig>("GameConfig"), true));
 	}
@@ -30,7 +31,7 @@ public static class Scenes
 	static TextAsset s_Font;
 
 	// A placeholder object; a text gets the blank font every text of the scenes has.
-	static T Make<T>(string sName, Component parent) where T : Component
+	public static T Make<T>(string sName, Component parent) where T : Component
 	{
 		GameObject go = new GameObject(sName);
 		if (parent != null) go.transform.parent = parent.transform;
@@ -48,7 +49,7 @@ public static class Scenes
 		return comp;
 	}
 
-	static T Btn<T>(string sName, Component parent, MonoBehaviour script, string sMethod) where T : UIButton
+	public static T Btn<T>(string sName, Component parent, MonoBehaviour script, string sMethod) where T : UIButton
 	{
 		T btn = Make<T>(sName, parent);
 		btn.scriptWithMethodToInvoke = script;
@@ -56,7 +57,7 @@ public static class Scenes
 		return btn;
 	}
 
-	static AudioClip[] Clips(string sName, int nCount)
+	public static AudioClip[] Clips(string sName, int nCount)
 	{
 		AudioClip[] clips = new AudioClip[nCount];
 		for (int i = 0; i < nCount; i++)
@@ -100,7 +101,7 @@ public static class Scenes
 		return Asset(holder, true);
 	}
 
-	static Camera MainCamera()
+	public static Camera MainCamera()
 	{
 		return Make<Camera>("Main Camera", null);
 	}
@@ -158,9 +159,9 @@ public static class Scenes
 		title.m_MultiLocalBtn = Btn<UIButton>("m_MultiLocalBtn", title.m_MultiPanel, null, null);
 		title.m_MulticancelBtn = Btn<UIButton>("m_MulticancelBtn", title.m_MultiPanel, null, null);
 
-		title.m_popupPanel.gameObject.SetActiveRecursively(false);
-		title.m_confirmPanel.gameObject.SetActiveRecursively(false);
-		title.m_MultiPanel.gameObject.SetActiveRecursively(false);
+		title.m_popupPanel.Dismiss();
+		title.m_confirmPanel.Dismiss();
+		title.m_MultiPanel.Dismiss();
 	}
 
 	// The game info of a slot or a listed game: date, options and the two sides.

@@ -104,6 +104,7 @@ public class MapInfo
 	public int nEnvironmentMask;
 	public MultiMode nMultiMode;
 	public int nHelpMask;
+	public bool bIsTransitionShow;
 
 	public MapInfo()
 	{
@@ -128,6 +129,7 @@ public class MapInfo
 		nEnvironmentMask = 0xF;
 		nMultiMode = MultiMode.Solo;
 		nHelpMask = -1;
+		bIsTransitionShow = true;
 	}
 
 	public MultiMode GetMultiMode()
@@ -178,14 +180,18 @@ public class MapInfo
 		throw new System.NotImplementedException("issue Map");
 	}
 
+	/// <summary>
+	/// Bit 0x8 of nEnvironmentMask (the one ServerItemList shows as the tactic icon): fights are
+	/// played in their scenes; without it they are resolved on the map.
+	/// </summary>
 	public bool IsMiniGamesPlay()
 	{
-		throw new System.NotImplementedException("issue Map");
+		return (nEnvironmentMask & 0x8) != 0;
 	}
 
 	public bool IsTransitionShow()
 	{
-		throw new System.NotImplementedException("issue Map");
+		return bIsTransitionShow;
 	}
 
 	public void LoadFile(string sFileName)

@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Reflection;
 using UnityEngine;
 using Xunit;
 
@@ -19,6 +20,9 @@ public static class Host
 	public static MNU_Title StartTitle()
 	{
 		StandIn.Reset();
+		// A new process starts the language manager's one-time setup again.
+		LangManager.m_bIsInitialized = false;
+		typeof(LangManager).GetField("m_bIsInitializing", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, false);
 		Scenes.Register();
 		StandIn.LoadScene("Title");
 		StandIn.Frame();

@@ -2,10 +2,25 @@
 using System;
 using UnityEngine;
 
+// A panel slides in and out of view: Dismiss parks it off the screen, BringIn puts it back; its
+// controls keep their own states.
 public class UIPanel : MonoBehaviour
 {
-	public void BringIn() { gameObject.SetActiveRecursively(true); }
-	public void Dismiss() { gameObject.SetActiveRecursively(false); }
+	public const float OFF_SCREEN = 100000f;
+	bool m_bDismissed;
+
+	public void BringIn()
+	{
+		gameObject.active = true;
+		if (m_bDismissed) transform.localPosition = transform.localPosition - new Vector3(OFF_SCREEN, 0f, 0f);
+		m_bDismissed = false;
+	}
+
+	public void Dismiss()
+	{
+		if (!m_bDismissed) transform.localPosition = transform.localPosition + new Vector3(OFF_SCREEN, 0f, 0f);
+		m_bDismissed = true;
+	}
 }
 
 // Items are stacked downward under the list; viewableArea is the visible size (x: width, y: height).
