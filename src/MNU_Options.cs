@@ -35,32 +35,31 @@ public class MNU_Options : MNU_Common
 	private bool m_bBackPressed = false;
 	private bool m_bOtherBackPressed = false;
 
-	private void Start(){
-		GameSingleton gmlInstance = GameSingleton.Instance;
-		gmlInstance.ManageResolution( true );
+	private void Awake(){
+		GameSingleton.Instance.ManageResolution( true );
 
-		if (m_Credits != null)
-		{
-			m_Credits.SetEndDelegate(OnCreditsEnd);
-		}
+		m_Credits.SetEndDelegate(OnCreditsEnd);
 		if (m_MultiClickInfo != null && m_MultiClickInfo.BoxGroup != null)
 		{
 			m_MultiClickInfo.BoxGroup.SetActiveRecursively(false);
 		}
-		// Online, back and help wait until both players are in this scene (InitNetInfos); the
-		// client tells it.
-		if (gmlInstance.m_bIsOnlineGame)
+		// Online, back and help wait until both players are in this scene (InitNetInfos).
+		if (GameSingleton.Instance.m_bIsOnlineGame)
 		{
 			m_BackBtn.controlIsEnabled = false;
 			m_HelpBtn.controlIsEnabled = false;
-			if (gmlInstance.m_bClientGame)
-			{
-				m_NetOpt.SendServeurImReady();
-			}
 		}
 		UpdateInfo();
 
-		gmlInstance.OnBackPressed = OnBackButton;
+		GameSingleton.Instance.OnBackPressed = OnBackButton;
+	}
+
+	private void Start(){
+		GameSingleton gmlInstance = GameSingleton.Instance;
+		if (gmlInstance.m_bIsOnlineGame && gmlInstance.m_bClientGame)
+		{
+			m_NetOpt.SendServeurImReady();
+		}
 	}
 
 	private void UpdateInfo(){

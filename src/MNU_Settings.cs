@@ -28,7 +28,8 @@ public class MNU_Settings : MNU_Common
 	public PackedSprite m_HelpPs;
 	public PackedSprite m_TransitionPs;
 
-	private void Start(){
+	// Wired in Awake, as MapSpec does, so the buttons work from the scene's first frame.
+	private void Awake(){
 		GameSingleton.Instance.ManageResolution( true );
 
 		for (int i = 0; i < m_CtrlBtnArray.Length; i++)

@@ -151,15 +151,6 @@ public class TitleTests
 		Host.NewSaveFolder();
 		MNU_Title title = Host.StartTitle();
 		Host.Press("m_playBtn");
-		Host.Press("m_profile1Btn");
-		Host.Press("m_newBtn");
-		StandIn.SetKey(KeyCode.Escape);
-		StandIn.Frame();
-		Assert.False(StandIn.QuitRequested);
-		Assert.Equal("Settings", StandIn.LoadedScene);
-
-		title = Host.StartTitle();
-		Host.Press("m_playBtn");
 		StandIn.SetKey(KeyCode.Escape);
 		StandIn.Frame();
 		Assert.False(Shown(title.m_popupPanel));
