@@ -99,18 +99,9 @@ public class HelpPopup : MonoBehaviour
 
 	public void ShowMultiInfo(bool bIsMe)
 	{
-		if (m_MultiClickInfo != null && m_MultiClickInfo.BoxGroup != null)
+		if (m_MultiClickInfo != null)
 		{
-			m_MultiClickInfo.BoxGroup.SetActiveRecursively(true);
-
-			if (m_MultiClickInfo.TooglePs != null)
-			{
-				GameSingleton gs = GameSingleton.Instance;
-				bool bClient = bIsMe == gs.m_bClientGame;
-				bool bLocalNorth = gs.gameContext.m_NetInfo.GetServerSide() == ARMY_SIDE.AS_North;
-
-				m_MultiClickInfo.TooglePs.PlayAnim(bClient != bLocalNorth ? 0 : 1);
-			}
+			m_MultiClickInfo.Show(bIsMe);
 		}
 	}
 }

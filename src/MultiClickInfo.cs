@@ -8,4 +8,23 @@ public class MultiClickInfo
 {
 	public GameObject BoxGroup;
 	public PackedSprite TooglePs;
+
+	// Shows the marker of a press, this player's (bIsMe) or the other's, with the presser's side
+	// frame.
+	public void Show(bool bIsMe)
+	{
+		if (BoxGroup != null)
+		{
+			BoxGroup.SetActiveRecursively(true);
+
+			if (TooglePs != null)
+			{
+				GameSingleton gs = GameSingleton.Instance;
+				bool bClient = bIsMe == gs.m_bClientGame;
+				bool bLocalNorth = gs.gameContext.m_NetInfo.GetServerSide() == ARMY_SIDE.AS_North;
+
+				TooglePs.PlayAnim(bClient != bLocalNorth ? 0 : 1);
+			}
+		}
+	}
 }
