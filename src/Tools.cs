@@ -102,9 +102,15 @@ public static class Tools
 		return LangManager.GetInstance().GetString(sId);
 	}
 
+	/// <summary>
+	/// The mouse position in the game's screen size (SuperCamera.ScreenSize).
+	/// </summary>
 	public static Vector3 GetMousePosition()
 	{
-		throw new System.NotImplementedException("issue 4");
+		Vector3 vPos = Input.mousePosition;
+		vPos.x = vPos.x * SuperCamera.ScreenSize.width / Screen.width;
+		vPos.y = vPos.y * SuperCamera.ScreenSize.height / Screen.height;
+		return vPos;
 	}
 
 	public static Vector2 GetTouchPosition(Vector2 vScreenPos, bool bConvert)
