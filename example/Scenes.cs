@@ -8,9 +8,23 @@ public static partial class Scenes
 	{
 		StandIn.RegisterScene("Title", BuildTitle);
 		RegisterMenus();
+		RegisterMap();
+		RegisterEnding();
+		RegisterBattle();
+		RegisterTrainAttack();
+		RegisterFortCapture();
+		RegisterFacebook();
 		StandIn.RegisterResource("AssetHolder", AssetHolderPrefab());
 		StandIn.RegisterResource("GameConfig", Asset(Prefab<GameConfig>("GameConfig"), true));
 	}
+
+	// Each scene area's builders, in the file of its area.
+	static partial void RegisterMap();
+	static partial void RegisterEnding();
+	static partial void RegisterBattle();
+	static partial void RegisterTrainAttack();
+	static partial void RegisterFortCapture();
+	static partial void RegisterFacebook();
 
 	// A prefab's root, built outside a scene: inactive until Asset, so it gets no Awake.
 	static T Prefab<T>(string sName) where T : Component
