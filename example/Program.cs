@@ -11,6 +11,8 @@ public static class Program
 		Scenes.Register();
 		StandIn.LoadScene("Title");
 		StandIn.Frame();
+		// The online game's announce goes to the LAN's broadcast address (UDPConnection's setting), else to this machine.
+		GameSingleton.Instance.m_UDPServer.ip_broadcast = Environment.GetEnvironmentVariable("LAN_BROADCAST") ?? "127.0.0.1";
 		string sLine;
 		while ((sLine = Console.ReadLine()) != null && !StandIn.QuitRequested)
 		{
@@ -20,6 +22,8 @@ public static class Program
 			if (!Run(args)) Console.WriteLine("? " + sLine);
 		}
 		if (StandIn.QuitRequested) Console.WriteLine("Application quit");
+		// The player ends: every object is destroyed (OnDestroy closes the game's sockets), as Unity does on quit.
+		StandIn.Reset();
 		return 0;
 	}
 

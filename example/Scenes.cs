@@ -144,6 +144,9 @@ public static partial class Scenes
 		ServerItemList item = Prefab<ServerItemList>("OnlineItemListPrefab");
 		item.gameObject.AddComponent<ShopUIListItem>();
 		GameInfo(item);
+		item.ShopBtnPrefab = Prefab<UIActionBtn>("ShopBtnPrefab");
+		item.ShopBtnPrefab.gameObject.AddComponent<TranslationScript>();
+		Asset(item.ShopBtnPrefab, true);
 		online.OnlineItemListPrefab = Asset(item, true).gameObject;
 		title.m_OnlinePopup = online;
 

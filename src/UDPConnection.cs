@@ -22,7 +22,7 @@ public class UDPConnection : MonoBehaviour
     string port = "6767";
     int listenPort = 25001;
     string ip = "0.0.0.0";
-    string ip_broadcast = "255.255.255.255";
+    public string ip_broadcast = "255.255.255.255";
 
     string server_name = string.Empty;
 
@@ -95,6 +95,7 @@ public class UDPConnection : MonoBehaviour
                 }
 
                 server = new UdpClient(Convert.ToInt32(port));
+                server.EnableBroadcast = true;
                 Thread t = new Thread(new ThreadStart(start_server));
                 t.Start();
             }

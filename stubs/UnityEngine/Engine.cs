@@ -18,7 +18,7 @@ namespace UnityEngine
 		static readonly List<Object> s_destroyQueue = new List<Object>();
 		static readonly List<KeyValuePair<string, bool>> s_loadQueue = new List<KeyValuePair<string, bool>>();
 		static readonly List<Component> s_deferredAwake = new List<Component>();
-		static int s_building;		// > 0 while a scene builder runs: Awake waits until the whole scene is built
+		internal static int s_building;		// > 0 while a scene builder runs: Awake waits until the whole scene is built
 
 		internal static double s_time, s_realtime;
 		internal static float s_timeScale = 1f;
@@ -281,6 +281,7 @@ namespace UnityEngine
 				return;
 			}
 			s_building++;
+			Network.s_sceneViewID = 0;
 			try { build(); }
 			catch (Exception e) { Debug.LogException(e); }
 			finally { s_building--; }
@@ -312,6 +313,7 @@ namespace UnityEngine
 			foreach (MonoBehaviour mb in all)
 				if (mb.m_started && Runs(mb)) Call(mb, "Update", false, null);
 			RunCoroutines();
+			Network.SendStates();
 			EndOfFrame();
 			Input.EndFrame();
 		}
