@@ -243,7 +243,7 @@ public class UDPConnection : MonoBehaviour
             }
             ++i;
         }
-        if( !bFound )
+        if( !bFound && info != null )
         {
             AvailableServer newServ;
             newServ = new AvailableServer();
