@@ -1,0 +1,143 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using Xunit;
+
+// Online play: two example processes as two machines on one LAN (../shared/lan-pair), each fed its commands
+// with real pauses between them; then the rules the jobs rest on, in this process.
+public class OnlineTests
+{
+	static readonly string s_Root = Path.GetFullPath(Path.Combine(AppContext.BaseDirectory, "../../../.."));
+	static readonly string s_LanPair = Path.GetFullPath(Path.Combine(s_Root, "../shared/lan-pair"));
+	static readonly string s_Why = WhyNoLan();
+
+	const string HOST = "press m_OnlineBtn;press m_profile1Btn;press m_newBtn;press m_MultiLocalBtn;frames 2;press m_StartBtn;frames 3";
+	const string BROWSE = "press m_OnlineBtn;press m_OnlineJoinBtn";
+
+	// Skipped, with the reason, where lan-pair can't make its two machines.
+	public class LanFact : FactAttribute
+	{
+		public LanFact() { Skip = s_Why; }
+	}
+
+	static string WhyNoLan()
+	{
+		if (!File.Exists(s_LanPair)) return "lan-pair is not at " + s_LanPair;
+		return Pair("true", "true") == null ? "lan-pair can't make network namespaces on this machine" : null;
+	}
+
+	// One side: its commands (';' between them, "sleep N" pauses for real), killed after nKillAfter seconds if > 0.
+	static string Side(string sCmds, int nKillAfter = 0)
+	{
+		string sFeed = string.Join("; ", sCmds.Split(';').Select(c => c.StartsWith("sleep") ? c : "echo '" + c + "'"));
+		string sGame = "PERSISTENT_DATA_PATH=$(mktemp -d) dotnet '" + Path.Combine(AppContext.BaseDirectory, "Example.dll") + "' < <(" + sFeed + ")";
+		return nKillAfter > 0 ? sGame + " & p=$!; sleep " + nKillAfter + "; kill -9 $p" : sGame;
+	}
+
+	// The output of both sides ("A| ", "B| " lines), or null if lan-pair failed.
+	static string Pair(string sA, string sB)
+	{
+		ProcessStartInfo psi = new ProcessStartInfo(s_LanPair) { RedirectStandardOutput = true, UseShellExecute = false };
+		psi.ArgumentList.Add(sA);
+		psi.ArgumentList.Add(sB);
+		using (Process p = Process.Start(psi))
+		{
+			string sOut = p.StandardOutput.ReadToEnd();
+			p.WaitForExit();
+			return p.ExitCode == 0 ? sOut : null;
+		}
+	}
+
+	// The screens one side printed (look), in order, each starting with its scene name.
+	static string[] Looks(string sOut, char cSide)
+	{
+		string sMine = string.Join("\n", sOut.Split('\n').Where(l => l.StartsWith(cSide + "| ")).Select(l => l.Substring(3)));
+		return sMine.Split("== ").Skip(1).ToArray();
+	}
+
+	[LanFact]
+	public void HostWaitsCancelsAndHostsAgain()
+	{
+		string sOut = Pair(Side(HOST + ";look;sleep 3;press m_PopupButton;look;sleep 3;press m_StartBtn;look;sleep 3"),
+			Side(BROWSE + ";sleep 1.5;frames 1;press RefreshBtn;look;sleep 2;frames 40;press RefreshBtn;look;sleep 3;frames 1;press RefreshBtn;look;press CancelBtn"));
+
+		string[] host = Looks(sOut, 'A'), browser = Looks(sOut, 'B');
+		Assert.Equal(new[] { true, false, true }, host.Select(s => s.Contains("InfoPopup(Clone)")));
+		Assert.Equal(new[] { true, false, true }, browser.Select(s => s.Contains("ShopBtnPrefab(Clone)")));
+	}
+
+	[LanFact]
+	public void BrowserListsTheGameWithItsSettingsAndAFailedJoinShowsItsPopup()
+	{
+		string sOut = Pair(Side(HOST + ";sleep 3;press m_PopupButton;sleep 3"),
+			Side(BROWSE + ";sleep 1;frames 1;press RefreshBtn;look;sleep 2;press ShopBtnPrefab(Clone);sleep 0.5;frames 2;look;press m_PopupButton;look"));
+
+		string[] browser = Looks(sOut, 'B');
+		Assert.Contains("DateLabel text=\"1861\"\nTacticPs anim=1\nWeatherPs anim=0\nRenfortPs anim=0\nAttackPs anim=0\nShopBtnPrefab(Clone) [button]", browser[0]);
+		Assert.Contains("B| Could not connect to server: ConnectionFailed", sOut);
+		Assert.Contains("InfoPopup(Clone)", browser[1]);
+		Assert.DoesNotContain("InfoPopup(Clone)", browser[2]);
+		Assert.Contains("RefreshBtn [button]", browser[2]);
+	}
+
+	[LanFact]
+	public void JoiningLoadsTheMapOnBoth()
+	{
+		string sOut = Pair(Side(HOST + ";sleep 3;frames 2;sleep 1;frames 30;look;sleep 2"),
+			Side(BROWSE + ";sleep 1;frames 1;press RefreshBtn;press ShopBtnPrefab(Clone);sleep 1;frames 2;sleep 1;frames 30;look"));
+
+		Assert.StartsWith("Map", Looks(sOut, 'A').Last());
+		Assert.StartsWith("Map", Looks(sOut, 'B').Last());
+	}
+
+	[LanFact]
+	public void ALostPlayerShowsThePopupThenTitle()
+	{
+		string sOut = Pair(Side(HOST + ";sleep 3;frames 2;sleep 1;frames 30;sleep 3;frames 2;look;press m_PopupButton;frames 2;look"),
+			Side(BROWSE + ";sleep 1;frames 1;press RefreshBtn;press ShopBtnPrefab(Clone);sleep 1;frames 2;sleep 1;frames 30;sleep 10", 5));
+
+		string[] host = Looks(sOut, 'A');
+		Assert.StartsWith("Map", host[0]);
+		Assert.Contains("m_PopupButton [button]", host[0]);
+		Assert.StartsWith("Title", host[1]);
+	}
+
+	[Fact]
+	public void ServerInfoTextCarriesSevenFields()
+	{
+		ServerInfo info = ServerInfo.DecodeString(new ServerInfo("10.77.0.1", true, 9, 1, 2, 5, false).GetEncodedString());
+
+		Assert.Equal("10.77.0.1;true;9;1;2;5;false", info.GetEncodedString());
+		Assert.Null(ServerInfo.DecodeString(""));
+		Assert.Null(ServerInfo.DecodeString("10.77.0.1;true;9;1;2;5"));
+	}
+
+	[Fact]
+	public void ASharedPopupActsWhenBothPressedOrTheOwnerHas()
+	{
+		Host.NewSaveFolder();
+		Host.StartTitle();
+		GameSingleton gs = GameSingleton.Instance;
+		gs.m_bIsOnlineGame = true;
+		typeof(UDPConnection).GetField("youServer", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(gs.m_UDPServer, true);
+		int nDone = 0, nRefused = 0;
+
+		gs.ShowInfoText(true, () => nDone++, "both", false, false, true);
+		UnityEngine.StandIn.Frame();	// the popup's Start
+		Host.Press("m_PopupButton");
+		Assert.Equal(0, nDone);
+		gs.m_NetLvlLoad.AddOnePopupPressRPC(true);	// the client's press, as it arrives
+		Assert.Equal(1, nDone);
+
+		gs.ShowInfoText(true, () => nDone++, "owner", false, true, true);
+		Host.Press("m_PopupButton");
+		Assert.Equal(2, nDone);
+
+		gs.ShowYesNoPopup(true, "both", () => nDone++, () => nRefused++, false, false, true);
+		Host.Press("m_PopupButton");
+		gs.m_NetLvlLoad.AddOnePopupPressRPC(false);
+		Assert.Equal(new[] { 2, 1 }, new[] { nDone, nRefused });
+	}
+}
