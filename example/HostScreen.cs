@@ -22,6 +22,10 @@ public static class HostScreen
 				UVAnimation anim = ps != null ? ps.GetCurAnim() : null;
 				if (anim != null) line.Append(" anim=" + (string.IsNullOrEmpty(anim.name) ? anim.index.ToString() : anim.name));
 			}
+			Camera cam = go.GetComponent<Camera>();
+			if (cam != null && cam.targetTexture != null) line.Append(" renders into " + cam.targetTexture.width + "x" + cam.targetTexture.height);
+			Sprite spr = go.GetComponent<Sprite>();
+			if (spr != null && spr.lowerLeftPixel != Vector2.zero) line.Append(" pixel=" + spr.lowerLeftPixel);
 			foreach (AudioSource src in go.GetComponents<AudioSource>())
 			{
 				if (src.isPlaying && src.clip != null) line.Append(" playing=" + src.clip.name);

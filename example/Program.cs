@@ -6,8 +6,9 @@ using UnityEngine;
 
 public static class Program
 {
-	public static int Main()
+	public static int Main(string[] sOptions)
 	{
+		if (Array.IndexOf(sOptions, "--webplayer") >= 0) StandIn.Platform = RuntimePlatform.WindowsWebPlayer;
 		Scenes.Register();
 		StandIn.LoadScene("Title");
 		StandIn.Frame();
@@ -49,6 +50,14 @@ public static class Program
 				StandIn.SetButton(args[1], true, true, false);
 				StandIn.Frame();
 				StandIn.SetButton(args[1], false, false, true);
+				StandIn.Frame();
+				return true;
+			case "facebook":
+				Scenes.UseFacebook((n, b, s) => Console.WriteLine("facebook event " + n + " " + b + " \"" + s + "\""), args.Length > 1 ? args[1] : null);
+				StandIn.Frame();
+				return true;
+			case "pieces":
+				Scenes.BuildPieces(args[1], args[2], () => Console.WriteLine("hidden gag"));
 				StandIn.Frame();
 				return true;
 			case "axis":

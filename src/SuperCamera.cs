@@ -15,8 +15,18 @@ public class SuperCamera : MonoBehaviour
 		}
 	}
 
+	/// <summary>
+	/// A web player draws the game into the Facebook screen's texture instead.
+	/// </summary>
 	public static void CheckResolution(bool bFullScreen)
 	{
-		Screen.SetResolution(ScreenSize.width, ScreenSize.height, bFullScreen);
+		if (Application.platform == RuntimePlatform.WindowsWebPlayer || Application.platform == RuntimePlatform.OSXWebPlayer)
+		{
+			FacebookScreen.CheckResolution();
+		}
+		else
+		{
+			Screen.SetResolution(ScreenSize.width, ScreenSize.height, bFullScreen);
+		}
 	}
 }

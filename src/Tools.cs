@@ -143,8 +143,19 @@ public static class Tools
 		throw new System.NotImplementedException("issue Map");
 	}
 
+	/// <summary>
+	/// The cameras that draw into a fWidth x fHeight texture show the whole game screen
+	/// (SuperCamera.ScreenSize): 1024 x 768 into 960 x 720 gives an orthographic size of 384.
+	/// </summary>
 	public static void RescaleCamera(float fWidth, float fHeight)
 	{
-		throw new System.NotImplementedException("issue Facebook");
+		float fScale = Mathf.Max(SuperCamera.ScreenSize.width / fWidth, SuperCamera.ScreenSize.height / fHeight);
+		foreach (Camera cam in Object.FindObjectsOfType(typeof(Camera)))
+		{
+			if (cam.targetTexture != null)
+			{
+				cam.orthographicSize = fHeight * 0.5f * fScale;
+			}
+		}
 	}
 }

@@ -30,12 +30,16 @@ namespace UnityEngine
 
 		public static void Quit() { Engine.s_quit = true; }
 
-		public static RuntimePlatform platform { get { return RuntimePlatform.WindowsPlayer; } }
+		// A desktop player, unless the host starts as a web player (StandIn.Platform).
+		internal static RuntimePlatform s_platform = RuntimePlatform.WindowsPlayer;
+		public static RuntimePlatform platform { get { return s_platform; } }
+		internal static bool isWebPlayer { get { return s_platform == RuntimePlatform.WindowsWebPlayer || s_platform == RuntimePlatform.OSXWebPlayer; } }
 		public static SystemLanguage systemLanguage { get { return SystemLanguage.English; } }
 
-		// No web page is around the player: the call is only logged.
+		// Logged; on a web player the page that hosts it (FacebookPage) receives the call.
 		public static void ExternalCall(string functionName, params object[] args)
 		{
+			if (isWebPlayer) FacebookPage.Call(functionName, args ?? new object[0]);
 			Debug.Log("Application.ExternalCall: " + functionName + "(" + string.Join(", ", Array.ConvertAll(args ?? new object[0], a => a == null ? "null" : a.ToString())) + ")");
 		}
 

@@ -73,7 +73,7 @@ namespace UnityEngine
 		public void Unload(bool unloadAllLoadedObjects) { }
 	}
 
-	// Reads a local file (a path or a file:// URL) at once; anything else completes with an error.
+	// Reads a local file (a path or a file:// URL) at once, or the score server's answer; anything else completes with an error.
 	public partial class WWW : IDisposable
 	{
 		readonly string m_url;
@@ -87,7 +87,10 @@ namespace UnityEngine
 			m_url = url ?? "";
 			string path = m_url.StartsWith("file://", StringComparison.OrdinalIgnoreCase) ? Uri.UnescapeDataString(m_url.Substring(7)) : m_url;
 			if (path.Length > 2 && path[0] == '/' && path[2] == ':') path = path.Substring(1);	// file:///C:/...
-			if (m_url.Contains("://") && !m_url.StartsWith("file://", StringComparison.OrdinalIgnoreCase))
+			string sServed = ScoreServer.Answer(m_url);
+			if (sServed != null)
+				m_bytes = Encoding.UTF8.GetBytes(sServed);
+			else if (m_url.Contains("://") && !m_url.StartsWith("file://", StringComparison.OrdinalIgnoreCase))
 				m_error = "StandIn: no network access, cannot fetch " + m_url;
 			else if (!File.Exists(path))
 				m_error = "Couldn't open file " + path;

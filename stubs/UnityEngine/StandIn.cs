@@ -57,6 +57,9 @@ namespace UnityEngine
 		public static void SetButton(string name, bool down, bool held, bool up) { Input.SetButton(name, down, held, up); }
 		public static void SetAxis(string name, float value) { Input.SetAxis(name, value); }
 
+		// The start option: a web player (Application.platform) is served by FacebookPage and ScoreServer. Reset keeps it.
+		public static RuntimePlatform Platform { get { return Application.s_platform; } set { Application.s_platform = value; } }
+
 		public static bool QuitRequested { get { return Engine.s_quit; } }
 
 		// Destroys every object (kept ones and prefabs too), clears scenes, resources, input and network state,
