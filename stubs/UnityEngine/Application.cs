@@ -39,8 +39,8 @@ namespace UnityEngine
 		// Logged; on a web player the page that hosts it (FacebookPage) receives the call.
 		public static void ExternalCall(string functionName, params object[] args)
 		{
-			if (isWebPlayer) FacebookPage.Call(functionName, args ?? new object[0]);
 			Debug.Log("Application.ExternalCall: " + functionName + "(" + string.Join(", ", Array.ConvertAll(args ?? new object[0], a => a == null ? "null" : a.ToString())) + ")");
+			if (isWebPlayer) FacebookPage.Call(functionName, args ?? new object[0]);
 		}
 
 		// PERSISTENT_DATA_PATH, else save/ under the current folder; created when asked for.
