@@ -11,16 +11,19 @@ public static class HostScreen
 		foreach (GameObject go in (GameObject[])Object.FindObjectsOfType(typeof(GameObject)))
 		{
 			if (!OnScreen(go)) continue;
+			Vector3 v = go.transform.position;
 			StringBuilder line = new StringBuilder(go.name);
 			SpriteText st = go.GetComponent<SpriteText>();
 			if (st != null) line.Append(" text=\"" + st.Text + "\"");
 			UIButton btn = go.GetComponent<UIButton>();
-			if (btn != null) line.Append(btn.controlIsEnabled ? " [button]" : " [button disabled]");
+			if (btn != null) line.Append(btn.controlIsEnabled ? (btn.controlState == UIButton.CONTROL_STATE.ACTIVE ? " [button active]" : " [button]") : " [button disabled]");
 			else
 			{
 				PackedSprite ps = go.GetComponent<PackedSprite>();
 				UVAnimation anim = ps != null ? ps.GetCurAnim() : null;
 				if (anim != null) line.Append(" anim=" + (string.IsNullOrEmpty(anim.name) ? anim.index.ToString() : anim.name));
+				// where a sprite stands, in the screen position that "tap" takes
+				if (ps != null) line.Append(" at " + Mathf.RoundToInt(v.x + Screen.width / 2) + "," + Mathf.RoundToInt(v.y + Screen.height / 2));
 			}
 			foreach (AudioSource src in go.GetComponents<AudioSource>())
 			{

@@ -51,6 +51,10 @@ public static class Program
 				StandIn.SetButton(args[1], false, false, true);
 				StandIn.Frame();
 				return true;
+			case "board":
+				Scenes.Board(args[1]);
+				Console.Write(HostScreen.Look());
+				return true;
 			case "axis":
 				StandIn.SetAxis(args[1], F(args[2]));
 				StandIn.Frame();

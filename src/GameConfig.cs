@@ -4,11 +4,13 @@ using UnityEngine;
 public class MapBonusInfo
 {
 	public int nPrice;
+	public int nMaxCount;
 }
 
 /// <summary>
 /// Game data, on the Resources prefab "GameConfig". StartGoldArray is indexed by GameDifficulty,
-/// MapBonusInfoArray by ShopItemList; the Battle*UnitsCount make a standard army.
+/// MapBonusInfoArray by ShopItemList (price, most held at once); the Battle*UnitsCount make a
+/// standard army.
 /// </summary>
 public class GameConfig : MonoBehaviour
 {
@@ -19,12 +21,12 @@ public class GameConfig : MonoBehaviour
 	public int BattleInfUnitsCount = 6;
 
 	public MapBonusInfo[] MapBonusInfoArray = {
-		new MapBonusInfo { nPrice = 5 },
-		new MapBonusInfo { nPrice = 3 },
-		new MapBonusInfo { nPrice = 3 },
-		new MapBonusInfo { nPrice = 3 },
-		new MapBonusInfo { nPrice = 2 },
-		new MapBonusInfo { nPrice = 2 }
+		new MapBonusInfo { nPrice = 5, nMaxCount = 0 },
+		new MapBonusInfo { nPrice = 3, nMaxCount = 4 },
+		new MapBonusInfo { nPrice = 3, nMaxCount = 3 },
+		new MapBonusInfo { nPrice = 3, nMaxCount = 3 },
+		new MapBonusInfo { nPrice = 2, nMaxCount = 1 },
+		new MapBonusInfo { nPrice = 2, nMaxCount = 1 }
 	};
 
 	public int CannonBallAdd = 5;

@@ -1,4 +1,6 @@
 using System.Collections.Generic;
+using System.IO;
+using System.Xml;
 using UnityEngine;
 
 public enum ARMY_SIDE
@@ -57,29 +59,46 @@ public class ArmyInfo
 		return nArt + nCav + nInf;
 	}
 
+	/// <summary>
+	/// The strength of a standard army, the one AddArmy creates (GameConfig's Battle*UnitsCount).
+	/// </summary>
 	public int GetStandardArmyStrength()
 	{
-		throw new System.NotImplementedException("issue Map");
+		GameConfig gc = GameSingleton.Instance.gameConfig;
+		return gc.BattleArtUnitsCount + gc.BattleCavUnitsCount + gc.BattleInfUnitsCount;
 	}
 
+	/// <summary>
+	/// The unit counts scaled so that their strength is nStrength; the army itself is unchanged.
+	/// </summary>
 	public ArmyRegimentInfo SetArmyStrength(int nStrength)
 	{
-		throw new System.NotImplementedException("issue Map");
+		ArmyRegimentInfo info;
+		int nTotal = Mathf.Max(1, GetArmyStrength());
+		info.nArt = nArt * nStrength / nTotal;
+		info.nCav = nCav * nStrength / nTotal;
+		info.nInf = Mathf.Max(0, nStrength - info.nArt - info.nCav);
+		return info;
 	}
 
 	public int GetSoldiersCount()
 	{
-		throw new System.NotImplementedException("issue Map");
+		return nArt + nCav + nInf;
 	}
 
+	/// <summary>
+	/// 0 up to a standard army, 1 up to two, 2 beyond (a full regiment, three at most).
+	/// </summary>
 	public int GetArmySize()
 	{
-		throw new System.NotImplementedException("issue Map");
+		int nStd = GetStandardArmyStrength();
+		int nStrength = GetArmyStrength();
+		return nStrength > 2 * nStd ? 2 : (nStrength > nStd ? 1 : 0);
 	}
 
 	public ArmyInfo GetClone()
 	{
-		throw new System.NotImplementedException("issue Map");
+		return (ArmyInfo)MemberwiseClone();
 	}
 }
 
@@ -105,6 +124,10 @@ public class MapInfo
 	public MultiMode nMultiMode;
 	public int nHelpMask;
 	public bool bIsTransitionShow;
+	/// <summary>
+	/// Bought bonuses: SI_Count counts per side, North first.
+	/// </summary>
+	public int[] BonusArray = new int[2 * (int)ShopItemList.SI_Count];
 
 	public MapInfo()
 	{
@@ -177,7 +200,7 @@ public class MapInfo
 
 	public bool IsEnvironmentInfoEnable(MapEventInfo Mei)
 	{
-		throw new System.NotImplementedException("issue Map");
+		return (nEnvironmentMask & (1 << (int)Mei)) != 0;
 	}
 
 	/// <summary>
@@ -194,103 +217,211 @@ public class MapInfo
 		return bIsTransitionShow;
 	}
 
+	/// <summary>
+	/// Loads a starting save (Resources, MAPSAVE: date, sideTurn; OCCUPIED nId side; ARMY side mapId
+	/// art cav inf). Difficulties, controllers and options are kept; gold is set by the map.
+	/// </summary>
 	public void LoadFile(string sFileName)
 	{
-		throw new System.NotImplementedException("issue Map");
+		bool bHasBOM = false;
+		string sText = Tools.LoadTextFile(sFileName, ".xml", ref bHasBOM);
+		if (sText == string.Empty)
+		{
+			return;
+		}
+		StringReader txt = new StringReader(sText);
+		if (bHasBOM) { txt.Read(); }
+		XmlReader xr = XmlReader.Create(txt);
+		List<ArmyInfo> armyList = new List<ArmyInfo>();
+		OccupiedCountryList = new List<OccupiedCountry>();
+		BonusArray = new int[2 * (int)ShopItemList.SI_Count];
+		nMeteoMapId = -1;
+		bIsTrainMove = false;
+		while (xr.Read())
+		{
+			if (xr.NodeType != XmlNodeType.Element) { continue; }
+			switch (xr.Name.ToUpper())
+			{
+			case "MAPSAVE":
+				nDate = int.Parse(xr.GetAttribute("date"));
+				nSideTurn = (ARMY_SIDE)int.Parse(xr.GetAttribute("sideTurn"));
+				break;
+			case "OCCUPIED":
+				SetCountrySide(int.Parse(xr.GetAttribute("nId")), (ARMY_SIDE)int.Parse(xr.GetAttribute("side")));
+				break;
+			case "ARMY":
+				ArmyInfo info = new ArmyInfo();
+				info.nSide = (ARMY_SIDE)int.Parse(xr.GetAttribute("side"));
+				info.nMapId = int.Parse(xr.GetAttribute("mapId"));
+				info.nArt = int.Parse(xr.GetAttribute("art"));
+				info.nCav = int.Parse(xr.GetAttribute("cav"));
+				info.nInf = int.Parse(xr.GetAttribute("inf"));
+				armyList.Add(info);
+				break;
+			}
+		}
+		ArmyArray = armyList.ToArray();
 	}
 
 	public int GetArmyId(int nMapId)
 	{
-		throw new System.NotImplementedException("issue Map");
+		return GetOtherArmyOnMapId(nMapId, -1);
 	}
 
 	public ARMY_SIDE GetArmyOnMapId(int nMapId)
 	{
-		throw new System.NotImplementedException("issue Map");
+		int nArmyId = -1;
+		return GetArmyOnMapId(nMapId, ref nArmyId);
 	}
 
 	public ARMY_SIDE GetArmyOnMapId(int nMapId, ref int nArmyId)
 	{
-		throw new System.NotImplementedException("issue Map");
+		nArmyId = GetArmyId(nMapId);
+		return nArmyId == -1 ? ARMY_SIDE.AS_Neutral : ArmyArray[nArmyId].nSide;
 	}
 
+	/// <summary>
+	/// The first army on the country other than nArmyId, or -1.
+	/// </summary>
 	public int GetOtherArmyOnMapId(int nMapId, int nArmyId)
 	{
-		throw new System.NotImplementedException("issue Map");
+		for (int i = 0; i < ArmyArray.Length; i++)
+		{
+			if (i != nArmyId && ArmyArray[i].nMapId == nMapId) { return i; }
+		}
+		return -1;
 	}
 
+	/// <summary>
+	/// Appends a standard army that has not played.
+	/// </summary>
 	public void AddArmy(int nMapId, ARMY_SIDE As)
 	{
-		throw new System.NotImplementedException("issue Map");
+		GameConfig gc = GameSingleton.Instance.gameConfig;
+		ArmyInfo info = new ArmyInfo();
+		info.nSide = As;
+		info.nMapId = nMapId;
+		info.nArt = gc.BattleArtUnitsCount;
+		info.nCav = gc.BattleCavUnitsCount;
+		info.nInf = gc.BattleInfUnitsCount;
+		System.Array.Resize(ref ArmyArray, ArmyArray.Length + 1);
+		ArmyArray[ArmyArray.Length - 1] = info;
 	}
 
+	/// <summary>
+	/// Removes the army; the ones after it move down one index.
+	/// </summary>
 	public void DeleteArmy(int nArmyId)
 	{
-		throw new System.NotImplementedException("issue Map");
+		List<ArmyInfo> armyList = new List<ArmyInfo>(ArmyArray);
+		armyList.RemoveAt(nArmyId);
+		ArmyArray = armyList.ToArray();
 	}
 
 	public void UpdateArmy(int nArmyId, ArmyRegimentInfo RegInfo)
 	{
-		throw new System.NotImplementedException("issue Map");
+		ArmyArray[nArmyId].nArt = RegInfo.nArt;
+		ArmyArray[nArmyId].nCav = RegInfo.nCav;
+		ArmyArray[nArmyId].nInf = RegInfo.nInf;
 	}
 
 	public void SetArmyPlayed(int nArmyId)
 	{
-		throw new System.NotImplementedException("issue Map");
+		ArmyArray[nArmyId].bAlreadyPlay = true;
 	}
 
 	public void ResetArmyPlayed(int nArmyId)
 	{
-		throw new System.NotImplementedException("issue Map");
+		ArmyArray[nArmyId].bAlreadyPlay = false;
 	}
 
 	public ARMY_SIDE GetCountrySide(int nMapId)
 	{
-		throw new System.NotImplementedException("issue Map");
+		OccupiedCountry occ = OccupiedCountryList.Find(o => o.nId == nMapId);
+		return occ != null ? occ.nSide : ARMY_SIDE.AS_Neutral;
 	}
 
+	/// <summary>
+	/// True when the owner changed.
+	/// </summary>
 	public bool SetCountrySide(int nMapId, ARMY_SIDE As)
 	{
-		throw new System.NotImplementedException("issue Map");
+		if (GetCountrySide(nMapId) == As)
+		{
+			return false;
+		}
+		OccupiedCountryList.RemoveAll(o => o.nId == nMapId);
+		if (As != ARMY_SIDE.AS_Neutral)
+		{
+			OccupiedCountry occ = new OccupiedCountry();
+			occ.nId = nMapId;
+			occ.nSide = As;
+			OccupiedCountryList.Add(occ);
+		}
+		return true;
 	}
 
 	public bool HasArmyAcountry(ARMY_SIDE As)
 	{
-		throw new System.NotImplementedException("issue Map");
+		return IsFreeCountry(As);
 	}
 
 	public int GetBigArmyCount(ARMY_SIDE As)
 	{
-		throw new System.NotImplementedException("issue Map");
+		int nCount = 0;
+		foreach (ArmyInfo info in ArmyArray)
+		{
+			if (info.nSide == As && info.GetArmySize() == 2) { nCount++; }
+		}
+		return nCount;
 	}
 
 	public void SetWeatherMapId(int nMapId)
 	{
-		throw new System.NotImplementedException("issue Map");
+		nMeteoMapId = nMapId;
 	}
 
 	public int GetWeatherMapId()
 	{
-		throw new System.NotImplementedException("issue Map");
+		return nMeteoMapId;
 	}
 
+	/// <summary>
+	/// A negative nIncr uses the bonus up: false, and nothing changes, when there is none.
+	/// </summary>
 	public bool AddBonus(ARMY_SIDE As, ShopItemList Si, int nIncr)
 	{
-		throw new System.NotImplementedException("issue Map");
+		int nIndex = (int)As * (int)ShopItemList.SI_Count + (int)Si;
+		if (BonusArray[nIndex] + nIncr < 0)
+		{
+			return false;
+		}
+		BonusArray[nIndex] += nIncr;
+		return true;
 	}
 
 	public int GetBonusCount(ARMY_SIDE As, ShopItemList Si)
 	{
-		throw new System.NotImplementedException("issue Map");
+		return BonusArray[(int)As * (int)ShopItemList.SI_Count + (int)Si];
 	}
 
+	/// <summary>
+	/// Below the item's maximum count (GameConfig.MapBonusInfoArray).
+	/// </summary>
 	public bool IsBonusAvailable(ARMY_SIDE As, ShopItemList Si)
 	{
-		throw new System.NotImplementedException("issue Map");
+		return GetBonusCount(As, Si) < GameSingleton.Instance.gameConfig.MapBonusInfoArray[(int)Si].nMaxCount;
 	}
 
+	/// <summary>
+	/// As owns a country with no army on it, where a new army can be placed.
+	/// </summary>
 	public bool IsFreeCountry(ARMY_SIDE As)
 	{
-		throw new System.NotImplementedException("issue Map");
+		foreach (OccupiedCountry occ in OccupiedCountryList)
+		{
+			if (occ.nSide == As && GetArmyId(occ.nId) == -1) { return true; }
+		}
+		return false;
 	}
 }

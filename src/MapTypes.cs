@@ -150,7 +150,7 @@ public class ArmyObject
 
 public class BlinkButtonInfo
 {
-	public List<UIButton> ButtonList;
+	public List<UIButton> ButtonList = new List<UIButton>();
 	public bool bIsBlinking;
 	public float fStartTime;
 }

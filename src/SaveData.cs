@@ -1,3 +1,5 @@
+using UnityEngine;
+
 public enum GameCenterAchievement
 {
 	GC_BattleWon,
@@ -94,13 +96,46 @@ public class SaveData
 		}
 	}
 
+	/// <summary>
+	/// The side to play, on the selected profile; every army may play again.
+	/// </summary>
 	public void SetTurnSide(ARMY_SIDE As)
 	{
-		throw new System.NotImplementedException("issue Map");
+		MapInfo mapInfo = m_MapInfoArray[m_OptionsInfo.nSelectedProfile];
+		mapInfo.nSideTurn = As;
+		foreach (ArmyInfo info in mapInfo.ArmyArray)
+		{
+			info.bAlreadyPlay = false;
+		}
 	}
 
+	/// <summary>
+	/// Moves the army to nTargetMapId and marks it played. Merging with the ally there, the moving
+	/// army takes the ally's units (three standard armies at most per type) and the ally is
+	/// removed: nArmyId becomes the mover's index after the removal, and the ally's index before it
+	/// is returned. -1 when no army is removed.
+	/// </summary>
 	public int UpdateMapArmy(ref int nArmyId, int nTargetMapId, bool bMergeWithAlly)
 	{
-		throw new System.NotImplementedException("issue Map");
+		MapInfo mapInfo = m_MapInfoArray[m_OptionsInfo.nSelectedProfile];
+		ArmyInfo info = mapInfo.ArmyArray[nArmyId];
+		int nAllyId = bMergeWithAlly ? mapInfo.GetOtherArmyOnMapId(nTargetMapId, nArmyId) : -1;
+		info.nMapId = nTargetMapId;
+		info.bAlreadyPlay = true;
+		if (nAllyId == -1)
+		{
+			return -1;
+		}
+		GameConfig gc = GameSingleton.Instance.gameConfig;
+		ArmyInfo ally = mapInfo.ArmyArray[nAllyId];
+		info.nArt = Mathf.Min(3 * gc.BattleArtUnitsCount, info.nArt + ally.nArt);
+		info.nCav = Mathf.Min(3 * gc.BattleCavUnitsCount, info.nCav + ally.nCav);
+		info.nInf = Mathf.Min(3 * gc.BattleInfUnitsCount, info.nInf + ally.nInf);
+		mapInfo.DeleteArmy(nAllyId);
+		if (nAllyId < nArmyId)
+		{
+			nArmyId--;
+		}
+		return nAllyId;
 	}
 }

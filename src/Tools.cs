@@ -113,29 +113,60 @@ public static class Tools
 		return vPos;
 	}
 
+	/// <summary>
+	/// A screen position in the game's view, from its centre; bConvert first scales it from the
+	/// screen to the game's screen size (SuperCamera.ScreenSize).
+	/// </summary>
 	public static Vector2 GetTouchPosition(Vector2 vScreenPos, bool bConvert)
 	{
-		throw new System.NotImplementedException("issue Map");
+		Vector2 vPos = vScreenPos;
+		if (bConvert)
+		{
+			vPos.x = vScreenPos.x * SuperCamera.ScreenSize.width / Screen.width;
+			vPos.y = vScreenPos.y * SuperCamera.ScreenSize.height / Screen.height;
+		}
+		return new Vector2(vPos.x - SuperCamera.ScreenSize.width / 2, vPos.y - SuperCamera.ScreenSize.height / 2);
 	}
 
+	/// <summary>
+	/// A width of the game's screen size in the screen's.
+	/// </summary>
 	public static float ConvertWidthToIPhoneResolution(float fWidth)
 	{
-		throw new System.NotImplementedException("issue Map");
+		return fWidth * Screen.width / SuperCamera.ScreenSize.width;
 	}
 
+	/// <summary>
+	/// Reads on to the next element named sName (any case); false at the end of the text.
+	/// </summary>
 	public static bool FindStartElement(string sName, ref XmlReader xr)
 	{
-		throw new System.NotImplementedException("issue Map");
+		while (xr.Read())
+		{
+			if (xr.NodeType == XmlNodeType.Element && string.Compare(xr.Name, sName, true) == 0)
+			{
+				return true;
+			}
+		}
+		return false;
 	}
 
 	public static void DeletePackedSprite(ref PackedSprite ps)
 	{
-		throw new System.NotImplementedException("issue Map");
+		if (ps != null)
+		{
+			Object.Destroy(ps.gameObject);
+		}
+		ps = null;
 	}
 
 	public static void DeleteNetworkedPackedSprite(ref PackedSprite ps)
 	{
-		throw new System.NotImplementedException("issue Map");
+		if (ps != null)
+		{
+			Network.Destroy(ps.gameObject);
+		}
+		ps = null;
 	}
 
 	public static void SetSpriteLoadedTexture(Sprite spr, string sTexName)
