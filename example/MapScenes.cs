@@ -67,7 +67,6 @@ public static partial class Scenes
 		map.InfoPopupPrefab = Asset(info, true);
 
 		ArmyGoldPopup gold = Prefab<ArmyGoldPopup>("GoldPopupPrefab");
-		gold.transform.localPosition = new Vector3(-400, 340, 0);
 		for (int i = 0; i < 2; i++)
 		{
 			gold.m_GoldTextArray[i] = Make<SpriteText>("m_Gold" + s_SideNames[i], gold);
@@ -75,13 +74,14 @@ public static partial class Scenes
 			gold.m_BonusPsArray[i * 2 + 1] = Make<PackedSprite>("m_Umbrella" + s_SideNames[i], gold);
 			gold.m_BonusPsArray[i * 2].renderer.enabled = gold.m_BonusPsArray[i * 2 + 1].renderer.enabled = false;
 		}
+		gold.transform.localPosition = new Vector3(-400, 340, 0);
 		map.GoldPopupPrefab = Asset(gold, true);
 
 		DatePopup date = Prefab<DatePopup>("DatePopupPrefab");
-		date.transform.localPosition = new Vector3(0, 340, 0);
 		date.m_DateText = Make<SpriteText>("m_DateText", date);
 		date.m_TurnPs = Make<PackedSprite>("m_TurnPs", date);
 		date.m_DatePs = Make<PackedSprite>("m_DatePs", date);
+		date.transform.localPosition = new Vector3(0, 340, 0);
 		map.DatePopupPrefab = Asset(date, true);
 
 		ShopPopup shop = Prefab<ShopPopup>("ShopPopupPrefab");
@@ -119,9 +119,9 @@ public static partial class Scenes
 		map.MapListenerPrefab = Asset(listener, true);
 
 		map.m_ScenePlayer = Make<ScenePlayer>("m_ScenePlayer", null);
-		map.m_ScenePlayer.transform.localPosition = new Vector3(300, -330, 0);
 		map.m_ScenePlayer.m_SceneSprite = Make<PackedSprite>("m_SceneSprite", map.m_ScenePlayer);
 		map.m_ScenePlayer.m_MoneyText = Make<SpriteText>("m_MoneyText", map.m_ScenePlayer);
+		map.m_ScenePlayer.transform.localPosition = new Vector3(300, -330, 0);
 		map.m_SkipButton = Btn<UIActionBtn>("m_SkipButton", null, null, null);
 		map.m_SkipButton.transform.localPosition = new Vector3(450, -330, 0);
 		map.m_MenuButton = Btn<UIActionBtn>("m_MenuButton", null, null, null);
