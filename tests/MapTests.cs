@@ -9,14 +9,14 @@ public class MapTests
 	static GameSingleton Game { get { return GameSingleton.Instance; } }
 	static MapInfo Info { get { return Game.GetMapInfo(); } }
 
-	// Title, new game, Settings with South human too, the map's help and intro.
-	static MapSpec StartMap()
+	// Title, new game, Settings with South human too (or left to the computer), the map's help and intro.
+	static MapSpec StartMap(bool bSouthHuman = true)
 	{
 		Host.NewSaveFolder();
 		Host.StartTitle();
 		Host.Press("m_playBtn");
 		Host.Press("m_newBtn");
-		Host.Press("m_CtrlBtnSouth");
+		if (bSouthHuman) Host.Press("m_CtrlBtnSouth");
 		Host.Press("m_StartBtn");
 		StandIn.Frames(3);
 		Host.Press("m_OkButton");
@@ -29,6 +29,7 @@ public class MapTests
 	{
 		for (int i = 0; i < 3000 && !(map.GetTurnStep() == MapTurnStep.Step_SelectArmy && map.m_SkipButton.controlIsEnabled); i++) StandIn.Frame();
 		Assert.True(map.m_SkipButton.controlIsEnabled);
+		StandIn.Frame();
 	}
 
 	static void Tap(Vector2 v)
@@ -115,7 +116,6 @@ public class MapTests
 		MapSpec map = StartMap();
 		map.SetWeather(1);
 		WaitSelect(map);
-		StandIn.Frame();
 		Assert.True(Info.ArmyArray[0].bAlreadyPlay);
 		TapCountry(map, 1);
 		Assert.Equal(MapTurnStep.Step_SelectArmy, map.GetTurnStep());
@@ -249,5 +249,89 @@ public class MapTests
 		target.SetValue(map, 1);
 		map.ResolveRenfort();
 		Assert.Equal(ARMY_SIDE.AS_North, Info.GetArmyOnMapId(1));
+	}
+
+	[Fact]
+	public void TheShopSellsANewUnitPlacedOnAnOwnedEmptyCountry()
+	{
+		MapSpec map = StartMap();
+		WaitSelect(map);
+		Host.Press("m_ShopButton");
+		Host.Press("m_ItemNewUnit");
+		Assert.Equal(12 - 5, Game.GetArmyMoney(ARMY_SIDE.AS_North));
+		Host.Press("m_PopupButton");
+		TapCountry(map, 0);
+		Assert.Equal(ARMY_SIDE.AS_North, Info.GetArmyOnMapId(0));
+		Assert.Equal(7, Info.ArmyArray.Length);
+		Host.Press("m_ShopButton");
+		Assert.False(GameObject.Find("m_ItemNewUnit").GetComponent<UIButton>().controlIsEnabled);
+	}
+
+	[Fact]
+	public void AnItemIsSoldOnlyInStockAndForItsPrice()
+	{
+		MapSpec map = StartMap();
+		WaitSelect(map);
+		ShopPopup shop = map.GetShopPopup();
+		Info.nNorthGold = 4;
+		map.ManageShopButtonPress(true);
+		Assert.False(shop.BuyItem(ShopItemList.SI_NewUnit));
+		Assert.Equal(4, Info.nNorthGold);
+		Assert.True(shop.BuyItem(ShopItemList.SI_IndianProtect));
+		Host.Press("m_PopupButton");
+		Assert.True(HostScreen.OnScreen(GameObject.Find("m_IndianProtectNorth")));
+		map.ManageShopButtonPress(true);
+		Assert.False(shop.BuyItem(ShopItemList.SI_IndianProtect));
+		Assert.Equal(1, Info.GetBonusCount(ARMY_SIDE.AS_North, ShopItemList.SI_IndianProtect));
+		// A stock mask from the server.
+		Info.nNorthGold = 10;
+		shop.UpdateItemList(10, ARMY_SIDE.AS_North, 1 << (int)ShopItemList.SI_ShootSpeed);
+		Assert.False(shop.BuyItem(ShopItemList.SI_NewUnit));
+		Assert.True(shop.BuyItem(ShopItemList.SI_ShootSpeed));
+	}
+
+	[Fact]
+	public void AnUmbrellaBoughtUnderTheStormFreesTheArmyAndMovesTheStorm()
+	{
+		MapSpec map = StartMap();
+		map.SetWeather(1);
+		WaitSelect(map);
+		Assert.True(Info.ArmyArray[0].bAlreadyPlay);
+		Host.Press("m_ShopButton");
+		Host.Press("m_ItemUmbrella");
+		StandIn.Frames(90);
+		Assert.False(Info.ArmyArray[0].bAlreadyPlay);
+		Assert.NotEqual(1, Info.nMeteoMapId);
+		Assert.Equal(0, Info.GetBonusCount(ARMY_SIDE.AS_North, ShopItemList.SI_Umbrella));
+		TapCountry(map, 1);
+		Assert.Equal(MapTurnStep.Step_SelectMove, map.GetTurnStep());
+	}
+
+	[Fact]
+	public void TheComputerPlaysSouthsTurnAndHandsBackToNorth()
+	{
+		MapSpec map = StartMap(false);
+		WaitSelect(map);
+		Host.Press("m_SkipButton");
+		WaitSelect(map);
+		Assert.Equal(ARMY_SIDE.AS_North, Game.GetSideTurn());
+		Assert.Equal(5, Info.nDate);
+		Assert.True(Info.nSouthGold < 13);
+		Assert.Equal(ARMY_SIDE.AS_South, Info.GetCountrySide(4));
+	}
+
+	[Fact]
+	public void TheComputerStepsTowardsTheNearestTargetItsDifficultyAllows()
+	{
+		MapSpec map = StartMap();
+		WaitSelect(map);
+		MapControllerIA ia = new MapControllerIA();
+		ia.SetMapSpec(map, ARMY_SIDE.AS_South);
+		typeof(MapControllerIA).GetField("m_nMapId", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(ia, 7);
+		MethodInfo next = typeof(MapControllerIA).GetMethod("GetNextStep", BindingFlags.NonPublic | BindingFlags.Instance);
+		// Medium goes round the North armies (Illinois, Ohio, Pennsylvania) to Kansas.
+		Assert.Equal(6, next.Invoke(ia, null));
+		Info.SouthDifficulty = GameDifficulty.GDiff_Hard;
+		Assert.Equal(3, next.Invoke(ia, null));
 	}
 }
