@@ -5,8 +5,8 @@ using UnityEngine;
 /// it shops first, buying the first item the shop lets it have. It then selects its ready armies
 /// one by one and moves each a step along MapSpec.Pathfinding towards the nearest country or
 /// station it does not own; with nothing left to move, it skips. Its path preference follows the
-/// side's difficulty: easy and medium go round the opponent's armies (easy also stays when one is
-/// next to it), hard goes through them.
+/// side's difficulty: easy and medium go round the opponent's armies (easy makes no plan next to
+/// one and steps to a free neighbour), hard goes through them.
 /// </summary>
 public class MapControllerIA : MapController
 {
