@@ -60,6 +60,10 @@ public static class Program
 				Scenes.BuildPieces(args[1], args[2], () => Console.WriteLine("hidden gag"));
 				StandIn.Frame();
 				return true;
+			case "board":
+				Scenes.Board(args[1]);
+				Console.Write(HostScreen.Look());
+				return true;
 			case "axis":
 				StandIn.SetAxis(args[1], F(args[2]));
 				StandIn.Frame();
