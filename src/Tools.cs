@@ -113,29 +113,60 @@ public static class Tools
 		return vPos;
 	}
 
+	/// <summary>
+	/// A screen position in the game's view, from its centre; bConvert first scales it from the
+	/// screen to the game's screen size (SuperCamera.ScreenSize).
+	/// </summary>
 	public static Vector2 GetTouchPosition(Vector2 vScreenPos, bool bConvert)
 	{
-		throw new System.NotImplementedException("issue Map");
+		Vector2 vPos = vScreenPos;
+		if (bConvert)
+		{
+			vPos.x = vScreenPos.x * SuperCamera.ScreenSize.width / Screen.width;
+			vPos.y = vScreenPos.y * SuperCamera.ScreenSize.height / Screen.height;
+		}
+		return new Vector2(vPos.x - SuperCamera.ScreenSize.width / 2, vPos.y - SuperCamera.ScreenSize.height / 2);
 	}
 
+	/// <summary>
+	/// A width of the game's screen size in the screen's.
+	/// </summary>
 	public static float ConvertWidthToIPhoneResolution(float fWidth)
 	{
-		throw new System.NotImplementedException("issue Map");
+		return fWidth * Screen.width / SuperCamera.ScreenSize.width;
 	}
 
+	/// <summary>
+	/// Reads on to the next element named sName (any case); false at the end of the text.
+	/// </summary>
 	public static bool FindStartElement(string sName, ref XmlReader xr)
 	{
-		throw new System.NotImplementedException("issue Map");
+		while (xr.Read())
+		{
+			if (xr.NodeType == XmlNodeType.Element && string.Compare(xr.Name, sName, true) == 0)
+			{
+				return true;
+			}
+		}
+		return false;
 	}
 
 	public static void DeletePackedSprite(ref PackedSprite ps)
 	{
-		throw new System.NotImplementedException("issue Map");
+		if (ps != null)
+		{
+			Object.Destroy(ps.gameObject);
+		}
+		ps = null;
 	}
 
 	public static void DeleteNetworkedPackedSprite(ref PackedSprite ps)
 	{
-		throw new System.NotImplementedException("issue Map");
+		if (ps != null)
+		{
+			Network.Destroy(ps.gameObject);
+		}
+		ps = null;
 	}
 
 	public static void SetSpriteLoadedTexture(Sprite spr, string sTexName)
@@ -143,8 +174,19 @@ public static class Tools
 		throw new System.NotImplementedException("issue Map");
 	}
 
+	/// <summary>
+	/// The cameras that draw into a fWidth x fHeight texture show the whole game screen
+	/// (SuperCamera.ScreenSize): 1024 x 768 into 960 x 720 gives an orthographic size of 384.
+	/// </summary>
 	public static void RescaleCamera(float fWidth, float fHeight)
 	{
-		throw new System.NotImplementedException("issue Facebook");
+		float fScale = Mathf.Max(SuperCamera.ScreenSize.width / fWidth, SuperCamera.ScreenSize.height / fHeight);
+		foreach (Camera cam in Object.FindObjectsOfType(typeof(Camera)))
+		{
+			if (cam.targetTexture != null)
+			{
+				cam.orthographicSize = fHeight * 0.5f * fScale;
+			}
+		}
 	}
 }
