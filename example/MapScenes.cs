@@ -37,6 +37,7 @@ public static partial class Scenes
 	{
 		Camera camera = MainCamera();
 		MapSpec map = Make<MapSpec>("MapSpec", null);
+		map.gameObject.AddComponent<NetworkView>();	// the online game's relay (NetworkMapInterface)
 		map.MainCamera = camera;
 		map.BackGroundMap = Make<Transform>("BackGroundMap", null).gameObject;
 		map.NorthArmyPrefab = ArmyPrefab("NorthArmyPrefab");

@@ -317,7 +317,7 @@ namespace UnityEngine
 				s_instantiated.Add(view);
 			}
 			m.w.Write(player.m_index);
-			Send(m, group);
+			Send(m, -1);	// not held by SetSendingEnabled: the map instantiates its transition popup while it loads
 			return clone;
 		}
 
