@@ -114,10 +114,7 @@ public class NetworkMapInterface : MonoBehaviour {
 	{
 		NetworkView view = NetworkView.Find(id);
 		Transform child = view != null ? view.transform.Find("PlayedArmy") : null;
-		if(child != null) {
-			PackedSprite ps = child.gameObject.GetComponentInChildren<PackedSprite>();
-			if(ps != null) { ps.gameObject.SetActiveRecursively(bPlayed); }
-		}
+		if(child != null) { child.gameObject.SetActiveRecursively(bPlayed); }
 	}
 	#endregion
 
