@@ -54,7 +54,8 @@ public class MNU_Options : MNU_Common
 		GameSingleton.Instance.OnBackPressed = OnBackButton;
 	}
 
-	private void Start(){
+	// Sent once the network load is over: while the scene loads, sending is held.
+	private void OnNetworkLoadedLevel(){
 		GameSingleton gmlInstance = GameSingleton.Instance;
 		if (gmlInstance.m_bIsOnlineGame && gmlInstance.m_bClientGame)
 		{

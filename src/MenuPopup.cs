@@ -37,7 +37,16 @@ public class MenuPopup : MonoBehaviour {
 	void OnOptionsButton()
 	{
 		GameSingleton.Instance.gameContext.m_FromScene = SceneFrom.From_Options;
-		GameSingleton.Instance.LoadScene("Options");
+		if (GameSingleton.Instance.m_bIsOnlineGame)
+		{
+			// Both players go, and come back to the map together.
+			m_MapSpec.m_NetInterface.OpenOptions();
+			GameSingleton.Instance.LoadNetworkScene("Options");
+		}
+		else
+		{
+			GameSingleton.Instance.LoadScene("Options");
+		}
 	}
 
 	void OnQuitButton()

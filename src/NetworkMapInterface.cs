@@ -200,6 +200,18 @@ public class NetworkMapInterface : MonoBehaviour {
 		m_mapSpec.OpenMenu(false);
 	}
 
+	// The menu's options, opened by one player, are the other's too.
+	public void OpenOptions()
+	{
+		networkView.RPC("OpenOptionsRPC", RPCMode.Others);
+	}
+
+	[RPC]
+	void OpenOptionsRPC()
+	{
+		GameSingleton.Instance.gameContext.m_FromScene = SceneFrom.From_Options;
+	}
+
 	public void SendPinchValues(Vector3 vScale, Vector3 vRegion)
 	{
 		networkView.RPC("SendPinchValuesRPC", RPCMode.OthersBuffered, vScale, vRegion);

@@ -123,8 +123,8 @@ public class MenuTests
 		gs.m_bIsOnlineGame = true;
 		gs.m_bClientGame = true;
 		gs.gameContext.m_FromScene = SceneFrom.From_Options;
-		gs.LoadScene("Options");
-		StandIn.Frames(2);	// the load, then Start: the client's ready call enables back and help
+		gs.LoadNetworkScene("Options");
+		StandIn.Frames(12);	// the network load: the client's ready call enables back and help
 		MNU_Options options = (MNU_Options)Object.FindObjectsOfType(typeof(MNU_Options))[0];
 
 		Host.Press("m_BackBtn");
