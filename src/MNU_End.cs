@@ -69,6 +69,8 @@ public class MNU_End : MonoBehaviour
 		EraseGame();
 
 		InitEndSceneWithParameter();
+		// Keeps the erased slot and the achievements for the next run.
+		GameSingleton.Instance.Save(false);
 	}
 
 	public void SetParameters(bool IsWin, ARMY_SIDE As, GameDifficulty Diff, int nMonths)

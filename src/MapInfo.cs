@@ -106,11 +106,24 @@ public class MapInfo
 	public int nHelpMask;
 	public bool bIsTransitionShow;
 
+	// A fresh profile: the default settings, no game.
 	public MapInfo()
 	{
+		NorthDifficulty = GameDifficulty.GDiff_Medium;
+		SouthDifficulty = GameDifficulty.GDiff_Medium;
+		NorthCtrl = ControllerMode.Ctrl_P1;
+		SouthCtrl = ControllerMode.Ctrl_IA;
+		nEnvironmentMask = 0xF;
+		nMultiMode = MultiMode.Solo;
+		nHelpMask = -1;
+		bIsTransitionShow = true;
 		Reset();
 	}
 
+	/// <summary>
+	/// Clears the game (armies, owners, gold, date, weather, turn) and keeps the profile's settings,
+	/// which the end screen still reads for the achievements of the game just ended.
+	/// </summary>
 	public void Reset()
 	{
 		ArmyArray = new ArmyInfo[0];
@@ -122,14 +135,6 @@ public class MapInfo
 		bIsTrainMove = false;
 		nSideTurn = ARMY_SIDE.AS_North;
 		sSaveDate = string.Empty;
-		NorthDifficulty = GameDifficulty.GDiff_Medium;
-		SouthDifficulty = GameDifficulty.GDiff_Medium;
-		NorthCtrl = ControllerMode.Ctrl_P1;
-		SouthCtrl = ControllerMode.Ctrl_IA;
-		nEnvironmentMask = 0xF;
-		nMultiMode = MultiMode.Solo;
-		nHelpMask = -1;
-		bIsTransitionShow = true;
 	}
 
 	public MultiMode GetMultiMode()

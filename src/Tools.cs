@@ -138,9 +138,12 @@ public static class Tools
 		throw new System.NotImplementedException("issue Map");
 	}
 
+	/// <summary>
+	/// Gives the sprite the texture of that name from the Resources folder.
+	/// </summary>
 	public static void SetSpriteLoadedTexture(Sprite spr, string sTexName)
 	{
-		throw new System.NotImplementedException("issue Map");
+		spr.SetTexture(Resources.Load(sTexName, typeof(Texture2D)) as Texture2D);
 	}
 
 	public static void RescaleCamera(float fWidth, float fHeight)

@@ -30,7 +30,7 @@ public class CoreTests
 
 		game.SetNewGame();
 		Assert.False(game.IsSavedGame());
-		Assert.Equal(MultiMode.Solo, game.GetMapInfo(5).GetMultiMode());
+		Assert.Equal(MultiMode.Online, game.GetMapInfo(5).GetMultiMode());
 		Assert.Equal(4, game.GetMapInfo(2).nDate);
 	}
 
