@@ -1,4 +1,4 @@
-// The host's builder of the Ending scene (MNU_End).
+// The host's builders of the Ending scene (MNU_End) and of the map's attack popup.
 using UnityEngine;
 
 public static partial class Scenes
@@ -53,5 +53,14 @@ public static partial class Scenes
 		anim.spriteAnims = new SuperSpriteAnimElement[] { elt };
 		ss.animations = new SuperSpriteAnim[] { anim };
 		return ss;
+	}
+
+	static AttackPopup AttackPopupPrefab()
+	{
+		AttackPopup popup = Prefab<AttackPopup>("AttackPopupPrefab");
+		popup.m_SidePs = Make<PackedSprite>("m_SidePs", popup);
+		popup.m_ChanceText = Make<SpriteText>("m_ChanceText", popup);
+		popup.m_ValueText = Make<SpriteText>("m_ValueText", popup);
+		return Asset(popup, true);
 	}
 }

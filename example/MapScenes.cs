@@ -64,6 +64,7 @@ public static partial class Scenes
 		info.m_CavText = Make<SpriteText>("m_CavText", info);
 		info.m_InfText = Make<SpriteText>("m_InfText", info);
 		info.m_GeneralPs = Make<PackedSprite>("m_GeneralPs", info);
+		info.m_ResultPs = Make<PackedSprite>("m_ResultPs", info);
 		map.InfoPopupPrefab = Asset(info, true);
 
 		ArmyGoldPopup gold = Prefab<ArmyGoldPopup>("GoldPopupPrefab");
@@ -113,7 +114,7 @@ public static partial class Scenes
 		menu.m_QuitBtn = Btn<UIActionBtn>("m_QuitBtn", menu, menu, "OnQuitButton");
 		map.MenuPopupPrefab = Asset(menu, true);
 
-		// AttackPopupPrefab: wired by the conflicts issue, with the AttackPopup it fills.
+		map.AttackPopupPrefab = AttackPopupPrefab();
 		MapClientListener listener = Prefab<MapClientListener>("MapListenerPrefab");
 		listener.gameObject.AddComponent<NetworkView>();
 		map.MapListenerPrefab = Asset(listener, true);

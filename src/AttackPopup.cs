@@ -24,7 +24,7 @@ public class AttackPopup : MonoBehaviour {
 
 	public void ShowHide(bool bShow)
 	{
-		throw new System.NotImplementedException("issue Map");
+		gameObject.SetActiveRecursively(bShow);
 	}
 
 	// The attack succeeds when the roll is under the chance.
