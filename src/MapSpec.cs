@@ -606,6 +606,7 @@ public class MapSpec : MonoBehaviour {
 			case BattleResult.BR_Draw:	// both back to their base
 				mapInfo.DeleteArmy(gameContext.m_BattleInfo.nArmyIdAtt);
 				DeleteArmy(gameContext.m_BattleInfo.nArmyIdAtt, true);
+				if(gameContext.m_BattleInfo.nArmyIdDef > gameContext.m_BattleInfo.nArmyIdAtt) { gameContext.m_BattleInfo.nArmyIdDef--; }
 				mapInfo.DeleteArmy(gameContext.m_BattleInfo.nArmyIdDef);
 				DeleteArmy(gameContext.m_BattleInfo.nArmyIdDef, true);
 				SetCountrySide(gameContext.m_BattleInfo.nMapId, RetreatArmy);
