@@ -169,9 +169,12 @@ public static class Tools
 		ps = null;
 	}
 
+	/// <summary>
+	/// Gives the sprite the texture of that name from the Resources folder.
+	/// </summary>
 	public static void SetSpriteLoadedTexture(Sprite spr, string sTexName)
 	{
-		throw new System.NotImplementedException("issue Map");
+		spr.SetTexture(Resources.Load(sTexName, typeof(Texture2D)) as Texture2D);
 	}
 
 	/// <summary>
