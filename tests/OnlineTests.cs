@@ -28,10 +28,12 @@ public class OnlineTests
 		return Pair("true", "true") == null ? "lan-pair can't make network namespaces on this machine" : null;
 	}
 
-	// One side: its commands (';' between them, "sleep N" pauses for real), killed after nKillAfter seconds if > 0.
+	// One side: its commands (';' between them; "sleep N" pauses, "at N" waits until N s after this side's start),
+	// killed after nKillAfter seconds if > 0.
 	static string Side(string sCmds, int nKillAfter = 0)
 	{
-		string sFeed = string.Join("; ", sCmds.Split(';').Select(c => c.StartsWith("sleep") ? c : "echo '" + c + "'"));
+		string sFeed = "t0=$(date +%s%N); at() { local w=$(( t0 + $1 * 1000000000 - $(date +%s%N) )); [ $w -le 0 ] || sleep $((w / 1000000000)).$(printf %09d $((w % 1000000000))); }; "
+			+ string.Join("; ", sCmds.Split(';').Select(c => c.StartsWith("sleep") || c.StartsWith("at ") ? c : "echo '" + c + "'"));
 		string sGame = "PERSISTENT_DATA_PATH=$(mktemp -d) dotnet '" + Path.Combine(AppContext.BaseDirectory, "Example.dll") + "' < <(" + sFeed + ")";
 		return nKillAfter > 0 ? sGame + " & p=$!; sleep " + nKillAfter + "; kill -9 $p" : sGame;
 	}
@@ -82,14 +84,51 @@ public class OnlineTests
 		Assert.Contains("RefreshBtn [button]", browser[2]);
 	}
 
-	[LanFact]
-	public void JoiningLoadsTheMapOnBoth()
-	{
-		string sOut = Pair(Side(HOST + ";sleep 3;frames 2;sleep 1;frames 30;look;sleep 2"),
-			Side(BROWSE + ";sleep 1;frames 1;press RefreshBtn;press ShopBtnPrefab(Clone);sleep 1;frames 2;sleep 1;frames 30;look"));
+	// Both players on the new game's map, the help popup closed by both; then the intro popup, pressed by each in turn.
+	const string MAP_HOST = HOST + ";at 4;frames 2;at 5;frames 30;at 7;frames 10;press m_OkButton;at 9;frames 10;at 11;press m_PopupButton;at 13;frames 90";
+	const string MAP_JOIN = BROWSE + ";sleep 1;frames 1;press RefreshBtn;press ShopBtnPrefab(Clone);at 4;frames 2;at 5;frames 30;at 7;frames 10;press m_OkButton;at 9;frames 10;at 11;frames 10;look;press m_PopupButton;at 13;frames 10";
 
+	[LanFact]
+	public void BothLoadTheMapAndASharedPopupActsWhenBothPressed()
+	{
+		string sOut = Pair(Side(MAP_HOST + ";look;at 16"), Side(MAP_JOIN + ";look"));
+
+		string[] join = Looks(sOut, 'B');
+		Assert.Contains("m_PopupButton [button]\nText text=\"\"\nTooglePs", join[0]);	// the host has pressed
+		Assert.All(new[] { Looks(sOut, 'A')[0], join[1] }, s => Assert.Matches("^Map(?s)(?!.*(InfoPopup|HelpPopup)\\(Clone\\)).*TrainPrefab", s));
+	}
+
+	// The lines of the armies, owners, date and gold on a screen.
+	static string[] Board(string sLook)
+	{
+		return sLook.Split('\n').Where(l => l.Contains("Army") || l.Contains("Flag") || l.StartsWith("m_Gold") || l.StartsWith("m_DateText")).ToArray();
+	}
+
+	[LanFact]
+	public void TheHostAndTheJoinedPlayerEachPlayTheirSide()
+	{
+		string sOut = Pair(Side(MAP_HOST + ";frames 600;tap 412 564;frames 10;tap 412 384;frames 200;press m_SkipButton;at 18;frames 900;at 26;frames 30;at 28;frames 300;look;at 32"),
+			Side(MAP_JOIN + ";at 24;frames 10;tap 612 204;frames 15;at 26;tap 412 204;frames 5;at 30;frames 30;look"));
+
+		string[] host = Board(Looks(sOut, 'A').Last()), join = Board(Looks(sOut, 'B').Last());
+		Assert.Equal(host, join);
+		Assert.Contains("NorthArmyPrefab(Clone) anim=0 at 412,384", host);	// the host's move
+		Assert.Contains("SouthArmyPrefab(Clone) anim=0 at 412,204", host);	// the joined player's
+		Assert.Contains("KentuckyFlag anim=AS_North at 412,384", host);
+	}
+
+	[LanFact]
+	public void OptionsFromTheMapMenuWaitForBothAndShareTheHelpChoice()
+	{
+		string sOut = Pair(Side(MAP_HOST + ";frames 600;press m_MenuButton;frames 5;press m_OptionsBtn;frames 3;at 17;frames 30;press m_HelpBtn;frames 2;press m_BackBtn;frames 2;at 20;frames 30;at 21;frames 30;look;at 24"),
+			Side(MAP_JOIN + ";at 16;frames 30;at 18;frames 30;look;press m_BackBtn;frames 2;at 20;frames 30;at 21;frames 30;look"));
+
+		string[] join = Looks(sOut, 'B');
+		Assert.StartsWith("Options", join[1]);
+		Assert.Contains("m_HelpPs anim=0", join[1]);	// the host's choice
+		Assert.Contains("TooglePs", join[1]);	// the host's back press
+		Assert.StartsWith("Map", join[2]);
 		Assert.StartsWith("Map", Looks(sOut, 'A').Last());
-		Assert.StartsWith("Map", Looks(sOut, 'B').Last());
 	}
 
 	[LanFact]
