@@ -179,4 +179,35 @@ public class OnlineTests
 		gs.m_NetLvlLoad.AddOnePopupPressRPC(false);
 		Assert.Equal(new[] { 2, 1 }, new[] { nDone, nRefused });
 	}
+
+	[Fact]
+	public void TheHostRepairsTheMovesALostGameLeftHalfDone()
+	{
+		Host.NewSaveFolder();
+		Host.StartTitle();
+		GameSingleton gs = GameSingleton.Instance;
+		MapInfo mi = gs.GetMapInfo();
+		mi.LoadFile("Map/MapSave_1861");
+		ArmyInfo fortAtt = mi.ArmyArray.First(a => a.nMapId == 1), battleAtt = mi.ArmyArray.First(a => a.nMapId == 7), def = mi.ArmyArray.First(a => a.nMapId == 3);
+		int nArmies = mi.ArmyArray.Length;
+		// Illinois' army was attacking the fort of Kentucky; Virginia's had wiped out Pennsylvania's, which still stands there.
+		fortAtt.nMapId = 5;
+		fortAtt.bAlreadyPlay = true;
+		gs.gameContext.m_FortInfo.nMapId = 5;
+		gs.gameContext.m_FortInfo.nMapIdFrom = 1;
+		battleAtt.nMapId = 3;
+		def.nArt = def.nCav = def.nInf = 0;
+		GameContext.BattleInfo bi = gs.gameContext.m_BattleInfo;
+		bi.nMapId = 3;
+		bi.nMapIdFrom = 7;
+		bi.AttackerSide = ARMY_SIDE.AS_South;
+		bi.nArmyIdAtt = System.Array.IndexOf(mi.ArmyArray, battleAtt);
+		bi.nArmyIdDef = System.Array.IndexOf(mi.ArmyArray, def);
+
+		gs.CleanSaveWithDisconnect();
+
+		Assert.Equal(new object[] { 1, false }, new object[] { fortAtt.nMapId, fortAtt.bAlreadyPlay });
+		Assert.Equal(new object[] { ARMY_SIDE.AS_South, true, nArmies - 1 }, new object[] { mi.GetCountrySide(3), battleAtt.bAlreadyPlay, mi.ArmyArray.Length });
+		Assert.DoesNotContain(def, mi.ArmyArray);
+	}
 }
