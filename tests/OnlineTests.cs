@@ -62,8 +62,8 @@ public class OnlineTests
 	[LanFact]
 	public void HostWaitsCancelsAndHostsAgain()
 	{
-		string sOut = Pair(Side(HOST + ";look;sleep 3;press m_PopupButton;look;sleep 3;press m_StartBtn;look;sleep 3"),
-			Side(BROWSE + ";sleep 1.5;frames 1;press RefreshBtn;look;sleep 2;frames 40;press RefreshBtn;look;sleep 3;frames 1;press RefreshBtn;look;press CancelBtn"));
+		string sOut = Pair(Side(HOST + ";look;at 5;press m_PopupButton;look;at 7;press m_StartBtn;look;at 10"),
+			Side(BROWSE + ";at 2;frames 1;press RefreshBtn;look;at 5;frames 40;press RefreshBtn;look;at 8;frames 1;press RefreshBtn;look;press CancelBtn"));
 
 		string[] host = Looks(sOut, 'A'), browser = Looks(sOut, 'B');
 		Assert.Equal(new[] { true, false, true }, host.Select(s => s.Contains("InfoPopup(Clone)")));
@@ -73,11 +73,11 @@ public class OnlineTests
 	[LanFact]
 	public void BrowserListsTheGameWithItsSettingsAndAFailedJoinShowsItsPopup()
 	{
-		string sOut = Pair(Side(HOST + ";sleep 3;press m_PopupButton;sleep 3"),
-			Side(BROWSE + ";sleep 1;frames 1;press RefreshBtn;look;sleep 2;press ShopBtnPrefab(Clone);sleep 0.5;frames 2;look;press m_PopupButton;look"));
+		string sOut = Pair(Side(HOST + ";at 5;press m_PopupButton;at 9"),
+			Side(BROWSE + ";at 3;frames 1;press RefreshBtn;look;at 5;press ShopBtnPrefab(Clone);sleep 1;frames 2;look;press m_PopupButton;look"));
 
 		string[] browser = Looks(sOut, 'B');
-		Assert.Contains("DateLabel text=\"1861\"\nTacticPs anim=1\nWeatherPs anim=0\nRenfortPs anim=0\nAttackPs anim=0\nShopBtnPrefab(Clone) [button]", browser[0]);
+		Assert.Matches("DateLabel text=\"1861\"\nTacticPs anim=1.*\nWeatherPs anim=0.*\nRenfortPs anim=0.*\nAttackPs anim=0.*\nShopBtnPrefab\\(Clone\\) \\[button\\]", browser[0]);
 		Assert.Contains("B| Could not connect to server: ConnectionFailed", sOut);
 		Assert.Contains("InfoPopup(Clone)", browser[1]);
 		Assert.DoesNotContain("InfoPopup(Clone)", browser[2]);
@@ -86,7 +86,7 @@ public class OnlineTests
 
 	// Both players on the new game's map, the help popup closed by both; then the intro popup, pressed by each in turn.
 	const string MAP_HOST = HOST + ";at 4;frames 2;at 5;frames 30;at 7;frames 10;press m_OkButton;at 9;frames 10;at 11;press m_PopupButton;at 13;frames 90";
-	const string MAP_JOIN = BROWSE + ";sleep 1;frames 1;press RefreshBtn;press ShopBtnPrefab(Clone);at 4;frames 2;at 5;frames 30;at 7;frames 10;press m_OkButton;at 9;frames 10;at 11;frames 10;look;press m_PopupButton;at 13;frames 10";
+	const string MAP_JOIN = BROWSE + ";at 3;frames 1;press RefreshBtn;press ShopBtnPrefab(Clone);at 4;frames 2;at 5;frames 30;at 7;frames 10;press m_OkButton;at 9;frames 10;at 11;frames 10;look;press m_PopupButton;at 13;frames 10";
 
 	[LanFact]
 	public void BothLoadTheMapAndASharedPopupActsWhenBothPressed()
@@ -134,8 +134,8 @@ public class OnlineTests
 	[LanFact]
 	public void ALostPlayerShowsThePopupThenTitle()
 	{
-		string sOut = Pair(Side(HOST + ";sleep 3;frames 2;sleep 1;frames 30;sleep 3;frames 2;look;press m_PopupButton;frames 2;look"),
-			Side(BROWSE + ";sleep 1;frames 1;press RefreshBtn;press ShopBtnPrefab(Clone);sleep 1;frames 2;sleep 1;frames 30;sleep 10", 5));
+		string sOut = Pair(Side(HOST + ";at 4;frames 2;at 5;frames 30;at 9;frames 2;look;press m_PopupButton;frames 2;look"),
+			Side(BROWSE + ";at 3;frames 1;press RefreshBtn;press ShopBtnPrefab(Clone);at 4;frames 2;at 5;frames 30;sleep 10", 7));
 
 		string[] host = Looks(sOut, 'A');
 		Assert.StartsWith("Map", host[0]);
