@@ -6,6 +6,13 @@ public class MapBonusInfo
 	public int nPrice;
 }
 
+[System.Serializable]
+public class UnitInfo
+{
+	public float fUnitSpeed;
+	public float fFireRange;
+}
+
 /// <summary>
 /// Game data, on the Resources prefab "GameConfig". StartGoldArray is indexed by GameDifficulty,
 /// MapBonusInfoArray by ShopItemList; the Battle*UnitsCount make a standard army.
@@ -31,4 +38,12 @@ public class GameConfig : MonoBehaviour
 	public int CannonBallMax = 20;
 	public int AmmunitionSpeedMax = 3;
 	public int LifeMax = 5;
+
+	// Battle: UnitInfoArray is indexed by UNIT_TYPE (speed in points a second, fire range in points).
+	public UnitInfo[] UnitInfoArray = {
+		new UnitInfo { fUnitSpeed = 40f, fFireRange = 200f },
+		new UnitInfo { fUnitSpeed = 25f, fFireRange = 600f },
+		new UnitInfo { fUnitSpeed = 90f, fFireRange = 40f }
+	};
+	public float BattleScale = 1f;
 }

@@ -410,6 +410,7 @@ private const MultiMode MaxMultiModeAvailable = MultiMode.Online;
       {
          helpPopup = (HelpPopup)MonoBehaviour.Instantiate(AssetHolder.HelpPopupPrefab);
          helpPopup.m_SceneFrom = Sce;
+         helpPopup.ShowHide( bIsShow, Sce );
       }
       else
       {
