@@ -311,7 +311,7 @@ public class BattleController
 					}
 					else if(firerangeL > rTgt.xMin)
 					{
-						vTgt.x = rTgt.xMin - uOfffiref+(fRange>0?0:fRange);
+						vTgt.x = rTgt.xMin - uOfffiref-(fRange>0?0:fRange);
 					}
 
 					if(vTgt != Pos) 
