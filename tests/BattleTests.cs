@@ -1,0 +1,187 @@
+using System.Reflection;
+using UnityEngine;
+using Xunit;
+
+// The Battle scene (jobs B1-B6) as the example's builder makes it, and the rules they rest on.
+public class BattleTests
+{
+	// Battle started as MapSpec.LaunchBattle leaves the context, with the test armies of a launch
+	// from outside the map (North: 6 infantry, 2 artillery, 3 cavalry, on the left; South alike).
+	static Battle StartBattle(int nMapId, ControllerMode South, bool bHelp)
+	{
+		return StartBattle(nMapId, South, bHelp, ARMY_SIDE.AS_North, GameDifficulty.GDiff_Medium, true);
+	}
+
+	static Battle StartBattle(int nMapId, ControllerMode South, bool bHelp, ARMY_SIDE Attacker, GameDifficulty SouthDiff, bool bIARetreat)
+	{
+		Host.NewSaveFolder();
+		Host.StartTitle();
+		GameSingleton game = GameSingleton.Instance;
+		game.gameContext.BattleMapId = nMapId;
+		game.gameContext.m_BattleInfo.AttackerSide = Attacker;
+		game.gameContext.m_BattleInfo.bIsIARetreat = bIARetreat;
+		MapInfo map = game.GetMapInfo();
+		map.NorthCtrl = ControllerMode.Ctrl_P1;
+		map.SouthCtrl = South;
+		map.nHelpMask = bHelp ? -1 : 0;
+		map.SouthDifficulty = SouthDiff;
+		StandIn.LoadScene("Battle");
+		StandIn.Frame();
+		return (Battle)Object.FindObjectsOfType(typeof(Battle))[0];
+	}
+
+	static Army[] Armies(Battle battle)
+	{
+		return (Army[])typeof(Battle).GetField("m_ArmyArray", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(battle);
+	}
+
+	// A tap at a field point (the field is centred on the screen).
+	static void Tap(Vector2 v)
+	{
+		StandIn.SetMouse(new Vector3(v.x + 512, v.y + 384, 0), true, true, true);
+		StandIn.Frame();
+	}
+
+	static Vector2 UnitPos(Army army, UNIT_TYPE uType)
+	{
+		Units unit = army.GetRegiment(uType).GetUnit(0);
+		return new Vector2(unit.GetPosX(), unit.GetPosY());
+	}
+
+	// A shot from Bs that has reached vPos (a cannonball lands there).
+	static BattleShot Shot(Vector2 vPos, BATTLE_SIDE Bs, bool bCannonBall)
+	{
+		BattleShot shot = new BattleShot(vPos, vPos, Bs, bCannonBall, bCannonBall ? 2 : 1);
+		ShotContainer.Instance.AddShot(shot);
+		shot.Update();
+		return shot;
+	}
+
+	// Two landed cannonballs on each of the army's units.
+	static void Shell(Army army, BATTLE_SIDE Bs, int nUnits)
+	{
+		for (int t = 0; t < 3 && nUnits > 0; t++)
+		{
+			for (int i = 0; i < army.GetRegiment((UNIT_TYPE)t).GetUnitsCount() && nUnits > 0; i++, nUnits--)
+			{
+				Units unit = army.GetRegiment((UNIT_TYPE)t).GetUnit(i);
+				Shot(new Vector2(unit.GetPosX(), unit.GetPosY()), Bs, true);
+				Shot(new Vector2(unit.GetPosX(), unit.GetPosY()), Bs, true);
+			}
+		}
+	}
+
+	static string Text(string sName)
+	{
+		return GameObject.Find(sName).GetComponent<SpriteText>().Text;
+	}
+
+	[Fact]
+	public void BattleStartsPausedUnderItsHelpWithBothArmies()
+	{
+		Battle battle = StartBattle(2, ControllerMode.Ctrl_IA, true);
+		Army[] armies = Armies(battle);
+		Vector2 vSouthInf = armies[1].GetPointOfFire(UNIT_TYPE.UType_Infentry);
+		StandIn.Frames(30);
+
+		Assert.True(battle.IsHelpShow());
+		Assert.False(battle.IsPlaying());
+		Assert.Equal(vSouthInf, armies[1].GetPointOfFire(UNIT_TYPE.UType_Infentry));
+		Assert.Equal("6", Text("NorthInfCount"));
+		Assert.Equal("2", Text("SouthArtCount"));
+		Assert.Equal("3", Text("SouthCavCount"));
+		Assert.True(armies[0].GetPointOfFire(UNIT_TYPE.UType_Infentry).x < 0 && vSouthInf.x > 0);
+
+		Host.Press("m_OkButton");
+		StandIn.Frames(60);
+		Assert.True(battle.IsPlaying());
+		Assert.NotEqual(vSouthInf, armies[1].GetPointOfFire(UNIT_TYPE.UType_Infentry));
+	}
+
+	[Fact]
+	public void TapsSelectARegimentMoveItAndSendItToAttack()
+	{
+		Battle battle = StartBattle(2, ControllerMode.Ctrl_IA, false);
+		Army[] armies = Armies(battle);
+		StandIn.Frames(10);
+		Vector2 vCav = UnitPos(armies[0], UNIT_TYPE.UType_Cavalry);
+
+		Tap(vCav);
+		Assert.Equal(UNIT_TYPE.UType_Cavalry, armies[0].GetSelection());
+		Assert.NotNull(GameObject.Find("NorthCavSelected"));
+		Tap(vCav + new Vector2(100, 0));
+		Assert.NotNull(GameObject.Find("Target_UType_Cavalry"));
+		StandIn.Frames(60);
+		Assert.True(armies[0].GetPointOfFire(UNIT_TYPE.UType_Cavalry).x > vCav.x + 50);
+
+		Tap(UnitPos(armies[0], UNIT_TYPE.UType_Infentry));
+		Tap(UnitPos(armies[1], UNIT_TYPE.UType_Infentry));
+		Assert.Equal(1, GameObject.Find("Target_UType_Infentry").GetComponent<PackedSprite>().CurAnimIndex);
+		StandIn.Frames(30 * 15);
+		Assert.True(armies[1].GetSoldiersCount() < 11);
+	}
+
+	[Fact]
+	public void ComputerDrivesRegimentsByDifficultyAndRetreatsWhenSurrounded()
+	{
+		foreach (GameDifficulty diff in new GameDifficulty[] { GameDifficulty.GDiff_Easy, GameDifficulty.GDiff_Hard })
+		{
+			Battle battle = StartBattle(2, ControllerMode.Ctrl_IA, false, ARMY_SIDE.AS_North, diff, true);
+			Army[] armies = Armies(battle);
+			Vector2[] vStart = new Vector2[3];
+			for (int t = 0; t < 3; t++) vStart[t] = armies[1].GetPointOfFire((UNIT_TYPE)t);
+			StandIn.Frames(90);
+			int nMoved = 0;
+			for (int t = 0; t < 3; t++) nMoved += vStart[t] != armies[1].GetPointOfFire((UNIT_TYPE)t) ? 1 : 0;
+			Assert.Equal(diff == GameDifficulty.GDiff_Easy ? 1 : 3, nMoved);
+		}
+
+		// The defender loses 8 of its 11 units: it retreats only if the map left it a way out.
+		foreach (bool bWayOut in new bool[] { false, true })
+		{
+			Battle battle = StartBattle(2, ControllerMode.Ctrl_IA, false, ARMY_SIDE.AS_North, GameDifficulty.GDiff_Easy, bWayOut);
+			StandIn.Frames(10);
+			Shell(Armies(battle)[1], BATTLE_SIDE.BS_Left, 8);
+			StandIn.Frames(2);
+			Assert.Equal(3, Armies(battle)[1].GetSoldiersCount());
+			Assert.Equal(bWayOut, GameSingleton.Instance.gameContext.m_BattleInfo.Br == BattleResult.BR_Def_Retreat);
+		}
+	}
+
+	[Fact]
+	public void ResolveHitsOnlyEnemyUnitsAndKillsThemAtTheirLastLife()
+	{
+		Battle battle = StartBattle(2, ControllerMode.Ctrl_IA, false);
+		Army south = Armies(battle)[1];
+		ShotContainer shots = ShotContainer.Instance;
+		Units unit = south.GetRegiment(UNIT_TYPE.UType_Infentry).GetUnit(0);
+		Vector2 vPos = new Vector2(unit.GetPosX(), unit.GetPosY());
+
+		BattleShot own = Shot(vPos, BATTLE_SIDE.BS_Right, false);
+		for (int i = 0; i < 3; i++)
+		{
+			BattleShot enemy = Shot(vPos, BATTLE_SIDE.BS_Left, false);
+			Assert.False(south.Resolve(ref shots, battle.GetBattleField()));
+			Assert.True(enemy.m_bHit);
+			shots.Clean();
+		}
+		Assert.False(own.m_bHit);
+		Assert.Same(unit, south.GetRegiment(UNIT_TYPE.UType_Infentry).GetUnit(0));
+		Shot(vPos, BATTLE_SIDE.BS_Left, false);
+		south.Resolve(ref shots, battle.GetBattleField());
+		Assert.Null(south.GetRegiment(UNIT_TYPE.UType_Infentry).GetUnit(0));
+
+		// A cannonball hurts both guns of the battery (2 of their 4 lives); a second one kills them.
+		Units gun = south.GetRegiment(UNIT_TYPE.UType_Artillry).GetUnit(0);
+		for (int i = 0; i < 2; i++)
+		{
+			Assert.Equal(0x7, south.GetAliveType());
+			Shot(new Vector2(gun.GetPosX(), gun.GetPosY() - Regiment.UNIT_SPACE / 2), BATTLE_SIDE.BS_Left, true);
+			south.Resolve(ref shots, battle.GetBattleField());
+			shots.Clean();
+		}
+		Assert.Equal(0x5, south.GetAliveType());
+		Assert.Equal(8, south.GetSoldiersCount());
+		Assert.Empty(shots.m_BattleShotArray);
+	}
+}
