@@ -184,4 +184,126 @@ public class BattleTests
 		Assert.Equal(8, south.GetSoldiersCount());
 		Assert.Empty(shots.m_BattleShotArray);
 	}
+
+	[Fact]
+	public void OnARiverMapARegimentCrossesByABridgeWithDryFeet()
+	{
+		Battle battle = StartBattle(4, ControllerMode.Ctrl_IA, false, ARMY_SIDE.AS_North, GameDifficulty.GDiff_Easy, true);
+		Army north = Armies(battle)[0];
+		BattleField field = battle.GetBattleField();
+		Assert.True(field.IsaRiver());
+		StandIn.Frames(10);
+		Tap(UnitPos(north, UNIT_TYPE.UType_Cavalry));
+		Tap(new Vector2(300, -300));
+		for (int f = 0; f < 30 * 12; f++)
+		{
+			StandIn.Frame();
+			Regiment cav = north.GetRegiment(UNIT_TYPE.UType_Cavalry);
+			for (int i = 0; i < cav.GetUnitsCount(); i++)
+			{
+				Units unit = cav.GetUnit(i);
+				if (unit != null)
+					Assert.NotEqual(RiverSide.RS_Water, field.GetRiverSide(new Vector2(unit.GetPosX(), unit.GetPosY() + unit.m_unit.BottomRight.y)).RSide);
+			}
+		}
+		Assert.Equal(RiverSide.RS_Right, field.GetRiverSide(north.GetPointOfFire(UNIT_TYPE.UType_Cavalry)).RSide);
+	}
+
+	[Fact]
+	public void RiverBlocksFeetOffTheBridgesWhichLeadAcrossUntilShelledDown()
+	{
+		Battle battle = StartBattle(3, ControllerMode.Ctrl_IA, false);
+		BattleField field = battle.GetBattleField();
+		int nBridge = -1;
+		Rect rWet = new Rect(-20, -16, 32, 32);
+		Assert.Equal(MapReactor.MapR_Block, field.RectMoveTo(ref rWet, ref nBridge));
+		Assert.True(rWet.center.x < -40);
+		Rect rDry = new Rect(-20, 140, 32, 32);
+		Assert.Equal(MapReactor.MapR_OnBridge, field.RectMoveTo(ref rDry, ref nBridge));
+		Assert.Equal(0, nBridge);
+
+		// From the left bank to the right one: the near gate of the nearest bridge, then its far gate.
+		SideInfo from = field.GetRiverSide(new Vector2(-200, 100));
+		Vector2 vTarget = new Vector2(200, 100);
+		float fThickness = -1;
+		field.ComputeBridgeTarget(ref from, field.GetRiverSide(vTarget), new Vector2(-200, 100), ref vTarget, ref fThickness, -1, BATTLE_SIDE.BS_Neutral);
+		Assert.Equal(new Vector2(-60, 150), vTarget);
+		Assert.Equal(60f, fThickness);
+		from = field.GetRiverSide(vTarget);
+		Assert.Equal(RiverSide.RS_GateLeft, from.RSide);
+		vTarget = new Vector2(200, 100);
+		field.ComputeBridgeTarget(ref from, field.GetRiverSide(vTarget), new Vector2(-60, 150), ref vTarget, ref fThickness, -1, BATTLE_SIDE.BS_Neutral);
+		Assert.Equal(new Vector2(60, 150), vTarget);
+
+		// Two cannonballs bring the bridge down: the unit on it drowns, the way goes by the other one.
+		StandIn.Frames(10);
+		Army north = Armies(battle)[0];
+		Units unit = north.GetRegiment(UNIT_TYPE.UType_Infentry).GetUnit(0);
+		unit.SetLocalPosition(new Vector2(0, 166));
+		unit.SetTargetPosition(new Vector2(0, 166), false);
+		Shot(new Vector2(10, 150), BATTLE_SIDE.BS_Right, true);
+		Shot(new Vector2(10, 150), BATTLE_SIDE.BS_Right, true);
+		ShotContainer shots = ShotContainer.Instance;
+		Assert.True(field.Resolve(ref shots, battle));
+		north.ResolveBridge(field);
+		Assert.Null(north.GetRegiment(UNIT_TYPE.UType_Infentry).GetUnit(0));
+		from = field.GetRiverSide(new Vector2(-200, 100));
+		vTarget = new Vector2(200, 100);
+		field.ComputeBridgeTarget(ref from, field.GetRiverSide(vTarget), new Vector2(-200, 100), ref vTarget, ref fThickness, 0, BATTLE_SIDE.BS_Neutral);
+		Assert.Equal(new Vector2(-60, -150), vTarget);
+	}
+
+	[Fact]
+	public void PauseHaltsTheBattleUnderTheHelpWhoseQuitRetreats()
+	{
+		Battle battle = StartBattle(2, ControllerMode.Ctrl_IA, false);
+		Army[] armies = Armies(battle);
+		StandIn.Frames(30);
+		Host.Press("PauseButton");
+		Vector2 vSouthInf = armies[1].GetPointOfFire(UNIT_TYPE.UType_Infentry);
+		StandIn.Frames(30);
+		Assert.True(BattleSingleton.Instance.m_bPause);
+		Assert.False(battle.IsPlaying());
+		Assert.Equal(vSouthInf, armies[1].GetPointOfFire(UNIT_TYPE.UType_Infentry));
+
+		Host.Press("m_OkButton");
+		StandIn.Frames(30);
+		Assert.False(BattleSingleton.Instance.m_bPause);
+		Assert.NotEqual(vSouthInf, armies[1].GetPointOfFire(UNIT_TYPE.UType_Infentry));
+
+		Host.Press("PauseButton");
+		Host.Press("m_QuitButton");
+		Assert.Equal(BattleResult.BR_Att_Retreat, GameSingleton.Instance.gameContext.m_BattleInfo.Br);
+	}
+
+	[Fact]
+	public void EndPopupComesWithTheResultForEachEnding()
+	{
+		// North retreats by the pad's button: the attacker's retreat, or the defender's.
+		foreach (ARMY_SIDE attacker in new ARMY_SIDE[] { ARMY_SIDE.AS_North, ARMY_SIDE.AS_South })
+		{
+			Battle battle = StartBattle(2, ControllerMode.Ctrl_IA, false, attacker, GameDifficulty.GDiff_Easy, false);
+			StandIn.Frames(10);
+			Host.Press("Tact_RetreatButton");
+			Assert.Equal(attacker == ARMY_SIDE.AS_North ? BattleResult.BR_Att_Retreat : BattleResult.BR_Def_Retreat, GameSingleton.Instance.gameContext.m_BattleInfo.Br);
+			StandIn.Frames(45);
+			Host.Press("m_PopupButton");
+			Assert.True(battle.m_bIsBattleEnded);
+			Assert.False(battle.IsPlaying());
+		}
+
+		// South beaten; then both beaten in the same frame, which counts as the attacker's defeat.
+		for (int nBeaten = 1; nBeaten <= 2; nBeaten++)
+		{
+			Battle battle = StartBattle(2, ControllerMode.Ctrl_IA, false);
+			StandIn.Frames(10);
+			Shell(Armies(battle)[1], BATTLE_SIDE.BS_Left, 11);
+			if (nBeaten == 2)
+				Shell(Armies(battle)[0], BATTLE_SIDE.BS_Right, 11);
+			GameSingleton.Instance.gameContext.m_BattleInfo.Br = BattleResult.BR_Draw;
+			StandIn.Frame();
+			Assert.Equal(nBeaten == 1 ? BattleResult.BR_Def_Defeat : BattleResult.BR_Att_Defeat, GameSingleton.Instance.gameContext.m_BattleInfo.Br);
+			Assert.Equal(0, Armies(battle)[1].GetSoldiersCount());
+		}
+	}
 }
