@@ -410,6 +410,7 @@ private const MultiMode MaxMultiModeAvailable = MultiMode.Online;
       {
          helpPopup = (HelpPopup)MonoBehaviour.Instantiate(AssetHolder.HelpPopupPrefab);
          helpPopup.m_SceneFrom = Sce;
+         // The prefab is hidden: the new popup (the last one went with its scene) is shown too.
          helpPopup.ShowHide( bIsShow, Sce );
       }
       else
