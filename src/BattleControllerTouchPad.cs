@@ -94,8 +94,7 @@ public class BattleControllerTouchPad : BattleController
 
 		if (Input.GetMouseButton(0))
 		{
-			// The screen in the game's size, centred as the field is on the camera.
-			Vector2 vPos = Tools.GetMousePosition() - new Vector3(SuperCamera.ScreenSize.width / 2, SuperCamera.ScreenSize.height / 2, 0);
+			Vector2 vPos = Tools.GetTouchPosition(Input.mousePosition, true);
 			if (!IsOnButton(m_PauseButton, vPos) && !IsOnButton(m_RetreatButton, vPos))
 				ManageTouchAtPosition(vPos, pArmy, pOpponent, Input.GetMouseButtonDown(0));
 		}

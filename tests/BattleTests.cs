@@ -306,4 +306,40 @@ public class BattleTests
 			Assert.Equal(0, Armies(battle)[1].GetSoldiersCount());
 		}
 	}
+
+	[Fact]
+	public void AnAttackOnTheMapIsFoughtInBattleAndItsResultGoesBackToTheMap()
+	{
+		Host.NewSaveFolder();
+		Host.StartTitle();
+		foreach (string s in new[] { "m_playBtn", "m_newBtn", "m_CtrlBtnSouth", "m_EnvBtnAttack", "m_EnvBtnWeather", "m_EnvBtnRenfort", "m_StartBtn" }) Host.Press(s);
+		StandIn.Frames(3);
+		Host.Press("m_OkButton");
+		Host.Press("m_PopupButton");
+		MapSpec map = (MapSpec)Object.FindObjectOfType(typeof(MapSpec));
+		for (int i = 0; i < 3000 && !map.m_SkipButton.controlIsEnabled; i++) StandIn.Frame();
+		StandIn.Frame();
+		Tap(map.GetCountry(2).m_Infos.m_vPivot);	// Ohio's army attacks Tennessee
+		Tap(map.GetCountry(6).m_Infos.m_vPivot);
+		for (int i = 0; i < 3000 && StandIn.LoadedScene != "Battle"; i++) StandIn.Frame();
+		Assert.Equal("Battle", StandIn.LoadedScene);
+		StandIn.Frames(2);
+		Host.Press("m_OkButton");
+		StandIn.Frames(10);
+
+		Battle battle = (Battle)Object.FindObjectOfType(typeof(Battle));
+		Vector2 vCav = UnitPos(Armies(battle)[0], UNIT_TYPE.UType_Cavalry);
+		for (int i = 0; i < 4; i++) Shot(vCav, BATTLE_SIDE.BS_Right, false);
+		Shell(Armies(battle)[1], BATTLE_SIDE.BS_Left, 11);
+		StandIn.Frames(45);
+		Host.Press("m_PopupButton");
+		StandIn.Frames(600);
+
+		Assert.Equal("Map", StandIn.LoadedScene);
+		MapInfo info = GameSingleton.Instance.GetMapInfo();
+		Assert.Equal(ARMY_SIDE.AS_North, info.GetCountrySide(6));
+		ArmyInfo winner = info.ArmyArray[info.GetArmyId(6)];
+		Assert.Equal(ARMY_SIDE.AS_North, winner.nSide);
+		Assert.Equal(10, winner.GetArmyStrength());
+	}
 }
