@@ -108,7 +108,7 @@ public class BattleControllerTouchPad : BattleController
 		if (Btn == null || !Btn.gameObject.active)
 			return false;
 		Vector3 vBtn = Btn.transform.position;
-		return Mathf.Abs(vPos.x - vBtn.x) <= Btn.width / 2 && Mathf.Abs(vPos.y - vBtn.y) <= Btn.height / 2;
+		return Mathf.Abs(vPos.x - vBtn.x) < Btn.width / 2 && Mathf.Abs(vPos.y - vBtn.y) < Btn.height / 2;
 	}
 
 	protected void UpdateForType(Army pArmy, Army pOpponent, UNIT_TYPE uType, BattleField map)

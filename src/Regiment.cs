@@ -24,6 +24,7 @@ public class Regiment
 	private int[] m_nBridgeIdArray;
 	private float[] m_fLastFireArray;
 	private BATTLE_SIDE m_Bs;
+	private Battle m_Battle;
 	private GameObject m_Root;
 	private RegMoveMode m_MoveMode = RegMoveMode.Move_Normal;
 	private int m_nFormation = -1;
@@ -37,6 +38,7 @@ public class Regiment
 		m_UType = uType;
 		m_UnitInfo = pGame.gameConfig.UnitInfoArray[(int)uType];
 		m_Bs = Bs;
+		m_Battle = battle;
 
 		if (pGame.m_bIsOnlineGame)
 		{
@@ -216,7 +218,8 @@ public class Regiment
 		}
 	}
 
-	// The directions still inside the field: 1 +x, 2 -x, 4 +y, 8 -y.
+	// The directions a step may take: inside the field, and no unit's feet into the water (a
+	// bridge is no water): 1 +x, 2 -x, 4 +y, 8 -y.
 	public int CanMove()
 	{
 		Vector2 vCenter = ComputeRegCenter();
@@ -225,6 +228,21 @@ public class Regiment
 		nMask |= vCenter.x > GetUnitMinX() ? 2 : 0;
 		nMask |= vCenter.y < GetUnitMaxY() ? 4 : 0;
 		nMask |= vCenter.y > GetUnitMinY() ? 8 : 0;
+
+		BattleField map = m_Battle.GetBattleField();
+		float fStep = m_UnitInfo.fUnitSpeed * Time.deltaTime;
+		Vector2[] vDirArray = { Vector2.right, -Vector2.right, Vector2.up, -Vector2.up };
+		for (int i = 0; i < m_UnitsArray.Length && map.IsaRiver(); ++i)
+		{
+			if (m_UnitsArray[i] == null)
+				continue;
+			Vector2 vLeg = new Vector2(m_UnitsArray[i].GetPosX(), m_UnitsArray[i].GetPosY() + m_UnitsArray[i].m_unit.BottomRight.y * m_UnitsArray[i].m_Scale);
+			for (int d = 0; d < 4; ++d)
+			{
+				if (map.GetRiverSide(vLeg + vDirArray[d] * fStep).RSide == RiverSide.RS_Water)
+					nMask &= ~(1 << d);
+			}
+		}
 		return nMask;
 	}
 
@@ -234,6 +252,7 @@ public class Regiment
 	/// </summary>
 	public void Move(int nMask)
 	{
+		nMask &= CanMove() | 16;
 		float fStep = m_UnitInfo.fUnitSpeed * Time.deltaTime;
 		Vector2 vDir = Vector2.zero;
 		vDir.x = ((nMask & 1) != 0 ? 1 : 0) - ((nMask & 2) != 0 ? 1 : 0);
