@@ -304,6 +304,9 @@ public class BattleTests
 			StandIn.Frame();
 			Assert.Equal(nBeaten == 1 ? BattleResult.BR_Def_Defeat : BattleResult.BR_Att_Defeat, GameSingleton.Instance.gameContext.m_BattleInfo.Br);
 			Assert.Equal(0, Armies(battle)[1].GetSoldiersCount());
+			StandIn.Frames(45);	// the popup, and the won battle counted for the human North only
+			Assert.True(HostScreen.OnScreen(GameObject.Find("m_PopupButton")));
+			Assert.Equal(nBeaten == 1 ? 1 : 0, GameSingleton.Instance.saveData.m_AchievementInfo.m_ItemArray[(int)GameCenterAchievement.GC_BattleWon].nValue);
 		}
 	}
 
