@@ -16,6 +16,10 @@ public static partial class Scenes
 	{
 		Camera cam = MainCamera();
 		Battle battle = Make<Battle>("Battle", null);
+		battle.gameObject.AddComponent<NetworkView>();	// the online battle's relay (NetworkBattleInterface)
+		BattleClientListener listener = Prefab<BattleClientListener>("BattleListenerPrefab");
+		listener.gameObject.AddComponent<NetworkView>();
+		battle.BattleListenerPrefab = Asset(listener, true);
 		battle.m_MainCamera = cam;
 		battle.m_BkgSprite = Make<Sprite>("m_BkgSprite", cam);
 		battle.m_BkgSprite.SetSize(1024, 768);
@@ -57,11 +61,14 @@ public static partial class Scenes
 		for (int i = 0; i < 8; i++)
 		{
 			PackedSprite unit = SpritePrefab(sides[i % 2] + units[i / 2], 32, 32);
+			unit.gameObject.AddComponent<NetworkView>();	// online, the server's units are network-instantiated
 			Make<PackedSprite>("Selection", unit);
 			fields[i].SetValue(holder, Asset(unit, true));
 		}
 		holder.BattleBullet = Asset(SpritePrefab("BattleBullet", 4, 2), true);
 		holder.BattleCannonBall = Asset(SpritePrefab("BattleCannonBall", 8, 8), true);
+		holder.BattleBullet.gameObject.AddComponent<NetworkView>();
+		holder.BattleCannonBall.gameObject.AddComponent<NetworkView>();
 		holder.BattleCannonBallImpact = Asset(SpritePrefab("BattleCannonBallImpact", 32, 32), true);
 		holder.BattleCrater = Asset(SpritePrefab("BattleCrater", 24, 16), true);
 		holder.BattlePosition = Asset(SpritePrefab("BattlePosition", 24, 24), true);
@@ -93,6 +100,7 @@ public static partial class Scenes
 		holder.BattleSfxArray = Clips("BattleSfx", 9);
 		holder.BattleAmbArray = Clips("BattleAmb", 1);
 		GameObject root = new GameObject("NetworkRootReg");
+		root.AddComponent<NetworkView>();
 		StandIn.MakePrefab(root);
 		holder.NetworkRootReg = root;
 		holder.LifeSquare = Asset(SpritePrefab("LifeSquare", 6, 6), true);
