@@ -118,6 +118,20 @@ public class OnlineTests
 	}
 
 	[LanFact]
+	public void AnOnlineBattleShowsTheSameUnitsAndTheJoinedPlayerCommandsItsSide()
+	{
+		// Without the map's events; Ohio's army attacks Tennessee's.
+		string sOut = Pair(Side(MAP_HOST.Replace("press m_StartBtn", "press m_EnvBtnAttack;press m_EnvBtnWeather;press m_EnvBtnRenfort;press m_StartBtn")
+				+ ";frames 600;tap 612 564;frames 10;tap 612 384;frames 300;at 17;frames 60;at 20;frames 30;at 22;frames 30;press m_OkButton;at 24;frames 60;at 26;frames 10;at 28;frames 60;look;at 32"),
+			Side(MAP_JOIN + ";at 16;frames 30;at 19;frames 30;at 21;frames 30;at 22;frames 30;press m_OkButton;at 24;frames 10;tap 920 135;frames 2;at 26;tap 820 135;frames 2;at 29;frames 10;look"));
+
+		string[] host = Looks(sOut, 'A').Last().Split('\n').Where(l => l.Contains("(Clone) anim")).ToArray();
+		Assert.StartsWith("Battle", Looks(sOut, 'B').Last());
+		Assert.Equal(host, Looks(sOut, 'B').Last().Split('\n').Where(l => l.Contains("(Clone) anim")));
+		Assert.Contains("SouthCav(Clone) anim=0 at 820,151", host);	// the joined player's order
+	}
+
+	[LanFact]
 	public void OptionsFromTheMapMenuWaitForBothAndShareTheHelpChoice()
 	{
 		string sOut = Pair(Side(MAP_HOST + ";frames 600;press m_MenuButton;frames 5;press m_OptionsBtn;frames 3;at 17;frames 30;press m_HelpBtn;frames 2;press m_BackBtn;frames 2;at 20;frames 30;at 21;frames 30;look;at 24"),
