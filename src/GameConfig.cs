@@ -31,4 +31,10 @@ public class GameConfig : MonoBehaviour
 	public int CannonBallMax = 20;
 	public int AmmunitionSpeedMax = 3;
 	public int LifeMax = 5;
+
+	// Mini-games: hearts before the SI_LiveUp bonus, the fort's bullets, and the share of the shot
+	// delay each SI_ShootSpeed bonus takes off.
+	public int MiniGameHeartCount = 3;
+	public int FortBulletCount = 6;
+	public float ShootSpeedBonusRatio = 0.2f;
 }

@@ -113,6 +113,16 @@ public static class Tools
 		return vPos;
 	}
 
+	public static float GetSuperCameraScreenWidth()
+	{
+		return SuperCamera.ScreenSize.width;
+	}
+
+	public static float GetSuperCameraScreenHeight()
+	{
+		return SuperCamera.ScreenSize.height;
+	}
+
 	public static Vector2 GetTouchPosition(Vector2 vScreenPos, bool bConvert)
 	{
 		throw new System.NotImplementedException("issue Map");

@@ -14,6 +14,7 @@ public class SuperSpriteAnim
 {
 	public string name;
 	public SuperSpriteAnimElement[] spriteAnims = new SuperSpriteAnimElement[0];
+	public int loopCycles = 0;		// -1: the animation loops until another one is played
 	internal int curAnim;
 
 	// Index of the element playing (or last played).
@@ -101,6 +102,7 @@ public class SuperSprite : MonoBehaviour
 		m_elapsed += Time.deltaTime;
 		if (m_elapsed < SpriteBase.ANIM_LENGTH) return;
 		if (m_curAnim.curAnim + 1 < m_curAnim.spriteAnims.Length) StartElement(m_curAnim.curAnim + 1);
+		else if (m_curAnim.loopCycles == -1) StartElement(0);
 		else m_animating = false;
 	}
 }

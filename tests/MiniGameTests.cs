@@ -1,0 +1,168 @@
+using UnityEngine;
+using Xunit;
+
+// The mini-games (jobs A1-A4, F1-F4) as the example's scenes join them, started with the context
+// the map writes.
+public class MiniGameTests
+{
+	static ATT_Engine Train(ControllerMode attacker, int nHelpMask)
+	{
+		Host.NewSaveFolder();
+		Host.StartTitle();
+		GameSingleton game = GameSingleton.Instance;
+		game.GetMapInfo().NorthCtrl = ControllerMode.Ctrl_IA;
+		game.GetMapInfo().SouthCtrl = attacker;
+		game.GetMapInfo().nHelpMask = nHelpMask;
+		// As MapSpec.ComputeTrainAttack and LaunchTrainAttack: North's train, South's raid.
+		game.gameContext.m_FromScene = SceneFrom.From_Map;
+		game.gameContext.m_TrainInfo.AttackerSide = ARMY_SIDE.AS_South;
+		StandIn.LoadScene("TrainAttack");
+		StandIn.Frame();
+		return ATT_Engine.Instance;
+	}
+
+	static string Anim(Component comp)
+	{
+		return comp.GetComponent<PackedSprite>().GetCurAnim().name;
+	}
+
+	static int ActiveCount(PackedSprite[] array)
+	{
+		return System.Array.FindAll(array, ps => ps.gameObject.active).Length;
+	}
+
+	[Fact]
+	public void TrainAttackStartsPausedBehindItsHelpWithTheTrainAndTheRunner()
+	{
+		ATT_Engine eng = Train(ControllerMode.Ctrl_P1, -1);
+		ATT_EnemyActionsArray enemies = eng.GetEnemyActions();
+		Assert.Equal(10, enemies.GetCount());
+		Assert.Equal(ATT_EnemyActions.ENEMY_ACTION.EA_ROOF_IDLE, enemies.Get(4).m_action);
+		Assert.Equal(3, eng.m_Player.GetHeartLifeCount());
+		Assert.Equal(3, ActiveCount(eng.m_HeartArray));
+		Assert.Equal("Run", Anim(eng.m_Player));
+		Assert.IsType<ATT_PlayerHumanController>(eng.m_attackerCtrl);
+		StandIn.Frames(30);
+		Assert.True(eng.IsPaused());
+		Assert.Equal(0f, eng.GetRaidDistance());
+
+		Host.Press("m_OkButton");
+		StandIn.Frames(30);
+		Assert.False(eng.IsPaused());
+		Assert.True(eng.GetRaidDistance() > 0f);
+	}
+
+	[Fact]
+	public void HumanRunnerJumpsCrouchesAndShootsFromTheKeysAndMouse()
+	{
+		ATT_Engine eng = Train(ControllerMode.Ctrl_P1, 0);
+		float fGroundY = eng.m_Player.GetY();
+		StandIn.SetKey(KeyCode.Space);
+		StandIn.Frames(15);
+		Assert.Equal("Jump", Anim(eng.m_Player));
+		Assert.True(eng.m_Player.GetY() > fGroundY + 100f);
+		StandIn.Frames(30);
+		Assert.Equal(fGroundY, eng.m_Player.GetY());
+		Assert.Equal("Run", Anim(eng.m_Player));
+
+		StandIn.SetKey(KeyCode.DownArrow);
+		StandIn.Frames(30);
+		Assert.True(eng.m_attackerCtrl.IsBendingDown());
+		Assert.Equal("Crouch", Anim(eng.m_Player));
+		StandIn.SetKey(KeyCode.UpArrow);
+		StandIn.Frame();
+		Assert.Equal("Run", Anim(eng.m_Player));
+
+		StandIn.SetMouse(new Vector3(600, 400, 0), true, true, true);
+		StandIn.Frame();
+		Assert.Equal("Shoot", Anim(eng.m_Player));
+	}
+
+	[Fact]
+	public void EnemiesWatchJumpOnTheRunnerAndFallWhenShot()
+	{
+		ATT_Engine eng = Train(ControllerMode.Ctrl_P1, 0);
+		ATT_EnemyActionsArray enemies = eng.GetEnemyActions();
+		ATT_EnemyActions watcher = null;
+		bool bFall = false;
+		for (int n = 0; n < 300 && (watcher == null || !bFall); n++)
+		{
+			StandIn.Frame();
+			watcher = null;
+			for (int i = 0; i < enemies.GetCount(); i++)
+			{
+				ATT_EnemyActions e = enemies.Get(i);
+				bFall |= e.m_action == ATT_EnemyActions.ENEMY_ACTION.EA_FALL;
+				if (e.m_action == ATT_EnemyActions.ENEMY_ACTION.EA_WATCH && e.m_enemy.GetX() < 1000f && e.m_enemy.GetAnimationIndex() == 1)
+					watcher = e;
+			}
+		}
+		Assert.True(bFall);
+		Assert.NotNull(watcher);
+
+		StandIn.SetMouse(new Vector3(watcher.m_enemy.GetX(), watcher.m_enemy.GetY(), 0), true, true, true);
+		StandIn.Frame();
+		Assert.Equal(ATT_EnemyActions.ENEMY_ACTION.EA_HIT, watcher.m_action);
+		Assert.True(watcher.m_enemy.bKillInWindow);
+		StandIn.Frames(20);
+		Assert.False(watcher.m_enemy.IsVisible());
+	}
+
+	// Each obstacle reaching the runner: a rock or a crack hits unless it jumps, a tree unless it
+	// crouches, one heart once however long it stays in the zone.
+	[Theory]
+	[InlineData(ATT_Obstacle.OBSTACLE_TYPE.OT_ROCK_1, -312f, KeyCode.None, 1)]
+	[InlineData(ATT_Obstacle.OBSTACLE_TYPE.OT_ROCK_1, -312f, KeyCode.Space, 0)]
+	[InlineData(ATT_Obstacle.OBSTACLE_TYPE.OT_CRACK_0, -262f, KeyCode.None, 1)]
+	[InlineData(ATT_Obstacle.OBSTACLE_TYPE.OT_CRACK_0, -262f, KeyCode.Space, 0)]
+	[InlineData(ATT_Obstacle.OBSTACLE_TYPE.OT_TREE_2, -212f, KeyCode.Space, 1)]
+	[InlineData(ATT_Obstacle.OBSTACLE_TYPE.OT_TREE_2, -212f, KeyCode.DownArrow, 0)]
+	public void ObstacleCostsOneHeartUnlessAvoided(ATT_Obstacle.OBSTACLE_TYPE type, float fPosX, KeyCode key, int nLost)
+	{
+		ATT_Engine eng = Train(ControllerMode.Ctrl_P1, 0);
+		StandIn.SetKey(key);
+		StandIn.Frame();
+		eng.m_ObstacleArray[0].Launch(type, fPosX);
+		StandIn.Frames(6);
+		Assert.Equal(3 - nLost, eng.m_Player.GetHeartLifeCount());
+		Assert.Equal(3 - nLost, ActiveCount(eng.m_HeartArray));
+	}
+
+	[Fact]
+	public void RunnerWithNoHeartLeftLosesAndTheMapGetsTheDefeat()
+	{
+		ATT_Engine eng = Train(ControllerMode.Ctrl_P1, 0);
+		int nHearts = 3;
+		while (eng.GetState() == Engine.GAME_STATE.GS_PLAY)
+		{
+			StandIn.Frame();
+			int nNow = eng.m_Player.GetHeartLifeCount();
+			Assert.True(nNow == nHearts || nNow == nHearts - 1);
+			nHearts = nNow;
+			Assert.True(nHearts > 0 || eng.GetState() == Engine.GAME_STATE.GS_LOSE);
+		}
+		Assert.Equal(0, nHearts);
+		Assert.Equal("Lose", Anim(eng.m_Player));
+		Assert.Equal(TrainResult.TR_Att_Defeat, GameSingleton.Instance.gameContext.m_TrainInfo.Tr);
+
+		StandIn.Frames(40);
+		Host.Press("m_PopupButton");
+		StandIn.Frame();
+		Assert.Equal("Map", StandIn.LoadedScene);
+		Assert.Equal(SceneFrom.From_Train, GameSingleton.Instance.gameContext.m_FromScene);
+	}
+
+	[Fact]
+	public void ComputerRunnerPlaysByItselfAndRobsTheTrain()
+	{
+		ATT_Engine eng = Train(ControllerMode.Ctrl_IA, 0);
+		Assert.IsType<ATT_PlayerAIController>(eng.m_attackerCtrl);
+		Assert.False(eng.IsDefender());
+		StandIn.Frames(30 * 20);
+		Assert.Equal(Engine.GAME_STATE.GS_WIN, eng.GetState());
+		Assert.True(eng.GetRaidDistance() >= eng.GetRaidLength());
+		Assert.Equal("Win", Anim(eng.m_Player));
+		Assert.Equal(TrainResult.TR_Att_Complete, GameSingleton.Instance.gameContext.m_TrainInfo.Tr);
+		Assert.True(eng.m_Player.GetHeartLifeCount() > 0);
+	}
+}
