@@ -8,6 +8,11 @@ public static partial class Scenes
 		StandIn.RegisterScene("TrainAttack", BuildTrainAttack);
 	}
 
+	static partial void RegisterFortCapture()
+	{
+		StandIn.RegisterScene("FortCapture", BuildFortCapture);
+	}
+
 	// A SuperSprite with the named animations, each of one element ("Watch:3": three elements;
 	// "Idle*": looping) played by a PackedSprite on the same object.
 	static SuperSprite Anims(Component comp, params string[] names)
@@ -70,5 +75,38 @@ public static partial class Scenes
 		eng.m_WarningPs = Hidden("m_WarningPs", eng);
 		eng.m_HitCursorPs = Hidden("m_HitCursorPs", eng);
 		eng.m_SfxArray = Clips("AttSfx", (int)ATT_Engine.SFX_TYPE.SFX_COUNT);
+	}
+
+	static void BuildFortCapture()
+	{
+		MainCamera();
+		CAP_Engine eng = Make<CAP_Engine>("CAP_Engine", null);
+		int[] nCapacityArray = { 1, 2, 1, 2 };
+		eng.m_HidingPlaceArray = new CAP_HidingPlace[nCapacityArray.Length];
+		for (int i = 0; i < nCapacityArray.Length; i++)
+		{
+			CAP_HidingPlace place = Make<CAP_HidingPlace>("m_HidingPlace" + i, eng);
+			place.gameObject.AddComponent<PackedSprite>().offset = new Vector3(-360f + i * 240f, i % 2 == 0 ? 150f : 50f, 0f);
+			place.m_nEnemyCount = nCapacityArray[i];
+			place.m_v3Offset = new Vector3(0f, 40f, 0f);
+			eng.m_HidingPlaceArray[i] = place;
+		}
+		eng.m_Player = Make<CAP_Player>("m_Player", eng);
+		Anims(eng.m_Player, "Idle", "Attack", "Hide", "Show", "Reload*", "ReloadBegin", "ReloadEnd", "Hit", "Win", "Lose");
+
+		CAP_Enemy enemy = Prefab<CAP_Enemy>("m_Enemy");
+		Anims(enemy, "Appear", "Aim*", "Shoot", "Hide", "Hit");
+		enemy.m_WarningPs = Make<PackedSprite>("m_WarningPs", enemy);
+		enemy.m_WarningPs.transform.localPosition = new Vector3(0f, 80f, 0f);
+		eng.m_EnemyPrefab = Asset(enemy, true);
+
+		eng.m_HideButton = Make<UIButton>("m_HideButton", eng);
+		eng.m_GaugeSlider = Make<UISlider>("m_GaugeSlider", eng);
+		eng.m_GaugeSlider.gameObject.active = false;
+		eng.m_HeartArray = Sprites("m_Heart", eng, 8);
+		eng.m_BulletArray = Sprites("m_Bullet", eng, 8);
+		eng.m_ShotPs = Hidden("m_ShotPs", eng);
+		eng.m_NopCursorPs = Hidden("m_NopCursorPs", eng);
+		eng.m_SfxArray = Clips("CapSfx", CAP_Engine.SFX_COUNT);
 	}
 }

@@ -159,7 +159,7 @@ public class ATT_Engine : Engine
 		m_Player.SetOnTreeDelegate(OnHit);
 		m_Player.SetOnFallDelegate(OnHit);
 		m_Player.SetOnRunDelegate(OnRun);
-		ShowHearts(m_HeartArray, nHeartLifeCount);
+		ShowSprites(m_HeartArray, nHeartLifeCount);
 
 		if (bAttackerIA)
 			m_attackerCtrl = new ATT_PlayerAIController(m_Player);
@@ -329,7 +329,7 @@ public class ATT_Engine : Engine
 	// The runner drops to the train's pace while hit, and gets its speed back when it runs again.
 	void OnHit(int nHeartLifeCount)
 	{
-		ShowHearts(m_HeartArray, nHeartLifeCount);
+		ShowSprites(m_HeartArray, nHeartLifeCount);
 		PlaySfx(SFX_TYPE.SFX_HIT);
 		SetPlayerSpeed(m_fTrainSpeed * Params.m_fTrainSpeedRatio);
 		if (nHeartLifeCount <= 0)

@@ -74,11 +74,12 @@ public abstract class Engine : MonoBehaviour
 		return pGame.gameConfig.MiniGameHeartCount + pGame.GetBonusCount(As, ShopItemList.SI_LiveUp);
 	}
 
-	protected void ShowHearts(PackedSprite[] heartArray, int nHeartLifeCount)
+	// Shows the first nCount sprites of a row (hearts, bullets).
+	protected void ShowSprites(PackedSprite[] spriteArray, int nCount)
 	{
-		if (heartArray == null)
+		if (spriteArray == null)
 			return;
-		for (int i = 0; i < heartArray.Length; ++i)
-			heartArray[i].gameObject.active = i < nHeartLifeCount;
+		for (int i = 0; i < spriteArray.Length; ++i)
+			spriteArray[i].gameObject.active = i < nCount;
 	}
 }

@@ -165,4 +165,171 @@ public class MiniGameTests
 		Assert.Equal(TrainResult.TR_Att_Complete, GameSingleton.Instance.gameContext.m_TrainInfo.Tr);
 		Assert.True(eng.m_Player.GetHeartLifeCount() > 0);
 	}
+
+	static CAP_Engine Fort(ControllerMode attacker, ControllerMode defender, int nHelpMask)
+	{
+		Host.NewSaveFolder();
+		Host.StartTitle();
+		GameSingleton game = GameSingleton.Instance;
+		game.GetMapInfo().NorthCtrl = attacker;
+		game.GetMapInfo().SouthCtrl = defender;
+		game.GetMapInfo().nHelpMask = nHelpMask;
+		// As MapSpec.LaunchFortAttack: North, taking its turn, attacks.
+		game.gameContext.m_FromScene = SceneFrom.From_Map;
+		game.gameContext.m_FortInfo.AttackerSide = ARMY_SIDE.AS_North;
+		StandIn.LoadScene("FortCapture");
+		StandIn.Frame();
+		return CAP_Engine.Instance;
+	}
+
+	static void Hold(UIButton btn, POINTER_INFO.INPUT_EVENT evt)
+	{
+		POINTER_INFO ptr = new POINTER_INFO();
+		ptr.evt = evt;
+		btn.OnInput(ref ptr);
+	}
+
+	static void Tap(float fX, float fY)
+	{
+		StandIn.SetMouse(new Vector3(fX, fY, 0), true, true, true);
+		StandIn.Frame();
+	}
+
+	[Fact]
+	public void FortCaptureStartsWithTheDefendersInTheirPlacesBehindItsHelp()
+	{
+		CAP_Engine eng = Fort(ControllerMode.Ctrl_P1, ControllerMode.Ctrl_IA, -1);
+		CAP_EnemyActionsArray enemies = eng.GetEnemyActions();
+		Assert.Equal(5, enemies.GetCount());
+		int[] nPlaceCount = new int[eng.m_HidingPlaceArray.Length];
+		for (int i = 0; i < enemies.GetCount(); i++)
+		{
+			Assert.False(enemies.Get(i).m_enemy.IsVisible());
+			nPlaceCount[enemies.Get(i).m_enemy.GetPlace()]++;
+		}
+		for (int i = 0; i < nPlaceCount.Length; i++)
+			Assert.True(nPlaceCount[i] <= eng.m_HidingPlaceArray[i].m_nEnemyCount);
+		Assert.Equal(3, ActiveCount(eng.m_HeartArray));
+		Assert.Equal(6, ActiveCount(eng.m_BulletArray));
+		Assert.IsType<CAP_PlayerHumanController>(eng.GetPlayerActions());
+		StandIn.Frames(150);
+		Assert.True(eng.IsPaused());
+		Assert.False(enemies.Get(0).m_enemy.IsVisible() && enemies.Get(1).m_enemy.IsVisible());
+
+		Host.Press("m_OkButton");
+		StandIn.Frames(90);
+		Assert.Equal(CapEnemyAction.Aim, enemies.Get(1).m_action);
+	}
+
+	// The hide gauge drains while hidden and forces the attacker out when empty; hidden, it can't
+	// be hit.
+	[Fact]
+	public void AttackerHidesUnderTheGaugeAndIsNotHitWhileHidden()
+	{
+		CAP_Engine eng = Fort(ControllerMode.Ctrl_P1, ControllerMode.Ctrl_IA, 0);
+		CAP_PlayerActions player = eng.GetPlayerActions();
+		Hold(eng.m_HideButton, POINTER_INFO.INPUT_EVENT.PRESS);
+		StandIn.Frames(30);
+		Assert.True(player.IsHidden());
+		Assert.Equal("Hide", Anim(eng.m_Player));
+		Assert.True(eng.m_GaugeSlider.gameObject.active);
+		Assert.True(eng.m_GaugeSlider.Value < 0.6f);
+		eng.EnemyShoot();
+		Assert.Equal(3, eng.m_Player.GetHeartLifeCount());
+
+		StandIn.Frames(33);
+		Assert.False(player.IsHidden());
+		Assert.Equal("Show", Anim(eng.m_Player));
+		eng.EnemyShoot();
+		Assert.Equal(2, eng.m_Player.GetHeartLifeCount());
+		Assert.Equal(2, ActiveCount(eng.m_HeartArray));
+		Hold(eng.m_HideButton, POINTER_INFO.INPUT_EVENT.RELEASE);
+	}
+
+	[Fact]
+	public void EachShotTakesABulletAndTheLastOneStartsTheReload()
+	{
+		CAP_Engine eng = Fort(ControllerMode.Ctrl_P1, ControllerMode.Ctrl_IA, 0);
+		for (int i = 1; i <= 6; i++)
+		{
+			Tap(300, 300);
+			Assert.Equal("Attack", Anim(eng.m_Player));
+			StandIn.Frames(14);
+			Assert.Equal(6 - i, eng.GetBulletCount());
+			Assert.Equal(6 - i, ActiveCount(eng.m_BulletArray));
+		}
+		StandIn.Frames(2);
+		Assert.True(eng.GetPlayerActions().IsHidden());
+		Assert.Equal("ReloadBegin", Anim(eng.m_Player));
+		StandIn.Frames(45);
+		Assert.Equal(6, eng.GetBulletCount());
+		Assert.Equal("ReloadEnd", Anim(eng.m_Player));
+	}
+
+	// Defenders appear with a warning, shoot, hide and move; shot, they die; the last one takes
+	// the fort and the map gets the capture.
+	[Fact]
+	public void DefendersShootHideMoveAndDieAndTheLastOneGivesTheFort()
+	{
+		CAP_Engine eng = Fort(ControllerMode.Ctrl_P1, ControllerMode.Ctrl_IA, 0);
+		CAP_EnemyActionsArray enemies = eng.GetEnemyActions();
+		CAP_EnemyActions first = enemies.Get(1);
+		int nPlace = first.m_enemy.GetPlace();
+		StandIn.Frames(75);
+		Assert.Equal(CapEnemyAction.Aim, first.m_action);
+		Assert.True(first.m_enemy.m_WarningPs.gameObject.active);
+		StandIn.Frames(30);
+		Assert.Equal(CapEnemyAction.Shoot, first.m_action);
+		Assert.False(first.m_enemy.m_WarningPs.gameObject.active);
+		Assert.Equal(2, eng.m_Player.GetHeartLifeCount());
+		StandIn.Frames(31);
+		Assert.False(first.m_enemy.IsVisible());
+		Assert.NotEqual(nPlace, first.m_enemy.GetPlace());
+
+		for (int n = 0; n < 600 && eng.GetState() == Engine.GAME_STATE.GS_PLAY; n++)
+		{
+			StandIn.Frame();
+			for (int i = 0; i < enemies.GetCount(); i++)
+			{
+				CAP_Enemy enemy = enemies.Get(i).m_enemy;
+				if (enemies.Get(i).Contains(new Vector2(enemy.GetX(), enemy.GetY())) && eng.GetBulletCount() > 0)
+				{
+					Tap(enemy.GetX(), enemy.GetY());
+					StandIn.Frames(4);
+					break;
+				}
+			}
+		}
+		Assert.Equal(Engine.GAME_STATE.GS_WIN, eng.GetState());
+		Assert.Equal(0, enemies.GetAliveCount());
+		Assert.Equal(FortResult.FR_Att_Complete, GameSingleton.Instance.gameContext.m_FortInfo.Fr);
+		StandIn.Frames(5);
+		Assert.Equal("Win", Anim(eng.m_Player));
+		StandIn.Frames(30);
+		Host.Press("m_PopupButton");
+		StandIn.Frame();
+		Assert.Equal("Map", StandIn.LoadedScene);
+		Assert.Equal(SceneFrom.From_Fort, GameSingleton.Instance.gameContext.m_FromScene);
+	}
+
+	// A computer attacker only stands there: a human defender's clicks on it take its hearts
+	// down to the loss.
+	[Fact]
+	public void HumanDefenderShootsTheComputerAttackerDownToTheLastHeart()
+	{
+		CAP_Engine eng = Fort(ControllerMode.Ctrl_IA, ControllerMode.Ctrl_P1, 0);
+		Assert.IsType<CAP_PlayerAIController>(eng.GetPlayerActions());
+		Assert.False(eng.m_HideButton.gameObject.active);
+		Tap(100, 300);
+		Assert.Equal(3, eng.m_Player.GetHeartLifeCount());
+		for (int i = 2; i >= 0; i--)
+		{
+			Tap(512, 250);
+			Assert.Equal(i, eng.m_Player.GetHeartLifeCount());
+			StandIn.Frames(20);
+		}
+		Assert.Equal(Engine.GAME_STATE.GS_LOSE, eng.GetState());
+		Assert.Equal("Lose", Anim(eng.m_Player));
+		Assert.Equal(FortResult.FR_Att_Defeat, GameSingleton.Instance.gameContext.m_FortInfo.Fr);
+	}
 }
