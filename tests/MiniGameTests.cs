@@ -332,4 +332,97 @@ public class MiniGameTests
 		Assert.Equal("Lose", Anim(eng.m_Player));
 		Assert.Equal(FortResult.FR_Att_Defeat, GameSingleton.Instance.gameContext.m_FortInfo.Fr);
 	}
+
+	// From the map (mini-games on): Title, new game with both sides human, raids, storm and
+	// reinforcements off; a tap on each country, as ConflictTests does.
+	static MapSpec StartMap()
+	{
+		Host.NewSaveFolder();
+		Host.StartTitle();
+		foreach (string s in new[] { "m_playBtn", "m_newBtn", "m_CtrlBtnSouth", "m_EnvBtnAttack", "m_EnvBtnWeather", "m_EnvBtnRenfort", "m_StartBtn" }) Host.Press(s);
+		StandIn.Frames(3);
+		Host.Press("m_OkButton");
+		Host.Press("m_PopupButton");
+		return Turn();
+	}
+
+	static MapSpec Turn()
+	{
+		MapSpec map = (MapSpec)Object.FindObjectOfType(typeof(MapSpec));
+		for (int i = 0; i < 3000 && !(map.GetTurnStep() == MapTurnStep.Step_SelectArmy && map.m_SkipButton.controlIsEnabled); i++) StandIn.Frame();
+		StandIn.Frame();
+		return map;
+	}
+
+	static void Move(MapSpec map, params int[] nCountries)
+	{
+		foreach (int n in nCountries)
+		{
+			Vector3 v = map.GetCountry(n).m_Infos.m_vPivot;
+			Tap(v.x + 512, v.y + 384);
+		}
+		StandIn.Frames(30);
+	}
+
+	static void Skip()
+	{
+		Host.Press("m_SkipButton");
+		Turn();
+	}
+
+	static void Until(string sScene)
+	{
+		for (int i = 0; i < 3000 && StandIn.LoadedScene != sScene; i++) StandIn.Frame();
+		Assert.Equal(sScene, StandIn.LoadedScene);
+		StandIn.Frames(3);
+	}
+
+	// The raid lost (the runner does nothing): back on the map the train goes on with North's gold.
+	[Fact]
+	public void ATrainPassingAnEnemyArmyIsRaidedInTrainAttackAndGoesOnWhenTheRaidFails()
+	{
+		MapSpec map = StartMap();
+		Move(map, 1, 0);
+		Skip();
+		Move(map, 6, 5);
+		Skip();
+		Skip();
+		Move(map, 5, 1);	// a South army in Illinois, on North's line
+		int nNorth = GameSingleton.Instance.GetMapInfo().nNorthGold;
+		Host.Press("m_SkipButton");
+		Until("TrainAttack");
+		Assert.Equal(ARMY_SIDE.AS_South, GameSingleton.Instance.gameContext.m_TrainInfo.AttackerSide);
+		Host.Press("m_OkButton");
+		while (ATT_Engine.Instance.GetState() == Engine.GAME_STATE.GS_PLAY) StandIn.Frame();
+		StandIn.Frames(40);
+		Host.Press("m_PopupButton");
+		Until("Map");
+		Turn();
+		Assert.Equal(TrainResult.TR_Att_Defeat, GameSingleton.Instance.gameContext.m_TrainInfo.Tr);
+		Assert.Equal(nNorth + 2, GameSingleton.Instance.GetMapInfo().nNorthGold);
+	}
+
+	// The fort not taken (the attacker does nothing): back on the map the army is sent back.
+	[Fact]
+	public void AnArmyEnteringAnEnemyStationAttacksItInFortCaptureAndIsSentBackWhenItFails()
+	{
+		MapSpec map = StartMap();
+		Move(map, 2, 1);
+		Host.Press("m_PopupButton");	// the merge, to leave Ohio's station empty
+		StandIn.Frames(30);
+		Skip();
+		Move(map, 6, 2);
+		Until("FortCapture");
+		Assert.Equal(ARMY_SIDE.AS_South, GameSingleton.Instance.gameContext.m_FortInfo.AttackerSide);
+		Host.Press("m_OkButton");
+		while (CAP_Engine.Instance.GetState() == Engine.GAME_STATE.GS_PLAY) StandIn.Frame();
+		StandIn.Frames(40);
+		Host.Press("m_PopupButton");
+		Until("Map");
+		StandIn.Frames(600);
+		MapInfo info = GameSingleton.Instance.GetMapInfo();
+		Assert.Equal(FortResult.FR_Att_Defeat, GameSingleton.Instance.gameContext.m_FortInfo.Fr);
+		Assert.Equal(ARMY_SIDE.AS_North, info.GetCountrySide(2));
+		Assert.Equal(6, info.ArmyArray[GameSingleton.Instance.gameContext.m_FortInfo.nArmyIdAtt].nMapId);
+	}
 }
