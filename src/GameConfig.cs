@@ -7,6 +7,13 @@ public class MapBonusInfo
 	public int nMaxCount;
 }
 
+[System.Serializable]
+public class UnitInfo
+{
+	public float fUnitSpeed;
+	public float fFireRange;
+}
+
 /// <summary>
 /// Game data, on the Resources prefab "GameConfig". StartGoldArray is indexed by GameDifficulty,
 /// MapBonusInfoArray by ShopItemList (price, most held at once); the Battle*UnitsCount make a
@@ -39,4 +46,12 @@ public class GameConfig : MonoBehaviour
 	public int MiniGameHeartCount = 3;
 	public int FortBulletCount = 6;
 	public float ShootSpeedBonusRatio = 0.2f;
+
+	// Battle: UnitInfoArray is indexed by UNIT_TYPE (speed in points a second, fire range in points).
+	public UnitInfo[] UnitInfoArray = {
+		new UnitInfo { fUnitSpeed = 40f, fFireRange = 200f },
+		new UnitInfo { fUnitSpeed = 25f, fFireRange = 600f },
+		new UnitInfo { fUnitSpeed = 90f, fFireRange = 40f }
+	};
+	public float BattleScale = 1f;
 }
