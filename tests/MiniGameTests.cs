@@ -5,7 +5,7 @@ using Xunit;
 // the map writes.
 public class MiniGameTests
 {
-	static ATT_Engine Train(ControllerMode attacker, int nHelpMask)
+	static ATT_Engine Train(ControllerMode attacker, int nHelpMask, int nLiveUp = 0)
 	{
 		Host.NewSaveFolder();
 		Host.StartTitle();
@@ -13,6 +13,7 @@ public class MiniGameTests
 		game.GetMapInfo().NorthCtrl = ControllerMode.Ctrl_IA;
 		game.GetMapInfo().SouthCtrl = attacker;
 		game.GetMapInfo().nHelpMask = nHelpMask;
+		game.AddBonus(ARMY_SIDE.AS_South, ShopItemList.SI_LiveUp, nLiveUp);
 		// As MapSpec.ComputeTrainAttack and LaunchTrainAttack: North's train, South's raid.
 		game.gameContext.m_FromScene = SceneFrom.From_Map;
 		game.gameContext.m_TrainInfo.AttackerSide = ARMY_SIDE.AS_South;
@@ -34,12 +35,12 @@ public class MiniGameTests
 	[Fact]
 	public void TrainAttackStartsPausedBehindItsHelpWithTheTrainAndTheRunner()
 	{
-		ATT_Engine eng = Train(ControllerMode.Ctrl_P1, -1);
+		ATT_Engine eng = Train(ControllerMode.Ctrl_P1, -1, 2);
 		ATT_EnemyActionsArray enemies = eng.GetEnemyActions();
 		Assert.Equal(10, enemies.GetCount());
 		Assert.Equal(ATT_EnemyActions.ENEMY_ACTION.EA_ROOF_IDLE, enemies.Get(4).m_action);
-		Assert.Equal(3, eng.m_Player.GetHeartLifeCount());
-		Assert.Equal(3, ActiveCount(eng.m_HeartArray));
+		Assert.Equal(5, eng.m_Player.GetHeartLifeCount());	// 3 and the two SI_LiveUp bonuses
+		Assert.Equal(5, ActiveCount(eng.m_HeartArray));
 		Assert.Equal("Run", Anim(eng.m_Player));
 		Assert.IsType<ATT_PlayerHumanController>(eng.m_attackerCtrl);
 		StandIn.Frames(30);
