@@ -111,7 +111,7 @@ public static partial class Scenes
 		help.m_OkButton = Btn<UIButton>("m_OkButton", help, null, null);
 		help.m_QuitButton = Btn<UIButton>("m_QuitButton", help, null, null);
 		help.m_MultiClickInfo = MultiClick(help);
-		holder.HelpPopupPrefab = Asset(help, true);
+		holder.HelpPopupPrefab = Asset(help, false);
 		return Asset(holder, true);
 	}
 
