@@ -41,6 +41,12 @@ public class GameConfig : MonoBehaviour
 	public int AmmunitionSpeedMax = 3;
 	public int LifeMax = 5;
 
+	// Mini-games: hearts before the SI_LiveUp bonus, the fort's bullets, and the share of the shot
+	// delay each SI_ShootSpeed bonus takes off.
+	public int MiniGameHeartCount = 3;
+	public int FortBulletCount = 6;
+	public float ShootSpeedBonusRatio = 0.2f;
+
 	// Battle: UnitInfoArray is indexed by UNIT_TYPE (speed in points a second, fire range in points).
 	public UnitInfo[] UnitInfoArray = {
 		new UnitInfo { fUnitSpeed = 40f, fFireRange = 200f },

@@ -113,6 +113,16 @@ public static class Tools
 		return vPos;
 	}
 
+	public static float GetSuperCameraScreenWidth()
+	{
+		return SuperCamera.ScreenSize.width;
+	}
+
+	public static float GetSuperCameraScreenHeight()
+	{
+		return SuperCamera.ScreenSize.height;
+	}
+
 	/// <summary>
 	/// A screen position in the game's view, from its centre; bConvert first scales it from the
 	/// screen to the game's screen size (SuperCamera.ScreenSize).
