@@ -57,6 +57,7 @@ public static partial class Scenes
 	{
 		MainCamera();
 		ATT_Engine eng = Make<ATT_Engine>("ATT_Engine", null);
+		eng.gameObject.AddComponent<NetworkView>();	// the online relay (NetworkAttInterface)
 		eng.m_Player = Make<ATT_Player>("m_Player", eng);
 		eng.m_Player.transform.localPosition = new Vector3(-312f, -204f, 0f);
 		Anims(eng.m_Player, "Run*", "Shoot", "Crouch*", "Jump", "HitFall", "HitRock", "HitTree", "Reload", "Win", "Lose");
@@ -81,6 +82,7 @@ public static partial class Scenes
 	{
 		MainCamera();
 		CAP_Engine eng = Make<CAP_Engine>("CAP_Engine", null);
+		eng.gameObject.AddComponent<NetworkView>();	// the online relay (NetworkCapInterface)
 		int[] nCapacityArray = { 1, 2, 1, 2 };
 		eng.m_HidingPlaceArray = new CAP_HidingPlace[nCapacityArray.Length];
 		for (int i = 0; i < nCapacityArray.Length; i++)

@@ -108,6 +108,14 @@ public class CAP_Engine : Engine
 		}
 	}
 
+	// Online, the client's ready call goes out again once the network load is over: while the
+	// scene loads, sending is held (the call has already run here).
+	void OnNetworkLoadedLevel()
+	{
+		if (m_NetBehavior == NetworkBehavior.Client)
+			m_NetInterface.SendServeurImReady();
+	}
+
 	/// <summary>
 	/// Offline, or on the server once the client is ready: the player, then the defenders.
 	/// </summary>
