@@ -19,8 +19,9 @@ public class NetworkAttInterface : MonoBehaviour
 	[RPC]
 	void SendServeurImReadyRPC()
 	{
-		m_Att.InitAtt();
+		// The client builds its train first: what the server's start sends is for its enemies.
 		networkView.RPC("SetNetInitializedRPC", RPCMode.Others);
+		m_Att.InitAtt();
 	}
 
 	[RPC]
