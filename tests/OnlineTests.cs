@@ -98,6 +98,9 @@ public class OnlineTests
 		Assert.All(new[] { Looks(sOut, 'A')[0], join[1] }, s => Assert.Matches("^Map(?s)(?!.*(InfoPopup|HelpPopup)\\(Clone\\)).*TrainPrefab", s));
 	}
 
+	// The same, without the map's events (attacks, weather, reinforcements).
+	static readonly string QUIET_HOST = MAP_HOST.Replace("press m_StartBtn", "press m_EnvBtnAttack;press m_EnvBtnWeather;press m_EnvBtnRenfort;press m_StartBtn");
+
 	// The lines of the armies, owners, date and gold on a screen.
 	static string[] Board(string sLook)
 	{
@@ -121,14 +124,26 @@ public class OnlineTests
 	public void AnOnlineBattleShowsTheSameUnitsAndTheJoinedPlayerCommandsItsSide()
 	{
 		// Without the map's events; Ohio's army attacks Tennessee's.
-		string sOut = Pair(Side(MAP_HOST.Replace("press m_StartBtn", "press m_EnvBtnAttack;press m_EnvBtnWeather;press m_EnvBtnRenfort;press m_StartBtn")
-				+ ";frames 600;tap 612 564;frames 10;tap 612 384;frames 300;at 17;frames 60;at 20;frames 30;at 22;frames 30;press m_OkButton;at 24;frames 60;at 26;frames 10;at 28;frames 60;look;at 32"),
+		string sOut = Pair(Side(QUIET_HOST + ";frames 600;tap 612 564;frames 10;tap 612 384;frames 300;at 17;frames 60;at 20;frames 30;at 22;frames 30;press m_OkButton;at 24;frames 60;at 26;frames 10;at 28;frames 60;look;at 32"),
 			Side(MAP_JOIN + ";at 16;frames 30;at 19;frames 30;at 21;frames 30;at 22;frames 30;press m_OkButton;at 24;frames 10;tap 920 135;frames 2;at 26;tap 820 135;frames 2;at 29;frames 10;look"));
 
 		string[] host = Looks(sOut, 'A').Last().Split('\n').Where(l => l.Contains("(Clone) anim")).ToArray();
 		Assert.StartsWith("Battle", Looks(sOut, 'B').Last());
 		Assert.Equal(host, Looks(sOut, 'B').Last().Split('\n').Where(l => l.Contains("(Clone) anim")));
 		Assert.Contains("SouthCav(Clone) anim=0 at 820,151", host);	// the joined player's order
+	}
+
+	[LanFact]
+	public void AnOnlineFortCaptureShowsTheSameDefendersOnBoth()
+	{
+		// Ohio's army merges into Illinois (the host confirms alone); Tennessee's, the joined player's, enters Ohio's station.
+		string sOut = Pair(Side(QUIET_HOST + ";frames 600;tap 612 564;frames 10;tap 412 564;frames 30;at 16;frames 10;press m_PopupButton;frames 30;at 18;frames 30;press m_SkipButton;at 19;frames 900;at 27;frames 30;at 29;frames 300;at 31;frames 30;at 33;frames 30;at 35;frames 10;press m_OkButton;at 36;frames 60;look;at 40"),
+			Side(MAP_JOIN + ";at 26;frames 10;tap 612 384;frames 15;at 28;tap 612 564;frames 5;at 31;frames 30;at 32;frames 30;press m_OkButton;at 34;frames 30;at 36;frames 30;at 37;frames 10;look"));
+
+		string[] host = Looks(sOut, 'A').Last().Split('\n').Where(l => l.StartsWith("m_Enemy(Clone)")).ToArray();
+		Assert.StartsWith("FortCapture", Looks(sOut, 'B').Last());
+		Assert.NotEmpty(host);
+		Assert.Equal(host, Looks(sOut, 'B').Last().Split('\n').Where(l => l.StartsWith("m_Enemy(Clone)")));
 	}
 
 	[LanFact]
