@@ -137,8 +137,8 @@ public class OnlineTests
 	public void AnOnlineFortCaptureShowsTheSameDefendersOnBoth()
 	{
 		// Ohio's army merges into Illinois (the host confirms alone); Tennessee's, the joined player's, enters Ohio's station.
-		string sOut = Pair(Side(QUIET_HOST + ";frames 600;tap 612 564;frames 10;tap 412 564;frames 30;at 16;frames 10;press m_PopupButton;frames 30;at 18;frames 30;press m_SkipButton;at 19;frames 900;at 27;frames 30;at 29;frames 300;at 31;frames 30;at 33;frames 30;at 35;frames 10;press m_OkButton;at 36;frames 60;look;at 40"),
-			Side(MAP_JOIN + ";at 26;frames 10;tap 612 384;frames 15;at 28;tap 612 564;frames 5;at 31;frames 30;at 32;frames 30;press m_OkButton;at 34;frames 30;at 36;frames 30;at 37;frames 10;look"));
+		string sOut = Pair(Side(QUIET_HOST + ";frames 600;tap 612 564;frames 10;tap 412 564;frames 30;at 17;frames 10;press m_PopupButton;frames 30;at 20;frames 30;press m_SkipButton;at 21;frames 900;at 30;frames 30;at 32;frames 300;at 34;frames 30;at 36;frames 30;at 38;frames 10;press m_OkButton;at 39;frames 60;look;at 43"),
+			Side(MAP_JOIN + ";at 28;frames 10;tap 612 384;frames 15;at 30;tap 612 564;frames 5;at 34;frames 30;at 35;frames 30;press m_OkButton;at 37;frames 30;at 39;frames 30;at 40;frames 10;look"));
 
 		string[] host = Looks(sOut, 'A').Last().Split('\n').Where(l => l.StartsWith("m_Enemy(Clone)")).ToArray();
 		Assert.StartsWith("FortCapture", Looks(sOut, 'B').Last());
