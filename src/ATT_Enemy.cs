@@ -201,9 +201,7 @@ public class ATT_Enemy : Enemy
 		ATT_Engine eng = ATT_Engine.Instance;
 		if (eng.m_NetBehavior == NetworkBehavior.Server && !bInit && m_wagon != null)
 		{
-			// The wagon number is mirrored (count minus number) for the network message, unlike in
-			// ChangeWagon.
-			eng.m_NetInterface.ChangeEnemyPosition (m_nId, eng.GetWagonCount()-m_wagon.GetNumWagon(), nNumPlacement, true);
+			eng.m_NetInterface.ChangeEnemyPosition (m_nId, m_wagon.GetNumWagon(), nNumPlacement, true);
 		}
 	}
 
