@@ -53,6 +53,11 @@ public static class Program
 			case "button":
 				StandIn.SetButton(args[1], true, true, false);
 				StandIn.Frame();
+				for (int i = args.Length > 2 ? Mathf.CeilToInt(F(args[2]) * 30) : 0; i > 1; i--)
+				{
+					StandIn.SetButton(args[1], false, true, false);
+					StandIn.Frame();
+				}
 				StandIn.SetButton(args[1], false, false, true);
 				StandIn.Frame();
 				return true;
