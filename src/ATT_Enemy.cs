@@ -232,7 +232,6 @@ public class ATT_Enemy : Enemy
 		
 		SetInitialPosition (nNumEmplacement);
 		m_fInitialTime = Time.time;
-		SetPosX (GetX( ));
 
 		
 		

@@ -34,6 +34,17 @@ public class NetworkAttInterface : MonoBehaviour
 		m_Att.InitAtt();
 	}
 
+	public void SetPause(bool bPause)
+	{
+		networkView.RPC("SetPauseRPC", RPCMode.OthersBuffered, bPause);
+	}
+
+	[RPC]
+	void SetPauseRPC(bool bPause)
+	{
+		m_Att.SetPause(bPause);
+	}
+
 	public void ChangeEnemyPosition(int nId, int nNumWagon, int nNumPlacement, bool bChangeWagon)
 	{
 		networkView.RPC("ChangeEnemyPositionRPC", RPCMode.OthersBuffered, nId, nNumWagon, nNumPlacement, bChangeWagon);
