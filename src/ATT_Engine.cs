@@ -161,7 +161,13 @@ public class ATT_Engine : Engine
 		m_Player.SetOnRunDelegate(OnRun);
 		ShowSprites(m_HeartArray, nHeartLifeCount);
 
-		if (bAttackerIA)
+		// Online, the runner is played on the side of the player who attacks; the other side's
+		// runner only mirrors it.
+		bool bRemote = m_NetBehavior == NetworkBehavior.Server ? pGame.GetArmyController(attacker) == ControllerMode.Ctrl_Online
+			: m_NetBehavior == NetworkBehavior.Client && attacker == pContext.m_NetInfo.GetServerSide();
+		if (bRemote)
+			m_attackerCtrl = new ATT_PlayerActions(m_Player);
+		else if (bAttackerIA && m_NetBehavior == NetworkBehavior.None)
 			m_attackerCtrl = new ATT_PlayerAIController(m_Player);
 		else
 			m_attackerCtrl = new ATT_PlayerHumanController(m_Player);
@@ -300,7 +306,8 @@ public class ATT_Engine : Engine
 	/// </summary>
 	void OnObstacle(ATT_Obstacle.OBSTACLE_TYPE type)
 	{
-		if (m_State != GAME_STATE.GS_PLAY || (m_nObstacleId >= 0 && m_bObstacleHitArray[m_nObstacleId]))
+		// Online, the server's hits go to the client.
+		if (m_State != GAME_STATE.GS_PLAY || m_NetBehavior == NetworkBehavior.Client || (m_nObstacleId >= 0 && m_bObstacleHitArray[m_nObstacleId]))
 			return;
 
 		ATT_PlayerActions.PLAYER_ACTION hit = ATT_PlayerActions.PLAYER_ACTION.PA_NONE;
@@ -331,7 +338,8 @@ public class ATT_Engine : Engine
 			return;
 		if (m_nObstacleId >= 0)
 			m_bObstacleHitArray[m_nObstacleId] = true;
-		m_attackerCtrl.Action(hit);
+		if (m_attackerCtrl.Action(hit) && m_NetBehavior == NetworkBehavior.Server)
+			m_NetInterface.SetPlayerAction((int)hit, Vector2.zero);
 	}
 
 	// The runner drops to the train's pace while hit, and gets its speed back when it runs again.
@@ -376,11 +384,14 @@ public class ATT_Engine : Engine
 	}
 
 	/// <summary>
-	/// A shot of the runner: the first enemy whose shape holds the position is hit.
+	/// A shot of the runner: the first enemy whose shape holds the position is hit (on the
+	/// server online, which sends the hit).
 	/// </summary>
 	public void ResolveShot(Vector2 v2Pos)
 	{
 		PlaySfx(SFX_TYPE.SFX_SHOOT);
+		if (m_NetBehavior == NetworkBehavior.Client)
+			return;
 		ATT_EnemyActions enemy = m_EnemyCtrl.GetEnemyAt(v2Pos);
 		if (enemy != null)
 		{

@@ -228,6 +228,14 @@ public class CAP_Engine : Engine
 		SetPause(false);
 	}
 
+	// Online, the client's help has no action of its own: the server's pause goes to it.
+	public override void SetPause(bool bPause)
+	{
+		base.SetPause(bPause);
+		if (m_NetBehavior == NetworkBehavior.Server)
+			m_NetInterface.SetPause(bPause);
+	}
+
 	void OnDestroy()
 	{
 		if (m_EnemyCtrl != null)

@@ -2,7 +2,8 @@ using UnityEngine;
 
 /// <summary>
 /// Relays events of the ATT_Engine mini-game to the other peer (the server sends, the client
-/// applies); offline it is not created. Modelled on NetworkCapInterface.
+/// applies; the runner's actions go from the side that plays it); offline it is not created.
+/// Modelled on NetworkCapInterface.
 /// </summary>
 public class NetworkAttInterface : MonoBehaviour
 {
@@ -43,6 +44,19 @@ public class NetworkAttInterface : MonoBehaviour
 	void SetPauseRPC(bool bPause)
 	{
 		m_Att.SetPause(bPause);
+	}
+
+	// A Vector2 goes as a Vector3, as NetworkCapInterface sends the shots.
+	public void SetPlayerAction(int nAction, Vector2 v2ShootPos)
+	{
+		networkView.RPC("SetPlayerActionRPC", RPCMode.OthersBuffered, nAction, new Vector3(v2ShootPos.x, v2ShootPos.y, 0));
+	}
+
+	[RPC]
+	void SetPlayerActionRPC(int nAction, Vector3 v3ShootPos)
+	{
+		m_Att.m_attackerCtrl.ShootAtPosition(v3ShootPos);
+		m_Att.m_attackerCtrl.Action((ATT_PlayerActions.PLAYER_ACTION)nAction);
 	}
 
 	public void ChangeEnemyPosition(int nId, int nNumWagon, int nNumPlacement, bool bChangeWagon)
