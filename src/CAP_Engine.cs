@@ -168,7 +168,17 @@ public class CAP_Engine : Engine
 
 		// A computer or remote attacker only plays its animations; offline, a human defender
 		// shoots only when the computer has the attacker, as in the battle.
-		bool bAttackerHuman = IsLocalHuman(pGame.GetArmyController(attacker));
+		ControllerMode attMode = pGame.GetArmyController(attacker);
+		ControllerMode defMode = pGame.GetArmyController(defender);
+		if (m_NetBehavior == NetworkBehavior.Client)
+		{
+			// The client's own settings don't hold the online game: its player has the side the
+			// server has not.
+			bool bServerAttacks = attacker == pGame.gameContext.m_NetInfo.GetServerSide();
+			attMode = bServerAttacks ? ControllerMode.Ctrl_Online : ControllerMode.Ctrl_Touch;
+			defMode = bServerAttacks ? ControllerMode.Ctrl_Touch : ControllerMode.Ctrl_Online;
+		}
+		bool bAttackerHuman = IsLocalHuman(attMode);
 		if (bAttackerHuman)
 			m_PlayerCtrl = new CAP_PlayerHumanController(m_Player, m_HideButton, m_GaugeSlider, true);
 		else
@@ -176,7 +186,7 @@ public class CAP_Engine : Engine
 		m_PlayerCtrl.SetPlayerShootDelegate(OnPlayerShoot);
 		m_PlayerCtrl.SetPlayerHitDelegate(OnPlayerHit);
 
-		if (!bAttackerHuman && IsLocalHuman(pGame.GetArmyController(defender)))
+		if (!bAttackerHuman && IsLocalHuman(defMode))
 		{
 			m_DefenderCtrl = new CAP_PlayerHumanController(m_Player, m_HideButton, m_GaugeSlider, true);
 			m_DefenderCtrl.SetDefender(true);
