@@ -47,6 +47,7 @@ public static class HostScreen
 
 	public static bool Press(string sName)
 	{
+		StandIn.StartPending();
 		GameObject go = GameObject.Find(sName);
 		UIButton btn = go != null && OnScreen(go) ? go.GetComponent<UIButton>() : null;
 		if (btn == null) return false;

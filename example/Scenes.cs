@@ -189,5 +189,13 @@ public static partial class Scenes
 		info.WeatherPs = Make<PackedSprite>("WeatherPs", info);
 		info.RenfortPs = Make<PackedSprite>("RenfortPs", info);
 		info.AttackPs = Make<PackedSprite>("AttackPs", info);
+		info.SideInfoArray = new ServerItemList.NetSideInfo[2];
+		for (int i = 0; i < 2; i++)
+		{
+			ServerItemList.NetSideInfo side = info.SideInfoArray[i] = new ServerItemList.NetSideInfo();
+			side.flag = Make<PackedSprite>("flag", info);
+			side.Army = Make<PackedSprite>("Army", info);
+			side.Diff = Make<SpriteText>("Diff", info);
+		}
 	}
 }

@@ -103,7 +103,8 @@ public class ArmyInfo
 }
 
 /// <summary>
-/// One save profile. nDate counts the months of the game from 1; 0 marks an empty slot.
+/// One save profile. nDate counts the months from 1 for January 1861, from the start save's
+/// nStartDate on; 0 marks an empty slot.
 /// </summary>
 public class MapInfo
 {
@@ -112,6 +113,7 @@ public class MapInfo
 	public int nNorthGold;
 	public int nSouthGold;
 	public int nDate;
+	public int nStartDate;
 	public int nMeteoMapId;
 	public bool bIsTrainMove;
 	public ARMY_SIDE nSideTurn;
@@ -177,7 +179,7 @@ public class MapInfo
 
 	public int GetWarTime()
 	{
-		return Mathf.Max(0, nDate - 1);
+		return Mathf.Max(0, nDate - nStartDate);
 	}
 
 	public void SetHelpMask(int nMask)
@@ -248,7 +250,7 @@ public class MapInfo
 			switch (xr.Name.ToUpper())
 			{
 			case "MAPSAVE":
-				nDate = int.Parse(xr.GetAttribute("date"));
+				nDate = nStartDate = int.Parse(xr.GetAttribute("date"));
 				nSideTurn = (ARMY_SIDE)int.Parse(xr.GetAttribute("sideTurn"));
 				break;
 			case "OCCUPIED":

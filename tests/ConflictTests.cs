@@ -153,8 +153,8 @@ public class ConflictTests
 		Assert.Equal(bEnded, typeof(MapSpec).GetField("m_bIsGameEnded", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(map));
 	}
 
-	// A saved game where North holds only Illinois, no army and the gold of one unit: South takes
-	// Illinois and the game ends.
+	// A saved game in September 1861 where North holds only Illinois, no army and the gold of one
+	// unit: South takes Illinois and the game ends, a speed win five months after the April start.
 	[Fact]
 	public void TakingASidesLastMeansEndsTheGameAndEndingFollows()
 	{
@@ -164,6 +164,7 @@ public class ConflictTests
 		foreach (int n in new[] { 0, 2, 3, 5 }) Game.SetCountrySide(n, S);
 		Info.nNorthGold = 5;
 		Info.nSideTurn = S;
+		Info.nDate = 9;
 		Game.Save(true);
 		Host.StartTitle();
 		Host.Press("m_playBtn");
@@ -173,6 +174,7 @@ public class ConflictTests
 		Assert.Equal("Ending", StandIn.LoadedScene);
 		Assert.True(Game.gameContext.m_EndInfo.bIsWin);
 		Assert.Equal(S, Game.gameContext.m_EndInfo.ArmySide);
+		Assert.True(Game.saveData.m_AchievementInfo.m_ItemArray[(int)GameCenterAchievement.GC_SpeedWin].bUnlocked);
 	}
 	// The end info MapSpec.CheckGameEnded leaves, then the Ending scene on a saved slot.
 	static GameSingleton EndGame(MultiMode mode, bool bWin, int nMonths)

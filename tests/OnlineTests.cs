@@ -77,7 +77,7 @@ public class OnlineTests
 			Side(BROWSE + ";at 3;frames 1;press RefreshBtn;look;at 5;press ShopBtnPrefab(Clone);sleep 1;frames 2;look;press m_PopupButton;look"));
 
 		string[] browser = Looks(sOut, 'B');
-		Assert.Matches("DateLabel text=\"1861\"\nTacticPs anim=1.*\nWeatherPs anim=0.*\nRenfortPs anim=0.*\nAttackPs anim=0.*\nShopBtnPrefab\\(Clone\\) \\[button\\]", browser[0]);
+		Assert.Matches("DateLabel text=\"1861\"\nTacticPs anim=1.*\nWeatherPs anim=0.*\nRenfortPs anim=0.*\nAttackPs anim=0.*\nflag anim=1.*\nArmy anim=4.*\nDiff.*\nflag anim=0.*\nArmy anim=1.*\nDiff.*\nShopBtnPrefab\\(Clone\\) \\[button\\]", browser[0]);
 		Assert.Contains("B| Could not connect to server: ConnectionFailed", sOut);
 		Assert.Contains("InfoPopup(Clone)", browser[1]);
 		Assert.DoesNotContain("InfoPopup(Clone)", browser[2]);

@@ -3,7 +3,7 @@ using Xunit;
 
 public class TitleTests
 {
-	// A save whose profile 1 (slot B) holds a game of 5 months, made by an earlier run.
+	// A save whose profile 1 (slot B) holds a solo game (North against the computer) in June 1861, made by an earlier run.
 	static MNU_Title StartWithSavedSlotB()
 	{
 		Host.NewSaveFolder();
@@ -51,6 +51,10 @@ public class TitleTests
 		Assert.Equal("12/14/2026 10:00:00", title.m_savedateLabel.Text);
 		Assert.True(Shown(title.m_continueBtn));
 		Assert.Equal(1, title.m_GameInfo.TacticPs.CurAnimIndex);
+		// Each side's flag and army: the joining side (South) first, then the host's (North), both Medium.
+		ServerItemList.NetSideInfo[] sides = title.m_GameInfo.SideInfoArray;
+		Assert.True(Shown(sides[0].flag) && Shown(sides[1].Army));
+		Assert.Equal("1 4 0 1", sides[0].flag.CurAnimIndex + " " + sides[0].Army.CurAnimIndex + " " + sides[1].flag.CurAnimIndex + " " + sides[1].Army.CurAnimIndex);
 		Host.Press("m_profile3Btn");
 		Assert.Equal("", title.m_savedateLabel.Text);
 		Assert.False(Shown(title.m_continueBtn));

@@ -301,6 +301,13 @@ namespace UnityEngine
 			return !mb.m_destroyed && mb.enabled && mb.m_awoken && InScene(mb.m_gameObject) && mb.m_gameObject.m_active;
 		}
 
+		// Start of every object that runs and has not started yet.
+		internal static void StartPending()
+		{
+			foreach (MonoBehaviour mb in s_behaviours.ToArray())
+				if (!mb.m_started && Runs(mb)) { mb.m_started = true; Call(mb, "Start", false, null); }
+		}
+
 		internal static void Frame()
 		{
 			s_frame++;
@@ -308,8 +315,7 @@ namespace UnityEngine
 			s_realtime += DeltaTime;
 			Network.RunPendingEvents();
 			MonoBehaviour[] all = s_behaviours.ToArray();
-			foreach (MonoBehaviour mb in all)
-				if (!mb.m_started && Runs(mb)) { mb.m_started = true; Call(mb, "Start", false, null); }
+			StartPending();
 			foreach (MonoBehaviour mb in all)
 				if (mb.m_started && Runs(mb)) Call(mb, "Update", false, null);
 			RunCoroutines();

@@ -49,6 +49,7 @@ namespace UnityEngine
 		public static string LoadedScene { get { return Engine.s_loadedLevel; } }
 
 		public static void Frame() { Engine.Frame(); }
+		public static void StartPending() { Engine.StartPending(); }
 		public static void Frames(int n) { for (int i = 0; i < n; i++) Engine.Frame(); }
 
 		// Input for the next frame.
