@@ -415,7 +415,8 @@ public class Regiment
 
 	/// <summary>
 	/// Walks the units a step of the regiment's speed; a unit the river took is gone. A unit that
-	/// arrived forgets the bridge it was going through.
+	/// arrived forgets the bridge it was going through and takes its final target again, so one at
+	/// a bridge's near gate goes on from where it stands, over the bridge.
 	/// </summary>
 	public void Update(BattleField map)
 	{
@@ -429,7 +430,10 @@ public class Regiment
 			if (bDead)
 				KillUnit(i);
 			else if (m_UnitsArray[i].IsArrive())
+			{
 				m_nBridgeIdArray[i] = -1;
+				m_UnitsArray[i].m_TargetPosition = m_UnitsArray[i].m_AbsoluteTargetPosition;
+			}
 		}
 	}
 

@@ -210,6 +210,20 @@ public class BattleTests
 	}
 
 	[Fact]
+	public void AUnitOfTheEdgeRowGoesOnOverTheBridgeFromItsNearGate()
+	{
+		Battle battle = StartBattle(4, ControllerMode.Ctrl_IA, false, ARMY_SIDE.AS_North, GameDifficulty.GDiff_Easy, true);
+		Army north = Armies(battle)[0];
+		BattleField field = battle.GetBattleField();
+		StandIn.Frames(10);
+		Tap(UnitPos(north, UNIT_TYPE.UType_Cavalry));
+		Tap(new Vector2(288, -264));
+		StandIn.Frames(30 * 12);
+		Units unit = north.GetRegiment(UNIT_TYPE.UType_Cavalry).GetUnit(2);
+		Assert.Equal(RiverSide.RS_Right, field.GetRiverSide(new Vector2(unit.GetPosX(), unit.GetPosY() + unit.m_unit.BottomRight.y)).RSide);
+	}
+
+	[Fact]
 	public void RiverBlocksFeetOffTheBridgesWhichLeadAcrossUntilShelledDown()
 	{
 		Battle battle = StartBattle(3, ControllerMode.Ctrl_IA, false);
