@@ -142,7 +142,7 @@ public class ATT_Engine : Engine
 		}
 
 		float fPlayerPosX = m_Player.GetX();
-		m_EnemyCtrl = new ATT_EnemyAIController(m_EnemyArray, fPlayerPosX);
+		m_EnemyCtrl = m_NetBehavior == NetworkBehavior.Client ? new ATT_EnemyActionsArray(m_EnemyArray, fPlayerPosX) : new ATT_EnemyAIController(m_EnemyArray, fPlayerPosX);
 		m_EnemyCtrl.SetObstacleDelegate(OnObstacle);
 
 		m_bObstacleHitArray = new bool[m_ObstacleArray.Length];

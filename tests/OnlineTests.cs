@@ -140,18 +140,24 @@ public class OnlineTests
 		string sFort = Pair(Side(QUIET_HOST + ";frames 600;tap 612 564;frames 10;tap 412 564;frames 30;at 17;frames 10;press m_PopupButton;frames 30;at 20;frames 30;press m_SkipButton;at 21;frames 900;at 30;frames 30;at 32;frames 300;at 34;frames 30;at 36;frames 30;at 38;frames 10;press m_OkButton;at 39;frames 60;look;at 43"),
 			Side(MAP_JOIN + ";at 28;frames 10;tap 612 384;frames 15;at 30;tap 612 564;frames 5;at 34;frames 30;at 35;frames 30;press m_OkButton;at 37;frames 30;at 39;frames 30;at 40;frames 10;look"));
 		// TrainAttack: Illinois' army leaves for Kansas; Tennessee's goes by Kentucky to Illinois, on North's line, and North's
-		// train meets it. Both look behind the help, before the train moves; both close it, and the joined player's runner jumps.
-		string sTrain = Pair(Side(QUIET_HOST + ";frames 600;tap 412 564;frames 10;tap 212 564;frames 30;at 17;press m_SkipButton;frames 900;at 28;frames 30;at 30;frames 300;at 34;frames 900;press m_SkipButton;frames 900;at 54;frames 30;at 56;frames 300;at 60;frames 900;at 72;frames 10;at 74;frames 10;at 76;look;press m_OkButton;at 79;frames 3;at 84;frames 5;look;at 86"),
-			Side(MAP_JOIN + ";at 26;frames 30;tap 612 384;frames 15;at 28;tap 412 384;frames 5;at 32;frames 30;press m_SkipButton;frames 5;at 52;frames 30;tap 412 384;frames 15;at 54;tap 412 564;frames 5;at 58;frames 30;press m_SkipButton;frames 5;at 67;frames 30;at 70;frames 30;at 73;frames 10;at 75;frames 10;look;at 77;press m_OkButton;frames 3;at 80;frames 3;key Space;frames 2;look"));
+		// train meets it. Both look behind the help, before the train moves; both close it, and the joined player's runner jumps;
+		// the joined player runs on alone, past where the enemies jump, then the host runs until one of its enemies jumps.
+		string sTrain = Pair(Side(QUIET_HOST + ";frames 600;tap 412 564;frames 10;tap 212 564;frames 30;at 17;press m_SkipButton;frames 900;at 28;frames 30;at 30;frames 300;at 34;frames 900;press m_SkipButton;frames 900;at 54;frames 30;at 56;frames 300;at 60;frames 900;at 72;frames 10;at 74;frames 10;at 76;look;press m_OkButton;at 79;frames 3;at 84;frames 5;look;at 86;frames 80;look;at 90"),
+			Side(MAP_JOIN + ";at 26;frames 30;tap 612 384;frames 15;at 28;tap 412 384;frames 5;at 32;frames 30;press m_SkipButton;frames 5;at 52;frames 30;tap 412 384;frames 15;at 54;tap 412 564;frames 5;at 58;frames 30;press m_SkipButton;frames 5;at 67;frames 30;at 70;frames 30;at 73;frames 10;at 75;frames 10;look;at 77;press m_OkButton;frames 3;at 80;frames 3;key Space;frames 2;at 82;frames 120;look;at 88;frames 10;look"));
 
-		foreach (var (sOut, sScene, n) in new[] { (sFort, "FortCapture", 1), (sTrain, "TrainAttack", 2) })
+		foreach (var (sOut, sScene, n) in new[] { (sFort, "FortCapture", 1), (sTrain, "TrainAttack", 3) })
 		{
 			string[] host = Looks(sOut, 'A')[^n].Split('\n').Where(l => l.StartsWith("m_Enemy(Clone)")).ToArray();
 			Assert.StartsWith(sScene, Looks(sOut, 'B')[^n]);
 			Assert.NotEmpty(host);
 			Assert.Equal(host, Looks(sOut, 'B')[^n].Split('\n').Where(l => l.StartsWith("m_Enemy(Clone)")));
 		}
-		Assert.Contains("m_Player anim=Jump", Looks(sTrain, 'A').Last());	// the joined player's jump, on the host's runner
+		Assert.Contains("m_Player anim=Jump", Looks(sTrain, 'A')[^2]);	// the joined player's jump, on the host's runner
+		Assert.DoesNotContain("m_Enemy(Clone) anim=Jump", Looks(sTrain, 'B')[^2]);	// its enemies wait for the host's
+		string[] hostJump = Looks(sTrain, 'A').Last().Split('\n').Where(l => l.StartsWith("m_Enemy(Clone)")).ToArray();
+		int nJump = Array.FindIndex(hostJump, l => l.Contains("anim=Jump"));
+		Assert.True(nJump >= 0);
+		Assert.Contains("anim=Jump", Looks(sTrain, 'B').Last().Split('\n').Where(l => l.StartsWith("m_Enemy(Clone)")).ElementAt(nJump));
 	}
 
 	[LanFact]
