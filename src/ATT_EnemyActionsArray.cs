@@ -37,11 +37,6 @@ public class ATT_EnemyActionsArray : EnemyActionsArray
 		return m_actionArray[nId];
 	}
 
-	public int GetCount()
-	{
-		return m_nEnemyCount;
-	}
-
 	public void UpdatePlayer(float fPlayerSpeed, float fPlayerPosY)
 	{
 		for (int i = 0; i < m_nEnemyCount; ++i)

@@ -182,11 +182,6 @@ public class ATT_Engine : Engine
 		}
 	}
 
-	public void OnHelpPress()
-	{
-		SetPause(false);
-	}
-
 	// Online, the client's help has no action of its own: the server's pause goes to it.
 	public override void SetPause(bool bPause)
 	{

@@ -191,11 +191,6 @@ public class CAP_EnemyActionsArray : EnemyActionsArray
 		return m_actionArray[nId];
 	}
 
-	public int GetCount()
-	{
-		return m_nEnemyCount;
-	}
-
 	public int GetAliveCount()
 	{
 		int nCount = 0;

@@ -233,11 +233,6 @@ public class CAP_Engine : Engine
 		m_nEnemyLeft = places.Length;
 	}
 
-	public void OnHelpPress()
-	{
-		SetPause(false);
-	}
-
 	// Online, the client's help has no action of its own: the server's pause goes to it.
 	public override void SetPause(bool bPause)
 	{

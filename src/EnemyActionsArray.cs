@@ -7,6 +7,11 @@ public class EnemyActionsArray
 {
 	protected int m_nEnemyCount;
 
+	public int GetCount()
+	{
+		return m_nEnemyCount;
+	}
+
 	public virtual void Destroy()
 	{
 		m_nEnemyCount = 0;

@@ -62,6 +62,12 @@ public abstract class Engine : MonoBehaviour
 		}
 	}
 
+	// The help closed: the game goes on.
+	public void OnHelpPress()
+	{
+		SetPause(false);
+	}
+
 	protected abstract void OnPause();
 	protected abstract void OnResume();
 
