@@ -118,7 +118,8 @@ public class ATT_Enemy : Enemy
 			// The enemy stays put if its current window is still free.
 			if (initialWindow != null && initialWindow.m_bIsFree)
 			{
-				SetInitialPosition (m_nInitialIdxInWagon, false);
+				SetInitialPosition (m_nInitialIdxInWagon, bInit);
+				base.Appear (false);
 				return m_nInitialIdxInWagon;
 			}
 			else if (initialWindow == null)
@@ -127,9 +128,10 @@ public class ATT_Enemy : Enemy
 				// still show it again in another window.
 				base.Disappear (false);
 			}
-			else
+			else if (!bInit)
 			{
-				// Releases the occupied window so that it counts as free again.
+				// Releases the enemy's own window so that it counts as free again. At Init the
+				// enemy holds no window yet, so a taken one is another enemy's and stays taken.
 				initialWindow.m_bIsFree = true;
 			}
 
@@ -226,11 +228,16 @@ public class ATT_Enemy : Enemy
 	/// </summary>
 	public void ChangeWagon (int nNumNewWagon, int nNumEmplacement, bool bSendNetMsg)
 	{	
+		// The window left behind is free again.
+		ATT_Window oldWindow = m_wagon.GetWindow(m_nInitialIdxInWagon);
+		if (oldWindow != null)
+			oldWindow.m_bIsFree = true;
 		m_wagon = ATT_Engine.Instance.GetWagon(nNumNewWagon);
 		m_fWagonPosX += (nNumNewWagon-m_nInitialNumWagon)*ATT_Engine.WAGON_SIZE_X;
 
 		
-		SetInitialPosition (nNumEmplacement);
+		// No message from here: ChangeWagon sends its own, when bSendNetMsg asks for it.
+		SetInitialPosition (nNumEmplacement, true);
 		m_fInitialTime = Time.time;
 
 		

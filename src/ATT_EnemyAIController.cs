@@ -40,9 +40,11 @@ public class ATT_EnemyAIController : ATT_EnemyActionsArray {
 			ATT_Enemy enemy = m_actionArray[i].m_enemy;
 			if (enemy.IsVisible() && enemy.GetX() < m_fJumpPosXArray[i])
 			{
-				m_actionArray[i].Action (!enemy.IsInWagonWithoutWindows () ? ATT_EnemyActions.ENEMY_ACTION.EA_JUMP : ATT_EnemyActions.ENEMY_ACTION.EA_ROOF_JUMP);
-				// The break limits this to one jump per update, and lower indices get priority.
-				break;
+				// The break limits this to one jump per update, and lower indices get priority;
+				// an enemy whose jump is refused (already jumping, falling or grounded) leaves the
+				// turn to the next one.
+				if (m_actionArray[i].Action (!enemy.IsInWagonWithoutWindows () ? ATT_EnemyActions.ENEMY_ACTION.EA_JUMP : ATT_EnemyActions.ENEMY_ACTION.EA_ROOF_JUMP))
+					break;
 			}
 		}
 	}

@@ -91,7 +91,8 @@ public class ATT_PlayerAIController : ATT_PlayerActions
 
 		float fPauseTime = ATT_Engine.Instance.GetPauseTime();
 		// Shifts the avoidance end time by the pause length so the action isn't cut short on
-		// resume; a zero time stays meaningful only if no avoidance was running.
-		m_fAvoidObstacleTime += fPauseTime;
+		// resume; a zero time, no avoidance running, stays zero.
+		if (m_fAvoidObstacleTime != 0f)
+			m_fAvoidObstacleTime += fPauseTime;
 	}
 }

@@ -223,7 +223,8 @@ public class CAP_PlayerActions : PlayerActions
 				break;
 
 			case PLAYER_ACTION.PA_RELOAD_BEGIN:
-				if (m_action == PLAYER_ACTION.PA_RELOAD_BEGIN || m_action == PLAYER_ACTION.PA_RELOAD_LOOP || m_action == PLAYER_ACTION.PA_RELOAD_END ||
+				if (m_action == PLAYER_ACTION.PA_LOSE ||
+				    m_action == PLAYER_ACTION.PA_RELOAD_BEGIN || m_action == PLAYER_ACTION.PA_RELOAD_LOOP || m_action == PLAYER_ACTION.PA_RELOAD_END ||
 				    false == m_player.ReloadBegin(m_action != PLAYER_ACTION.PA_HIT))
 					return false;
 				

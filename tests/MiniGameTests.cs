@@ -109,6 +109,30 @@ public class MiniGameTests
 		Assert.False(watcher.m_enemy.IsVisible());
 	}
 
+	// An enemy falling or on the ground does not hold back the next one: each jumps as it passes
+	// its own threshold, 60 to 70% of the screen width.
+	[Fact]
+	public void EachEnemyJumpsAtItsThresholdWhileAnotherFalls()
+	{
+		ATT_Engine eng = Train(ControllerMode.Ctrl_P1, 0);
+		ATT_EnemyActionsArray enemies = eng.GetEnemyActions();
+		bool[] bJumped = new bool[enemies.GetCount()];
+		for (int n = 0; n < 150; n++)
+		{
+			StandIn.Frame();
+			for (int i = 0; i < enemies.GetCount(); i++)
+			{
+				ATT_EnemyActions e = enemies.Get(i);
+				if (e.m_action == ATT_EnemyActions.ENEMY_ACTION.EA_JUMP && !bJumped[i])
+				{
+					bJumped[i] = true;
+					Assert.True(e.m_enemy.GetX() > 600f);
+				}
+			}
+		}
+		Assert.True(bJumped[0] && bJumped[1] && bJumped[2]);
+	}
+
 	// Each obstacle reaching the runner: a rock or a crack hits unless it jumps, a tree unless it
 	// crouches, one heart once however long it stays in the zone.
 	[Theory]
@@ -153,10 +177,11 @@ public class MiniGameTests
 		Assert.Equal(SceneFrom.From_Train, GameSingleton.Instance.gameContext.m_FromScene);
 	}
 
+	// With its two SI_LiveUp hearts, as each enemy jumps on it in turn.
 	[Fact]
 	public void ComputerRunnerPlaysByItselfAndRobsTheTrain()
 	{
-		ATT_Engine eng = Train(ControllerMode.Ctrl_IA, 0);
+		ATT_Engine eng = Train(ControllerMode.Ctrl_IA, 0, 2);
 		Assert.IsType<ATT_PlayerAIController>(eng.m_attackerCtrl);
 		Assert.False(eng.IsDefender());
 		StandIn.Frames(30 * 20);
