@@ -148,6 +148,19 @@ public class BattleTests
 		}
 	}
 
+	// The right side's infantry, sent at the left side's, is given a spot from which its fire
+	// segment (range 200, to its left) reaches into the target's zone.
+	[Fact]
+	public void ARightSideRegimentIsSentWithinRangeOfATargetOnItsLeft()
+	{
+		Battle battle = StartBattle(2, ControllerMode.Ctrl_IA, false);
+		Army[] armies = Armies(battle);
+		Rect rTgt = armies[0].GetZoneOfFire(UNIT_TYPE.UType_Infentry);
+		Vector2 vNearest = Vector2.zero;
+		Assert.True(new BattleController().ComputeNearestPositionToShoot(armies[1].GetRegiment(UNIT_TYPE.UType_Infentry), BATTLE_SIDE.BS_Right, rTgt, ref vNearest, battle.GetBattleField(), armies[0].GetRegiment(UNIT_TYPE.UType_Infentry)));
+		Assert.True(vNearest.x > rTgt.xMin && vNearest.x - 200f < rTgt.xMax);
+	}
+
 	[Fact]
 	public void ResolveHitsOnlyEnemyUnitsAndKillsThemAtTheirLastLife()
 	{
