@@ -90,17 +90,16 @@ public class CreditsScript : MonoBehaviour
 			string[] strLines = strText.Split('\n');
 			string strConvertedText = string.Empty;
 			
-			// Skips the first and the last line of the file. An empty line in between throws at
-			// [0].
+			// Skips the first and the last line of the file; an empty line in between stays empty.
 			for (int i = 1; i < strLines.Length - 1; i++)
 			{
 				// '#' lines get an orange heading and '%' lines a cyan one; the marker is dropped
 				// and the colour is reset to white.
-				if (strLines[i][0] == '#')
+				if (strLines[i].StartsWith("#"))
 				{
 					strConvertedText += new Color(1.0f, 0.4f, 0.1f) + strLines[i].Substring(1) + Color.white + '\n';
 				}
-				else if (strLines[i][0] == '%')
+				else if (strLines[i].StartsWith("%"))
 				{
 					strConvertedText += new Color(0.0f, 1.0f, 1.0f) + strLines[i].Substring(1) + Color.white + '\n';
 				}

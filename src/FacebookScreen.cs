@@ -140,7 +140,7 @@ public class FacebookScreen : MonoBehaviour
 				if ( cam.targetTexture == null )
 				{
 					cam.targetTexture = m_txGameScreen;
-					cam.rect = new Rect(0.0f, 0.0f, m_fWidth, m_fHeight);
+					cam.rect = new Rect(0.0f, 0.0f, 1.0f, 1.0f);
 					cam.transform.localScale = new Vector3(xRatio, 1, 1);
 
 					SpriteRoot[] srs = cam.GetComponentsInChildren<SpriteRoot>(true);

@@ -473,6 +473,7 @@ private const MultiMode MaxMultiModeAvailable = MultiMode.Online;
 
       if( m_bIsOnlineGame == true )
       {
+         m_nHelpPopupReturnMask = 0;
          m_nPopupPressCount = 0;
          // With bOnlyOwner, only one press is awaited. The player who does not own the popup has
          // its button disabled below so it cannot add a press.
@@ -605,9 +606,7 @@ private const MultiMode MaxMultiModeAvailable = MultiMode.Online;
       // owner may answer and 2 when both players must.
       if (m_nPopupPressCount >= m_nPopupPressToDo)
       {
-         // An info popup shown through ShowInfoTextWithOwnerAndDifferentTextForClient does not
-         // clear the return mask when it opens. A refusal left over from an earlier popup can
-         // therefore turn this result into a cancel.
+         // Each popup clears the return mask when it opens, so only its own refusals count.
          infoPopup.PlayPressAction(m_nHelpPopupReturnMask == 0);
       }
    }
@@ -743,7 +742,7 @@ private const MultiMode MaxMultiModeAvailable = MultiMode.Online;
       {
          m_nPopupPressCount = 0;
          m_nPopupPressToDo = 2;
-
+         m_nHelpPopupReturnMask = 0;
          
          // Network !
          if( m_UDPServer.IsServer() == true )

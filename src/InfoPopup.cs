@@ -144,6 +144,7 @@ public class InfoPopup : MonoBehaviour
                 {
 					Vector3 vNewSize = m_PanelSkin.GetSize();
 					
+					vNewSize.x = fNewWidth;
 					vNewSize.y = fSizeY;
 					
 					m_PanelSkin.SetSize(vNewSize);

@@ -26,6 +26,7 @@ public class FacebookTests : IDisposable
 		Assert.Equal(960, cam.targetTexture.width);
 		Assert.Same(cam.targetTexture, GameObject.Find("RenderPlane").renderer.material.mainTexture);
 		Assert.Equal(384.0, cam.orthographicSize, 3);
+		Assert.Equal(new Rect(0, 0, 1, 1), cam.rect);	// the whole texture
 		Assert.Null(fbCam.targetTexture);
 		Assert.Contains(fbCam, UIManager.instance.uiCameras);
 

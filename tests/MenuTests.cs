@@ -99,6 +99,20 @@ public class MenuTests
 		}
 	}
 
+	// An empty line between entries, a common separator, stays in the credits.
+	[Fact]
+	public void CreditsKeepAnEmptyLineBetweenEntries()
+	{
+		Host.NewSaveFolder();
+		Host.StartTitle();
+		StandIn.RegisterResource("Texts/Credits_UK", new TextAsset("CREDITS\n#Music\nAnn\n\n%Art\nBob\nEND"));
+		Host.Press("m_optionsBtn");
+		StandIn.Frame();
+
+		Assert.Equal(new Color(1.0f, 0.4f, 0.1f) + "Music" + Color.white + "\nAnn\n\n" + new Color(0.0f, 1.0f, 1.0f) + "Art" + Color.white + "\nBob\n",
+			GameObject.Find("creditsText").GetComponent<SpriteText>().Text);
+	}
+
 	[Fact]
 	public void OptionsOpenedFromTheMapReturnToTheMap()
 	{

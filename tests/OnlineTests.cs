@@ -221,6 +221,16 @@ public class OnlineTests
 		Host.Press("m_PopupButton");
 		gs.m_NetLvlLoad.AddOnePopupPressRPC(false);
 		Assert.Equal(new[] { 2, 1 }, new[] { nDone, nRefused });
+
+		// A refusal counts for its own popup only.
+		gs.ShowInfoText(true, () => nDone++, "owner", false, true, true);
+		Host.Press("m_PopupButton");
+		gs.ShowYesNoPopup(true, "both", () => nDone++, () => nRefused++, false, false, true);
+		gs.m_NetLvlLoad.AddOnePopupPressRPC(false);
+		gs.ShowYesNoPopup(true, "both", () => nDone++, () => nRefused++, false);
+		Host.Press("m_PopupButton");
+		gs.m_NetLvlLoad.AddOnePopupPressRPC(true);
+		Assert.Equal(new[] { 4, 1 }, new[] { nDone, nRefused });
 	}
 
 	[Fact]
