@@ -27,6 +27,7 @@ public class UDPConnection : MonoBehaviour
     string server_name = string.Empty;
 
     private AvailableServer[] m_AvailableServers = new AvailableServer[0];
+    private object m_ServersLock = new object();
 
     private bool m_bAbordConnection = true;
 
@@ -55,7 +56,10 @@ public class UDPConnection : MonoBehaviour
 	{
         if (client != null)
         {
-            CleanAbortServer();
+            lock (m_ServersLock)
+            {
+                CleanAbortServer();
+            }
         }
 
 	}
@@ -155,9 +159,17 @@ public class UDPConnection : MonoBehaviour
                 ASCIIEncoding enc = new ASCIIEncoding();
                 string str = enc.GetString(data);
 
-                ServerInfo newInfo = ServerInfo.DecodeString(str);
-                
-                UpdateAvailableServers(newInfo);
+                ServerInfo newInfo = null;
+                try
+                {
+                    newInfo = ServerInfo.DecodeString(str);
+                }
+                catch { }
+
+                lock (m_ServersLock)
+                {
+                    UpdateAvailableServers(newInfo);
+                }
             }
         }
         catch { }
@@ -285,7 +297,10 @@ public class UDPConnection : MonoBehaviour
 
     public AvailableServer[] GetAvailableServer()
     {
-        return m_AvailableServers;
+        lock (m_ServersLock)
+        {
+            return m_AvailableServers;
+        }
     }
     public bool IsPlayerConnected()
     {

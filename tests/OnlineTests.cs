@@ -84,6 +84,15 @@ public class OnlineTests
 		Assert.Contains("RefreshBtn [button]", browser[2]);
 	}
 
+	[LanFact]
+	public void AnUndecodableAnnounceLeavesTheBrowserListening()
+	{
+		string sOut = Pair("sleep 5; printf '10.77.0.9;true;x;1;2;3;true' > /dev/udp/10.77.0.2/6767; " + Side(HOST + ";at 8"),
+			Side(BROWSE + ";at 9;frames 1;press RefreshBtn;look"));
+
+		Assert.Contains("ShopBtnPrefab(Clone)", Looks(sOut, 'B')[0]);
+	}
+
 	// Both players on the new game's map, the help popup closed by both; then the intro popup, pressed by each in turn.
 	const string MAP_HOST = HOST + ";at 4;frames 2;at 5;frames 30;at 7;frames 10;press m_OkButton;at 9;frames 10;at 11;press m_PopupButton;at 13;frames 90";
 	const string MAP_JOIN = BROWSE + ";at 3;frames 1;press RefreshBtn;press ShopBtnPrefab(Clone);at 4;frames 2;at 5;frames 30;at 7;frames 10;press m_OkButton;at 9;frames 10;at 11;frames 10;look;press m_PopupButton;at 13;frames 10";
