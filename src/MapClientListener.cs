@@ -76,9 +76,8 @@ public class MapClientListener : MonoBehaviour
         if( !GameSingleton.Instance.m_bIsOnlineGame)
             return;
 
-        // Buffered RPCs are replayed to players joining later; Vector2 is widened to Vector3 for
-        // the RPC.
-        this.networkView.RPC("SendPressAndPosRPC",RPCMode.OthersBuffered, bPress, (Vector3)vPos);
+        // Vector2 is widened to Vector3 for the RPC.
+        this.networkView.RPC("SendPressAndPosRPC",RPCMode.Others, bPress, (Vector3)vPos);
     }
 
     [RPC]
@@ -102,7 +101,7 @@ public class MapClientListener : MonoBehaviour
         if( !GameSingleton.Instance.m_bIsOnlineGame)
             return;
 
-        this.networkView.RPC("SendPinchValueRPC", RPCMode.OthersBuffered, (Vector3)vMove, fZoom);
+        this.networkView.RPC("SendPinchValueRPC", RPCMode.Others, (Vector3)vMove, fZoom);
     }
 
     [RPC]
