@@ -2331,7 +2331,7 @@ public class MapSpec : MonoBehaviour {
 				bCountInfo = false;
 				nCount = Game.GetBonusCount(m_TurnSide, Si);
 				strInfo = (bIsNotMiniGame ? "str_buy_gunspeedTactic" : "str_buy_gunspeed")+"#%TIME%;"+nCount;
-				strInfoClient = (bIsNotMiniGame ? "str_buy_gunspeedTactic_opp" : "str_buy_gunspeedTactic_opp")+"#%TIME%;"+nCount;
+				strInfoClient = (bIsNotMiniGame ? "str_buy_gunspeedTactic_opp" : "str_buy_gunspeed_opp")+"#%TIME%;"+nCount;
 				break;
 			case ShopItemList.SI_LiveUp:
 				bCountInfo = false;
