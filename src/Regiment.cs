@@ -224,10 +224,10 @@ public class Regiment
 	{
 		Vector2 vCenter = ComputeRegCenter();
 		int nMask = 0;
-		nMask |= vCenter.x < GetUnitMaxX() ? 1 : 0;
-		nMask |= vCenter.x > GetUnitMinX() ? 2 : 0;
-		nMask |= vCenter.y < GetUnitMaxY() ? 4 : 0;
-		nMask |= vCenter.y > GetUnitMinY() ? 8 : 0;
+		nMask |= vCenter.x < GetUnitMaxX() ? (int)BITMASK.BM_Right : 0;
+		nMask |= vCenter.x > GetUnitMinX() ? (int)BITMASK.BM_Left : 0;
+		nMask |= vCenter.y < GetUnitMaxY() ? (int)BITMASK.BM_Up : 0;
+		nMask |= vCenter.y > GetUnitMinY() ? (int)BITMASK.BM_Down : 0;
 
 		BattleField map = m_Battle.GetBattleField();
 		float fStep = m_UnitInfo.fUnitSpeed * Time.deltaTime;
@@ -255,8 +255,8 @@ public class Regiment
 		nMask &= CanMove() | 16;
 		float fStep = m_UnitInfo.fUnitSpeed * Time.deltaTime;
 		Vector2 vDir = Vector2.zero;
-		vDir.x = ((nMask & 1) != 0 ? 1 : 0) - ((nMask & 2) != 0 ? 1 : 0);
-		vDir.y = ((nMask & 4) != 0 ? 1 : 0) - ((nMask & 8) != 0 ? 1 : 0);
+		vDir.x = ((nMask & (int)BITMASK.BM_Right) != 0 ? 1 : 0) - ((nMask & (int)BITMASK.BM_Left) != 0 ? 1 : 0);
+		vDir.y = ((nMask & (int)BITMASK.BM_Up) != 0 ? 1 : 0) - ((nMask & (int)BITMASK.BM_Down) != 0 ? 1 : 0);
 		SetCharge((nMask & 16) != 0);
 		for (int i = 0; i < m_UnitsArray.Length; ++i)
 		{
