@@ -21,9 +21,9 @@ public class MultiClickInfo
 			{
 				GameSingleton gs = GameSingleton.Instance;
 				bool bClient = bIsMe == gs.m_bClientGame;
-				bool bLocalNorth = gs.gameContext.m_NetInfo.GetServerSide() == ARMY_SIDE.AS_North;
+				bool bServerNorth = gs.gameContext.m_NetInfo.GetServerSide() == ARMY_SIDE.AS_North;
 
-				TooglePs.PlayAnim(bClient != bLocalNorth ? 0 : 1);
+				TooglePs.PlayAnim(bClient != bServerNorth ? 0 : 1);
 			}
 		}
 	}
