@@ -129,9 +129,9 @@ public class Army
 	public ArmyRegimentInfo GetSurvivor()
 	{
 		ArmyRegimentInfo Survivor = new ArmyRegimentInfo();
-		Survivor.nInf = m_RegimentArray[0] != null ? m_RegimentArray[0].GetAliveCount() : 0;
-		Survivor.nArt = m_RegimentArray[1] != null ? m_RegimentArray[1].GetAliveCount() : 0;
-		Survivor.nCav = m_RegimentArray[2] != null ? m_RegimentArray[2].GetAliveCount() : 0;
+		Survivor.nInf = m_RegimentArray[(int)UNIT_TYPE.UType_Infentry] != null ? m_RegimentArray[(int)UNIT_TYPE.UType_Infentry].GetAliveCount() : 0;
+		Survivor.nArt = m_RegimentArray[(int)UNIT_TYPE.UType_Artillry] != null ? m_RegimentArray[(int)UNIT_TYPE.UType_Artillry].GetAliveCount() : 0;
+		Survivor.nCav = m_RegimentArray[(int)UNIT_TYPE.UType_Cavalry] != null ? m_RegimentArray[(int)UNIT_TYPE.UType_Cavalry].GetAliveCount() : 0;
 		return Survivor;
 	}
 
