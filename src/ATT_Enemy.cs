@@ -135,7 +135,7 @@ public class ATT_Enemy : Enemy
 				initialWindow.m_bIsFree = true;
 			}
 
-			int [] a_randomWindows = new int[(int)nWindowCount];
+			int [] a_randomWindows = new int[nWindowCount];
 			for (int i = 0; i < nWindowCount; ++i)
 			{
 				a_randomWindows[i] = i;
