@@ -111,7 +111,7 @@ public class CAP_Player : Player
 
 				m_sprites.PlayAnim("Hide");
 
-				CAP_Engine.Instance.PlaySfx(5);
+				CAP_Engine.Instance.PlaySfx(CAP_Engine.SFX_HIDE);
 
 				SendClientAction(CapPlayerAction.Hide, bForceAnim, bIsMyOwnDecision);
 				
@@ -138,7 +138,7 @@ public class CAP_Player : Player
 
 				m_sprites.PlayAnim("Show");
 
-				CAP_Engine.Instance.PlaySfx(4);
+				CAP_Engine.Instance.PlaySfx(CAP_Engine.SFX_SHOW);
 
 				SendClientAction(CapPlayerAction.Show, bForceAnim, bIsMyOwnDecision);
 				

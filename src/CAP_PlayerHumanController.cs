@@ -63,7 +63,7 @@ public class CAP_PlayerHumanController : CAP_PlayerActions
 					if (m_nOldHideButtonState != UIButton.CONTROL_STATE.ACTIVE || (m_action != PLAYER_ACTION.PA_HIDE && m_bHasReleasedButton))
 						if (m_action != PLAYER_ACTION.PA_HIT)
 						{
-							CAP_Engine.Instance.PlaySfx(2);
+							CAP_Engine.Instance.PlaySfx(CAP_Engine.SFX_HIDE_BUTTON);
 							Action(PLAYER_ACTION.PA_HIDE);
 						}
 					bShowNopCursor = false;
@@ -153,7 +153,7 @@ public class CAP_PlayerHumanController : CAP_PlayerActions
 			Action(PLAYER_ACTION.PA_SHOW);
 			m_bHasReleasedKey = false;
 			m_bHasReleasedButton = false;
-			CAP_Engine.Instance.PlaySfx(3);
+			CAP_Engine.Instance.PlaySfx(CAP_Engine.SFX_GAUGE_EMPTY);
 		}
 
 		CAP_Engine.Instance.ShowNopCursor = bShowNopCursor;
