@@ -126,11 +126,11 @@ public class CAP_PlayerActions : PlayerActions
 			// The defender never fires from here and shoots through TryShoot instead.
 			if (m_playerShootCbk != null && false == m_bIsDefender)
             {
-				CAP_Engine cc = CAP_Engine.Instance;
+				CAP_Engine eng = CAP_Engine.Instance;
 				
 				// A client tells the other side about the shot before applying it locally.
-				if (cc.m_NetBehavior == NetworkBehavior.Client)
-					cc.m_NetInterface.ShootAtPosition(m_v2ShootPos, m_bIsDefender);
+				if (eng.m_NetBehavior == NetworkBehavior.Client)
+					eng.m_NetInterface.ShootAtPosition(m_v2ShootPos, m_bIsDefender);
 				
 				m_playerShootCbk(m_v2ShootPos, m_bIsDefender, true);
 			}
@@ -145,10 +145,10 @@ public class CAP_PlayerActions : PlayerActions
 	{
 		if (m_playerShootCbk != null)
 		{
-			CAP_Engine cc = CAP_Engine.Instance;
+			CAP_Engine eng = CAP_Engine.Instance;
 
-			if (cc.m_NetBehavior == NetworkBehavior.Client)
-				cc.m_NetInterface.ShootAtPosition(m_v2ShootPos, m_bIsDefender);
+			if (eng.m_NetBehavior == NetworkBehavior.Client)
+				eng.m_NetInterface.ShootAtPosition(m_v2ShootPos, m_bIsDefender);
 
 			m_playerShootCbk(m_v2ShootPos, m_bIsDefender, true);
 		}
@@ -272,11 +272,11 @@ public class CAP_PlayerActions : PlayerActions
 
     public void SendNetworkAction(PLAYER_ACTION action, bool bIsMyOwnDecision)
     {
-        CAP_Engine cc = CAP_Engine.Instance;
+        CAP_Engine eng = CAP_Engine.Instance;
         
         // Remote-driven actions and offline play send nothing.
-        if (bIsMyOwnDecision && cc.m_NetBehavior != NetworkBehavior.None)
-            cc.m_NetInterface.SetNetworkPlayerAction((int)action);
+        if (bIsMyOwnDecision && eng.m_NetBehavior != NetworkBehavior.None)
+            eng.m_NetInterface.SetNetworkPlayerAction((int)action);
     }
 	
 	public void	SetPlayerShootDelegate(CAP_Engine.PlayerShootDelegate cbk)
