@@ -44,7 +44,6 @@ public class EnemyActions
         }
         // Moving the start time forward by the pause length keeps paused time out of elapsed
         // action time.
-        float delta = Engine.Instance.GetPauseTime();
-        m_fActionStartTime += delta;
+        m_fActionStartTime += Engine.Instance.GetPauseTime();
     }
 }
