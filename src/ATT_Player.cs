@@ -21,10 +21,10 @@ public class ATT_Player : Player
 	private float			m_fInitialPosY = 0f;
 
 	// Stumble
-	protected	ATT_Engine.StumbleDelegate	m_onStumbleCkb	= null;
-	protected	ATT_Engine.TreeDelegate		m_onTreeCkb		= null;
-	protected	ATT_Engine.FallDelegate		m_onFallCkb		= null;
-	protected	ATT_Engine.RunDelegate		m_onRunCkb		= null;
+	protected	ATT_Engine.StumbleDelegate	m_onStumbleCbk	= null;
+	protected	ATT_Engine.TreeDelegate		m_onTreeCbk		= null;
+	protected	ATT_Engine.FallDelegate		m_onFallCbk		= null;
+	protected	ATT_Engine.RunDelegate		m_onRunCbk		= null;
 
 	/// <summary>
 	/// Expects a SuperSprite on the same object; without one only the life count and shoot delay
@@ -56,17 +56,17 @@ public class ATT_Player : Player
 	public	void	Destroy()
 	{
 		m_spritesArray = null;
-		m_onStumbleCkb = null;
-		m_onTreeCkb = null;
-		m_onFallCkb = null;
-		m_onRunCkb = null;
+		m_onStumbleCbk = null;
+		m_onTreeCbk = null;
+		m_onFallCbk = null;
+		m_onRunCbk = null;
 	}
 
 	// Callback setter
-	public	void	SetOnStumbleDelegate(ATT_Engine.StumbleDelegate cbk)	{ m_onStumbleCkb = cbk; }
-	public	void	SetOnTreeDelegate(ATT_Engine.TreeDelegate cbk)			{ m_onTreeCkb = cbk; }
-	public	void	SetOnFallDelegate(ATT_Engine.FallDelegate cbk)			{ m_onFallCkb = cbk; }
-	public	void	SetOnRunDelegate(ATT_Engine.RunDelegate cbk)			{ m_onRunCkb = cbk; }
+	public	void	SetOnStumbleDelegate(ATT_Engine.StumbleDelegate cbk)	{ m_onStumbleCbk = cbk; }
+	public	void	SetOnTreeDelegate(ATT_Engine.TreeDelegate cbk)			{ m_onTreeCbk = cbk; }
+	public	void	SetOnFallDelegate(ATT_Engine.FallDelegate cbk)			{ m_onFallCbk = cbk; }
+	public	void	SetOnRunDelegate(ATT_Engine.RunDelegate cbk)			{ m_onRunCbk = cbk; }
 
 	public			float	GetX()											{ return this.transform.localPosition.x	+ Tools.GetSuperCameraScreenWidth() * 0.5f; }
 	public			float	GetY()											{ return this.transform.localPosition.y	+ Tools.GetSuperCameraScreenHeight() * 0.5f; }
@@ -87,8 +87,8 @@ public class ATT_Player : Player
 				if (bForceAnim)
 					m_sprites.StopAnim();
 				m_sprites.PlayAnim("Run");
-				if (m_onRunCkb != null)
-					m_onRunCkb.Invoke ();
+				if (m_onRunCbk != null)
+					m_onRunCbk.Invoke ();
 				return (true);
 			}
 		}
@@ -158,15 +158,15 @@ public class ATT_Player : Player
 															  if (m_sprites != null) { m_sprites.StopAnim(); m_sprites.PlayAnim("HitFall"); }
 															  // Lives may go to zero or below; the fall delegate
 															  // receives the new count and decides what follows.
-															  m_nHeartLifeCount--; if (m_onFallCkb != null) { m_onFallCkb.Invoke(m_nHeartLifeCount); } }
+															  m_nHeartLifeCount--; if (m_onFallCbk != null) { m_onFallCbk.Invoke(m_nHeartLifeCount); } }
 
 	public	void	HitRock()								{ AddOffsetY(0f);
 															  if (m_sprites != null) { m_sprites.StopAnim(); m_sprites.PlayAnim("HitRock"); }
-															  m_nHeartLifeCount--; if (m_onStumbleCkb != null) { m_onStumbleCkb.Invoke(m_nHeartLifeCount); } }
+															  m_nHeartLifeCount--; if (m_onStumbleCbk != null) { m_onStumbleCbk.Invoke(m_nHeartLifeCount); } }
 
 	public	void	HitTree()								{ AddOffsetY(0f);
 															  if (m_sprites != null) { m_sprites.StopAnim(); m_sprites.PlayAnim("HitTree"); }
-															  m_nHeartLifeCount--; if (m_onTreeCkb != null) { m_onTreeCkb.Invoke(m_nHeartLifeCount); } }
+															  m_nHeartLifeCount--; if (m_onTreeCbk != null) { m_onTreeCbk.Invoke(m_nHeartLifeCount); } }
 
 	public	void	Reload()								{ if (m_sprites != null) { m_sprites.StopAnim(); m_sprites.PlayAnim("Reload"); } }
 
