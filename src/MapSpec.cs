@@ -1386,10 +1386,10 @@ public class MapSpec : MonoBehaviour {
 				bool bDestinationHasAlly = (m_MoveInfo.nDestinationInfoMask & DestAllyArmyPresent) != 0;
 				
 				int nStartMapId = m_PlayingArmy.AInfo.nMapId;
-				int nMapIdDel;
+				int nArmyIdDel;
 				// UpdateMapArmy may merge armies and change the playing army's index. It returns
 				// an army to delete, or -1.
-				nMapIdDel = GameSingleton.Instance.saveData.UpdateMapArmy(ref m_PlayingArmy.nId, m_MoveInfo.nTargetMapId, bDestinationHasAlly);
+				nArmyIdDel = GameSingleton.Instance.saveData.UpdateMapArmy(ref m_PlayingArmy.nId, m_MoveInfo.nTargetMapId, bDestinationHasAlly);
 				int PlayArmyId = m_PlayingArmy.nId;
 				ARMY_SIDE ArmySide = m_PlayingArmy.AInfo.nSide;
 				bool bIsCurrentTurnSide = (m_PlayingArmy.AInfo.nSide == m_TurnSide);
@@ -1400,8 +1400,8 @@ public class MapSpec : MonoBehaviour {
 						SetArmyPlayed(PlayArmyId, true);
 					}
 				}
-				if(nMapIdDel != -1) {
-					DeleteArmy(nMapIdDel, false);
+				if(nArmyIdDel != -1) {
+					DeleteArmy(nArmyIdDel, false);
 				}
 				if(bDestinationHasAlly) {
 					PlayArmySizeAnim(PlayArmyId);
@@ -1680,14 +1680,14 @@ public class MapSpec : MonoBehaviour {
 	public void ShowDefenderPopup(bool bFortAttack, ARMY_SIDE As) {
 		int nIndex = 1;
 		if(m_ArmyInfoPopupArray != null && m_ArmyInfoPopupArray[nIndex] != null) {
-			string nCountryName = String.Empty;
+			string sCountryName = String.Empty;
 			GameContext gameContext = GameSingleton.Instance.gameContext;
 			if(bFortAttack) {	// get country name
-				nCountryName = GetCountry(gameContext.m_FortInfo.nMapId).m_Infos.m_sName;
+				sCountryName = GetCountry(gameContext.m_FortInfo.nMapId).m_Infos.m_sName;
 			}
 			int nDifficulty = (( (int)As) * 3) + GetSideDifficulty(As);
 			m_ArmyInfoPopupArray[nIndex].transform.localPosition = InfoPopupDefPos;
-			m_ArmyInfoPopupArray[nIndex].ShowDefender(bFortAttack, nCountryName, nDifficulty);
+			m_ArmyInfoPopupArray[nIndex].ShowDefender(bFortAttack, sCountryName, nDifficulty);
 		}
 		if(!GameSingleton.Instance.GetMapInfo().IsMiniGamesPlay()) {
 			PlaySfx(MapAudio.Aud_Battle, true);
@@ -2085,7 +2085,7 @@ public class MapSpec : MonoBehaviour {
 		MapInfo mapInfo = GameSingleton.Instance.GetMapInfo();
 		int nArmyCount = mapInfo.ArmyArray.Length;
 		int[] CtryArray = new int[nArmyCount];
-		int nCtryId = 0;
+		int nCtryCount = 0;
 		if(m_HLCountry.CtryList == null) { 
 			m_HLCountry.CtryList = new List<Country>(); 
 		}	
@@ -2106,12 +2106,12 @@ public class MapSpec : MonoBehaviour {
 					bHasArmy = true;
 					ct.ShowHide(true);
 					m_HLCountry.CtryList.Add(ct);
-					CtryArray[nCtryId] = ct.m_Infos.m_nId;
-					nCtryId++;
+					CtryArray[nCtryCount] = ct.m_Infos.m_nId;
+					nCtryCount++;
 				}
 			}
 		}
-		Array.Resize<int>(ref CtryArray, nCtryId);
+		Array.Resize<int>(ref CtryArray, nCtryCount);
 		if(m_NetBehavior == NetworkBehavior.Server) { m_NetInterface.SetHLCountry(CtryArray); }
 		return bHasArmy;
 	}
@@ -2173,7 +2173,7 @@ public class MapSpec : MonoBehaviour {
 		m_HLCountry.CtryList.Clear();
 		m_HLCountry.bIsEnable = false;
 		int[] CtryArray = new int[m_CountryList.Count];
-		int nCtryId = 0;
+		int nCtryCount = 0;
 		foreach(Country ct in m_CountryList)
 		{
 			if(ct.m_Infos.m_ArmySide == m_TurnSide && map.GetArmyOnMapId(ct.m_Infos.m_nId) == ARMY_SIDE.AS_Neutral)
@@ -2181,11 +2181,11 @@ public class MapSpec : MonoBehaviour {
 				m_HLCountry.CtryList.Add(ct);
 				ct.ShowHide(true);
 				m_HLCountry.bIsEnable = true;
-				CtryArray[nCtryId] = ct.m_Infos.m_nId;
-				nCtryId++;
+				CtryArray[nCtryCount] = ct.m_Infos.m_nId;
+				nCtryCount++;
 			}
 		}
-		Array.Resize<int>(ref CtryArray, nCtryId);
+		Array.Resize<int>(ref CtryArray, nCtryCount);
 		if(m_NetBehavior == NetworkBehavior.Server) { m_NetInterface.SetHLCountry(CtryArray); }
 		return true;
 	}
@@ -2199,11 +2199,11 @@ public class MapSpec : MonoBehaviour {
 		Country ct = GetCountry(nCtryId);
 		for(int i = 0; i < ct.m_Infos.m_nNeighbourgArray.Length; i++)
 		{
-			Country n = GetCountry(ct.m_Infos.m_nNeighbourgArray[i]);
-			if( n.m_Infos.m_ArmySide == As)
+			Country ctNeighbour = GetCountry(ct.m_Infos.m_nNeighbourgArray[i]);
+			if( ctNeighbour.m_Infos.m_ArmySide == As)
 			{
 				Array.Resize<Country>(ref CtryArray, CtryArray.Length+1);
-				CtryArray[CtryArray.Length-1] = n;
+				CtryArray[CtryArray.Length-1] = ctNeighbour;
 			}
 		}
 		if(CtryArray.Length == 0) { return null; }
