@@ -651,7 +651,7 @@ public class MapSpec : MonoBehaviour {
 			case TrainResult.TR_Att_Complete:
 				PlaySfx(gameContext.m_TrainInfo.AttackerSide==ARMY_SIDE.AS_North ? MapAudio.Aud_Victory : MapAudio.Aud_Defeat, false);
 				Vector3 vTrainPos = gameContext.m_TrainInfo.vAttackPoint;
-				vTrainPos.y += 60;
+				vTrainPos.y += MAP_TRAIN_OFFSET_Y;
 				vTrainPos.z = MAP_TRAIN_Z;
 				m_PsTrain.transform.localPosition = vTrainPos;
 				SetObjectActive(m_PsTrain.gameObject, true);
@@ -1018,7 +1018,7 @@ public class MapSpec : MonoBehaviour {
 		m_MoveInfo.bIsEnable = true;
 		
 		Vector3 vStartPos = m_MoveInfo.vStart;
-		vStartPos.y += 60;
+		vStartPos.y += MAP_TRAIN_OFFSET_Y;
 		vStartPos.z = MAP_TRAIN_Z;
 		m_PsTrain.transform.localPosition = vStartPos;
 		SetObjectActive(m_PsTrain.gameObject, true);
@@ -1040,7 +1040,7 @@ public class MapSpec : MonoBehaviour {
 		m_MoveInfo.bIsEnable = true;
 		
 		Vector3 vStartPos = m_MoveInfo.vStart;
-		vStartPos.y += 60;
+		vStartPos.y += MAP_TRAIN_OFFSET_Y;
 		vStartPos.z = MAP_TRAIN_Z;
 		m_PsTrain.transform.localPosition = vStartPos;
 		Vector3 vScale = Vector3.one;
@@ -1179,7 +1179,7 @@ public class MapSpec : MonoBehaviour {
 				float fPercent = m_MoveInfo.fSplineStart + (m_MoveInfo.fSplineEnd - m_MoveInfo.fSplineStart) * fRatio;
 				vPos = m_RWSplineArray[m_MoveInfo.nRwId].GetPositionAtTime(fPercent);
 			}
-			vPos.y += 60;
+			vPos.y += MAP_TRAIN_OFFSET_Y;
 			vPos.z = MAP_TRAIN_Z;
 			m_PsTrain.transform.localPosition = vPos;
 			if(fRatio == 1) {
