@@ -2638,7 +2638,7 @@ public class MapSpec : MonoBehaviour {
 		else
 		{
 			float fTime = Time.time - m_TempoTime;
-			if(fTime > (END_BATTLE_TIME + 1.5f) )
+			if(fTime > (END_BATTLE_TIME + END_BATTLE_TEMPO_TIME) )
 			{
 				m_TempoTime = -1;
 				MapArmyInfo mapArmyInfo;
