@@ -3371,7 +3371,7 @@ public class MapSpec : MonoBehaviour {
 
 			// Long special sounds mute the ambiance until UpdateSpecialSound sees their channel
 			// stop.
-			if(MAud == default(MapAudio) || MAud == MapAudio.Aud_BoatLeft || MAud == MapAudio.Aud_IndianDance) {
+			if(MAud == MapAudio.Aud_Victory || MAud == MapAudio.Aud_BoatLeft || MAud == MapAudio.Aud_IndianDance) {
 				if(nChannel != -1) {
 					m_SpecialSound.bIsPlaying = true;
 					m_SpecialSound.nChannel = nChannel;
