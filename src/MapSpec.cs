@@ -1865,8 +1865,7 @@ public class MapSpec : MonoBehaviour {
 					m_CountryList.Add(cty);
 					break;
 				case "RAILWAY":
-					RailWay RW2 = ReadRailWayFromXml(ref xr);
-					m_RailWayList.Add(RW2);
+					m_RailWayList.Add(ReadRailWayFromXml(ref xr));
 					break;
 				case "MAPEVENT":
 					MapEvent mapEvent = new MapEvent();
