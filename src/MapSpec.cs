@@ -3919,37 +3919,37 @@ public class MapSpec : MonoBehaviour {
 				str += "Tactic";
 			}
 		}
-		String str2 = str;
+		String strInfo = str;
 		string strInfoPrep = str;
 		switch(ItemType)
 		{
 		case ShopItemList.SI_CannonAmmunition:
 			bCountInfo = false;
-			str2 = LangManager.GetInstance().GetString(strInfoPrep);
-			str2 = str2.Replace("%CANONBALLBONUS%", Gc.CannonBallAdd.ToString());
-			str2 = str2.Replace("%CANONBALLMAX%", Gc.CannonBallMax.ToString());	
-			String str3 = str;
-			str3 += "#%CANONBALLBONUS%;"+Gc.CannonBallAdd.ToString()+"#%CANONBALLMAX%;"+Gc.CannonBallMax.ToString();	
-			strInfoPrep = str3;
+			strInfo = LangManager.GetInstance().GetString(strInfoPrep);
+			strInfo = strInfo.Replace("%CANONBALLBONUS%", Gc.CannonBallAdd.ToString());
+			strInfo = strInfo.Replace("%CANONBALLMAX%", Gc.CannonBallMax.ToString());	
+			String strEncoded = str;
+			strEncoded += "#%CANONBALLBONUS%;"+Gc.CannonBallAdd.ToString()+"#%CANONBALLMAX%;"+Gc.CannonBallMax.ToString();	
+			strInfoPrep = strEncoded;
 			break;
 		case ShopItemList.SI_ShootSpeed:
 			bCountInfo = false;
-			str2 = LangManager.GetInstance().GetString(strInfoPrep);
-			str2 = str2.Replace("%AMMUNITIONSPEEDMAX%", Gc.AmmunitionSpeedMax.ToString());	
-			str3 = str;	
-			str3 += "#%AMMUNITIONSPEEDMAX%;"+Gc.AmmunitionSpeedMax.ToString();	
-			strInfoPrep = str3;
+			strInfo = LangManager.GetInstance().GetString(strInfoPrep);
+			strInfo = strInfo.Replace("%AMMUNITIONSPEEDMAX%", Gc.AmmunitionSpeedMax.ToString());	
+			strEncoded = str;	
+			strEncoded += "#%AMMUNITIONSPEEDMAX%;"+Gc.AmmunitionSpeedMax.ToString();	
+			strInfoPrep = strEncoded;
 			break;
 		case ShopItemList.SI_LiveUp:
 			bCountInfo = false;
-			str2 = LangManager.GetInstance().GetString(strInfoPrep);
-			str2 = str2.Replace("%LIFEMAX%", Gc.LifeMax.ToString());	
-			str3 = str;	
-			str3 += "#%LIFEMAX%;"+Gc.LifeMax.ToString();	
-			strInfoPrep = str3;
+			strInfo = LangManager.GetInstance().GetString(strInfoPrep);
+			strInfo = strInfo.Replace("%LIFEMAX%", Gc.LifeMax.ToString());	
+			strEncoded = str;	
+			strEncoded += "#%LIFEMAX%;"+Gc.LifeMax.ToString();	
+			strInfoPrep = strEncoded;
 			break;
 		}
-		GameSingleton.Instance.ShowInfoTextWithOwnerAndDifferentTextForClient(true, OnHelpBack, str2, strInfoPrep, bCountInfo, true, !m_MapcontrollerArray[(int)m_TurnSide].IsClient());
+		GameSingleton.Instance.ShowInfoTextWithOwnerAndDifferentTextForClient(true, OnHelpBack, strInfo, strInfoPrep, bCountInfo, true, !m_MapcontrollerArray[(int)m_TurnSide].IsClient());
 		GameSingleton.Instance.ChangeInfoPopupBtnText("str_closeHelp");
 		GameSingleton.Instance.SetInfoPopupTextAlignement(SpriteText.Alignment_Type.Left);
 	}
