@@ -2976,8 +2976,8 @@ public class MapSpec : MonoBehaviour {
 			GameContext gameContext = GameSingleton.Instance.gameContext;
 			gameContext.m_FromScene = SceneFrom.From_Menu;
 			m_bIsGameEnded = true;
-			bool NorthCtrl = m_MapcontrollerArray[0].IsIA() || m_MapcontrollerArray[0].IsClient();
-			bool SouthCtrl = m_MapcontrollerArray[1].IsIA() || m_MapcontrollerArray[1].IsClient();
+			bool NorthCtrl = m_MapcontrollerArray[(int)ARMY_SIDE.AS_North].IsIA() || m_MapcontrollerArray[(int)ARMY_SIDE.AS_North].IsClient();
+			bool SouthCtrl = m_MapcontrollerArray[(int)ARMY_SIDE.AS_South].IsIA() || m_MapcontrollerArray[(int)ARMY_SIDE.AS_South].IsClient();
 			// The ending is reported from the human side's view. When a human side lost, bIsWin is
 			// false for that side.
 			switch(nWinFlags)
@@ -2998,7 +2998,7 @@ public class MapSpec : MonoBehaviour {
 			}
 			// The server sends the client the opposite perspective, with win and side both
 			// inverted.
-			gameContext.m_EndInfo.Diff = (int)gameContext.m_EndInfo.ArmySide == 0 ? map.NorthDifficulty : map.SouthDifficulty;
+			gameContext.m_EndInfo.Diff = gameContext.m_EndInfo.ArmySide == ARMY_SIDE.AS_North ? map.NorthDifficulty : map.SouthDifficulty;
 			gameContext.m_EndInfo.nMonths = game.GetWarTime();
 			gameContext.m_EndInfo.nRailStationcount = new int[2];
 			for(int i = 0; i < 2; i++) {
@@ -3006,8 +3006,8 @@ public class MapSpec : MonoBehaviour {
 			}
 			if(m_NetBehavior == NetworkBehavior.Server) { 
 				m_NetInterface.SetEndParamters(!gameContext.m_EndInfo.bIsWin, 
-				                               (gameContext.m_EndInfo.ArmySide)==0 ? ARMY_SIDE.AS_South : ARMY_SIDE.AS_North, 
-				                               (int)gameContext.m_EndInfo.ArmySide != 0 ? map.NorthDifficulty : map.SouthDifficulty, 
+				                               (gameContext.m_EndInfo.ArmySide)==ARMY_SIDE.AS_North ? ARMY_SIDE.AS_South : ARMY_SIDE.AS_North, 
+				                               gameContext.m_EndInfo.ArmySide != ARMY_SIDE.AS_North ? map.NorthDifficulty : map.SouthDifficulty, 
 				                               gameContext.m_EndInfo.nMonths
 				);
 			}
