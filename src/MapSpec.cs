@@ -651,7 +651,7 @@ public class MapSpec : MonoBehaviour {
 			case TrainResult.TR_Att_Complete:
 				PlaySfx(gameContext.m_TrainInfo.AttackerSide==ARMY_SIDE.AS_North ? MapAudio.Aud_Victory : MapAudio.Aud_Defeat, false);
 				Vector3 vTrainPos = gameContext.m_TrainInfo.vAttackPoint;
-				vTrainPos.y += 60;
+				vTrainPos.y += MAP_TRAIN_OFFSET_Y;
 				vTrainPos.z = MAP_TRAIN_Z;
 				m_PsTrain.transform.localPosition = vTrainPos;
 				SetObjectActive(m_PsTrain.gameObject, true);
@@ -1018,7 +1018,7 @@ public class MapSpec : MonoBehaviour {
 		m_MoveInfo.bIsEnable = true;
 		
 		Vector3 vStartPos = m_MoveInfo.vStart;
-		vStartPos.y += 60;
+		vStartPos.y += MAP_TRAIN_OFFSET_Y;
 		vStartPos.z = MAP_TRAIN_Z;
 		m_PsTrain.transform.localPosition = vStartPos;
 		SetObjectActive(m_PsTrain.gameObject, true);
@@ -1040,7 +1040,7 @@ public class MapSpec : MonoBehaviour {
 		m_MoveInfo.bIsEnable = true;
 		
 		Vector3 vStartPos = m_MoveInfo.vStart;
-		vStartPos.y += 60;
+		vStartPos.y += MAP_TRAIN_OFFSET_Y;
 		vStartPos.z = MAP_TRAIN_Z;
 		m_PsTrain.transform.localPosition = vStartPos;
 		Vector3 vScale = Vector3.one;
@@ -1179,7 +1179,7 @@ public class MapSpec : MonoBehaviour {
 				float fPercent = m_MoveInfo.fSplineStart + (m_MoveInfo.fSplineEnd - m_MoveInfo.fSplineStart) * fRatio;
 				vPos = m_RWSplineArray[m_MoveInfo.nRwId].GetPositionAtTime(fPercent);
 			}
-			vPos.y += 60;
+			vPos.y += MAP_TRAIN_OFFSET_Y;
 			vPos.z = MAP_TRAIN_Z;
 			m_PsTrain.transform.localPosition = vPos;
 			if(fRatio == 1) {
@@ -1386,10 +1386,10 @@ public class MapSpec : MonoBehaviour {
 				bool bDestinationHasAlly = (m_MoveInfo.nDestinationInfoMask & DestAllyArmyPresent) != 0;
 				
 				int nStartMapId = m_PlayingArmy.AInfo.nMapId;
-				int nMapIdDel;
+				int nArmyIdDel;
 				// UpdateMapArmy may merge armies and change the playing army's index. It returns
 				// an army to delete, or -1.
-				nMapIdDel = GameSingleton.Instance.saveData.UpdateMapArmy(ref m_PlayingArmy.nId, m_MoveInfo.nTargetMapId, bDestinationHasAlly);
+				nArmyIdDel = GameSingleton.Instance.saveData.UpdateMapArmy(ref m_PlayingArmy.nId, m_MoveInfo.nTargetMapId, bDestinationHasAlly);
 				int PlayArmyId = m_PlayingArmy.nId;
 				ARMY_SIDE ArmySide = m_PlayingArmy.AInfo.nSide;
 				bool bIsCurrentTurnSide = (m_PlayingArmy.AInfo.nSide == m_TurnSide);
@@ -1400,8 +1400,8 @@ public class MapSpec : MonoBehaviour {
 						SetArmyPlayed(PlayArmyId, true);
 					}
 				}
-				if(nMapIdDel != -1) {
-					DeleteArmy(nMapIdDel, false);
+				if(nArmyIdDel != -1) {
+					DeleteArmy(nArmyIdDel, false);
 				}
 				if(bDestinationHasAlly) {
 					PlayArmySizeAnim(PlayArmyId);
@@ -1680,14 +1680,14 @@ public class MapSpec : MonoBehaviour {
 	public void ShowDefenderPopup(bool bFortAttack, ARMY_SIDE As) {
 		int nIndex = 1;
 		if(m_ArmyInfoPopupArray != null && m_ArmyInfoPopupArray[nIndex] != null) {
-			string nCountryName = String.Empty;
+			string sCountryName = String.Empty;
 			GameContext gameContext = GameSingleton.Instance.gameContext;
 			if(bFortAttack) {	// get country name
-				nCountryName = GetCountry(gameContext.m_FortInfo.nMapId).m_Infos.m_sName;
+				sCountryName = GetCountry(gameContext.m_FortInfo.nMapId).m_Infos.m_sName;
 			}
 			int nDifficulty = (( (int)As) * 3) + GetSideDifficulty(As);
 			m_ArmyInfoPopupArray[nIndex].transform.localPosition = InfoPopupDefPos;
-			m_ArmyInfoPopupArray[nIndex].ShowDefender(bFortAttack, nCountryName, nDifficulty);
+			m_ArmyInfoPopupArray[nIndex].ShowDefender(bFortAttack, sCountryName, nDifficulty);
 		}
 		if(!GameSingleton.Instance.GetMapInfo().IsMiniGamesPlay()) {
 			PlaySfx(MapAudio.Aud_Battle, true);
@@ -1865,8 +1865,7 @@ public class MapSpec : MonoBehaviour {
 					m_CountryList.Add(cty);
 					break;
 				case "RAILWAY":
-					RailWay RW2 = ReadRailWayFromXml(ref xr);
-					m_RailWayList.Add(RW2);
+					m_RailWayList.Add(ReadRailWayFromXml(ref xr));
 					break;
 				case "MAPEVENT":
 					MapEvent mapEvent = new MapEvent();
@@ -2085,7 +2084,7 @@ public class MapSpec : MonoBehaviour {
 		MapInfo mapInfo = GameSingleton.Instance.GetMapInfo();
 		int nArmyCount = mapInfo.ArmyArray.Length;
 		int[] CtryArray = new int[nArmyCount];
-		int nCtryId = 0;
+		int nCtryCount = 0;
 		if(m_HLCountry.CtryList == null) { 
 			m_HLCountry.CtryList = new List<Country>(); 
 		}	
@@ -2106,12 +2105,12 @@ public class MapSpec : MonoBehaviour {
 					bHasArmy = true;
 					ct.ShowHide(true);
 					m_HLCountry.CtryList.Add(ct);
-					CtryArray[nCtryId] = ct.m_Infos.m_nId;
-					nCtryId++;
+					CtryArray[nCtryCount] = ct.m_Infos.m_nId;
+					nCtryCount++;
 				}
 			}
 		}
-		Array.Resize<int>(ref CtryArray, nCtryId);
+		Array.Resize<int>(ref CtryArray, nCtryCount);
 		if(m_NetBehavior == NetworkBehavior.Server) { m_NetInterface.SetHLCountry(CtryArray); }
 		return bHasArmy;
 	}
@@ -2173,7 +2172,7 @@ public class MapSpec : MonoBehaviour {
 		m_HLCountry.CtryList.Clear();
 		m_HLCountry.bIsEnable = false;
 		int[] CtryArray = new int[m_CountryList.Count];
-		int nCtryId = 0;
+		int nCtryCount = 0;
 		foreach(Country ct in m_CountryList)
 		{
 			if(ct.m_Infos.m_ArmySide == m_TurnSide && map.GetArmyOnMapId(ct.m_Infos.m_nId) == ARMY_SIDE.AS_Neutral)
@@ -2181,11 +2180,11 @@ public class MapSpec : MonoBehaviour {
 				m_HLCountry.CtryList.Add(ct);
 				ct.ShowHide(true);
 				m_HLCountry.bIsEnable = true;
-				CtryArray[nCtryId] = ct.m_Infos.m_nId;
-				nCtryId++;
+				CtryArray[nCtryCount] = ct.m_Infos.m_nId;
+				nCtryCount++;
 			}
 		}
-		Array.Resize<int>(ref CtryArray, nCtryId);
+		Array.Resize<int>(ref CtryArray, nCtryCount);
 		if(m_NetBehavior == NetworkBehavior.Server) { m_NetInterface.SetHLCountry(CtryArray); }
 		return true;
 	}
@@ -2199,11 +2198,11 @@ public class MapSpec : MonoBehaviour {
 		Country ct = GetCountry(nCtryId);
 		for(int i = 0; i < ct.m_Infos.m_nNeighbourgArray.Length; i++)
 		{
-			Country n = GetCountry(ct.m_Infos.m_nNeighbourgArray[i]);
-			if( n.m_Infos.m_ArmySide == As)
+			Country ctNeighbour = GetCountry(ct.m_Infos.m_nNeighbourgArray[i]);
+			if( ctNeighbour.m_Infos.m_ArmySide == As)
 			{
 				Array.Resize<Country>(ref CtryArray, CtryArray.Length+1);
-				CtryArray[CtryArray.Length-1] = n;
+				CtryArray[CtryArray.Length-1] = ctNeighbour;
 			}
 		}
 		if(CtryArray.Length == 0) { return null; }
@@ -2638,7 +2637,7 @@ public class MapSpec : MonoBehaviour {
 		else
 		{
 			float fTime = Time.time - m_TempoTime;
-			if(fTime > (END_BATTLE_TIME + 1.5f) )
+			if(fTime > (END_BATTLE_TIME + END_BATTLE_TEMPO_TIME) )
 			{
 				m_TempoTime = -1;
 				MapArmyInfo mapArmyInfo;
@@ -2977,8 +2976,8 @@ public class MapSpec : MonoBehaviour {
 			GameContext gameContext = GameSingleton.Instance.gameContext;
 			gameContext.m_FromScene = SceneFrom.From_Menu;
 			m_bIsGameEnded = true;
-			bool NorthCtrl = m_MapcontrollerArray[0].IsIA() || m_MapcontrollerArray[0].IsClient();
-			bool SouthCtrl = m_MapcontrollerArray[1].IsIA() || m_MapcontrollerArray[1].IsClient();
+			bool NorthCtrl = m_MapcontrollerArray[(int)ARMY_SIDE.AS_North].IsIA() || m_MapcontrollerArray[(int)ARMY_SIDE.AS_North].IsClient();
+			bool SouthCtrl = m_MapcontrollerArray[(int)ARMY_SIDE.AS_South].IsIA() || m_MapcontrollerArray[(int)ARMY_SIDE.AS_South].IsClient();
 			// The ending is reported from the human side's view. When a human side lost, bIsWin is
 			// false for that side.
 			switch(nWinFlags)
@@ -2999,7 +2998,7 @@ public class MapSpec : MonoBehaviour {
 			}
 			// The server sends the client the opposite perspective, with win and side both
 			// inverted.
-			gameContext.m_EndInfo.Diff = (int)gameContext.m_EndInfo.ArmySide == 0 ? map.NorthDifficulty : map.SouthDifficulty;
+			gameContext.m_EndInfo.Diff = gameContext.m_EndInfo.ArmySide == ARMY_SIDE.AS_North ? map.NorthDifficulty : map.SouthDifficulty;
 			gameContext.m_EndInfo.nMonths = game.GetWarTime();
 			gameContext.m_EndInfo.nRailStationcount = new int[2];
 			for(int i = 0; i < 2; i++) {
@@ -3007,8 +3006,8 @@ public class MapSpec : MonoBehaviour {
 			}
 			if(m_NetBehavior == NetworkBehavior.Server) { 
 				m_NetInterface.SetEndParamters(!gameContext.m_EndInfo.bIsWin, 
-				                               (gameContext.m_EndInfo.ArmySide)==0 ? ARMY_SIDE.AS_South : ARMY_SIDE.AS_North, 
-				                               (int)gameContext.m_EndInfo.ArmySide != 0 ? map.NorthDifficulty : map.SouthDifficulty, 
+				                               (gameContext.m_EndInfo.ArmySide)==ARMY_SIDE.AS_North ? ARMY_SIDE.AS_South : ARMY_SIDE.AS_North, 
+				                               gameContext.m_EndInfo.ArmySide != ARMY_SIDE.AS_North ? map.NorthDifficulty : map.SouthDifficulty, 
 				                               gameContext.m_EndInfo.nMonths
 				);
 			}
@@ -3371,7 +3370,7 @@ public class MapSpec : MonoBehaviour {
 
 			// Long special sounds mute the ambiance until UpdateSpecialSound sees their channel
 			// stop.
-			if(MAud == default(MapAudio) || MAud == MapAudio.Aud_BoatLeft || MAud == MapAudio.Aud_IndianDance) {
+			if(MAud == MapAudio.Aud_Victory || MAud == MapAudio.Aud_BoatLeft || MAud == MapAudio.Aud_IndianDance) {
 				if(nChannel != -1) {
 					m_SpecialSound.bIsPlaying = true;
 					m_SpecialSound.nChannel = nChannel;
@@ -3920,37 +3919,37 @@ public class MapSpec : MonoBehaviour {
 				str += "Tactic";
 			}
 		}
-		String str2 = str;
+		String strInfo = str;
 		string strInfoPrep = str;
 		switch(ItemType)
 		{
 		case ShopItemList.SI_CannonAmmunition:
 			bCountInfo = false;
-			str2 = LangManager.GetInstance().GetString(strInfoPrep);
-			str2 = str2.Replace("%CANONBALLBONUS%", Gc.CannonBallAdd.ToString());
-			str2 = str2.Replace("%CANONBALLMAX%", Gc.CannonBallMax.ToString());	
-			String str3 = str;
-			str3 += "#%CANONBALLBONUS%;"+Gc.CannonBallAdd.ToString()+"#%CANONBALLMAX%;"+Gc.CannonBallMax.ToString();	
-			strInfoPrep = str3;
+			strInfo = LangManager.GetInstance().GetString(strInfoPrep);
+			strInfo = strInfo.Replace("%CANONBALLBONUS%", Gc.CannonBallAdd.ToString());
+			strInfo = strInfo.Replace("%CANONBALLMAX%", Gc.CannonBallMax.ToString());	
+			String strEncoded = str;
+			strEncoded += "#%CANONBALLBONUS%;"+Gc.CannonBallAdd.ToString()+"#%CANONBALLMAX%;"+Gc.CannonBallMax.ToString();	
+			strInfoPrep = strEncoded;
 			break;
 		case ShopItemList.SI_ShootSpeed:
 			bCountInfo = false;
-			str2 = LangManager.GetInstance().GetString(strInfoPrep);
-			str2 = str2.Replace("%AMMUNITIONSPEEDMAX%", Gc.AmmunitionSpeedMax.ToString());	
-			str3 = str;	
-			str3 += "#%AMMUNITIONSPEEDMAX%;"+Gc.AmmunitionSpeedMax.ToString();	
-			strInfoPrep = str3;
+			strInfo = LangManager.GetInstance().GetString(strInfoPrep);
+			strInfo = strInfo.Replace("%AMMUNITIONSPEEDMAX%", Gc.AmmunitionSpeedMax.ToString());	
+			strEncoded = str;	
+			strEncoded += "#%AMMUNITIONSPEEDMAX%;"+Gc.AmmunitionSpeedMax.ToString();	
+			strInfoPrep = strEncoded;
 			break;
 		case ShopItemList.SI_LiveUp:
 			bCountInfo = false;
-			str2 = LangManager.GetInstance().GetString(strInfoPrep);
-			str2 = str2.Replace("%LIFEMAX%", Gc.LifeMax.ToString());	
-			str3 = str;	
-			str3 += "#%LIFEMAX%;"+Gc.LifeMax.ToString();	
-			strInfoPrep = str3;
+			strInfo = LangManager.GetInstance().GetString(strInfoPrep);
+			strInfo = strInfo.Replace("%LIFEMAX%", Gc.LifeMax.ToString());	
+			strEncoded = str;	
+			strEncoded += "#%LIFEMAX%;"+Gc.LifeMax.ToString();	
+			strInfoPrep = strEncoded;
 			break;
 		}
-		GameSingleton.Instance.ShowInfoTextWithOwnerAndDifferentTextForClient(true, OnHelpBack, str2, strInfoPrep, bCountInfo, true, !m_MapcontrollerArray[(int)m_TurnSide].IsClient());
+		GameSingleton.Instance.ShowInfoTextWithOwnerAndDifferentTextForClient(true, OnHelpBack, strInfo, strInfoPrep, bCountInfo, true, !m_MapcontrollerArray[(int)m_TurnSide].IsClient());
 		GameSingleton.Instance.ChangeInfoPopupBtnText("str_closeHelp");
 		GameSingleton.Instance.SetInfoPopupTextAlignement(SpriteText.Alignment_Type.Left);
 	}
