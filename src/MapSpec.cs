@@ -2486,7 +2486,7 @@ public class MapSpec : MonoBehaviour {
 		m_TempoTime = -1;
 	}
 
-	// <UC 4.3.3.9>	attack chance
+	// Attack chance
 	public float GetChanceToAttackSuccess (bool bFortAttack) {
 		float[] fEasyModifier = { -0.1f, 0, 0.1f };
 		float[] fLevelModifier = {-0.30f, 0.00f, 0.20f, 0.50f};
