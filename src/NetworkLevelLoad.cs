@@ -273,7 +273,7 @@ public class NetworkLevelLoad : MonoBehaviour
         if (!GameSingleton.Instance.m_bIsOnlineGame)
             return;
         
-        NetworkView view = (NetworkView)obj.GetComponent<NetworkView>();
+        NetworkView view = obj.GetComponent<NetworkView>();
         if (view != null)
         {
             // The object's NetworkViewID is sent instead of the object, and AllBuffered plays the
