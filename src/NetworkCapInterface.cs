@@ -266,10 +266,10 @@ public class NetworkCapInterface : MonoBehaviour
     }
 
     [RPC]
-    public void UpdateShootSpriteRPC(Vector3 v2ShootPos, bool bIsOwner, bool bHasTouched, bool bDefender)
+    public void UpdateShootSpriteRPC(Vector3 v3ShootPos, bool bIsOwner, bool bHasTouched, bool bDefender)
     {
         if (m_Cap != null)
-            m_Cap.UpdateShootSprite((Vector2)v2ShootPos, bIsOwner, bHasTouched, bDefender);
+            m_Cap.UpdateShootSprite((Vector2)v3ShootPos, bIsOwner, bHasTouched, bDefender);
     }
 
     public void ShowHideWarningPs(int nId, bool bShow)
