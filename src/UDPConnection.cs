@@ -90,8 +90,7 @@ public class UDPConnection : MonoBehaviour
             Network.InitializeServer(numberOfPlayers, listenPort, false);
             if (!GameContext.NET_USE_LOCALCONNECT)
             {
-                string myIp = Network.player.ipAddress.ToString();
-                ip = myIp;
+                ip = Network.player.ipAddress.ToString();
 
                 if (client != null)
                 {
@@ -114,8 +113,7 @@ public class UDPConnection : MonoBehaviour
         m_bAbordConnection = false;
         if (GameContext.NET_USE_LOCALCONNECT)
         {
-            string myIp = Network.player.ipAddress.ToString();
-            Network.Connect(myIp, listenPort);
+            Network.Connect(Network.player.ipAddress.ToString(), listenPort);
         }
         else
         {
@@ -271,8 +269,7 @@ public class UDPConnection : MonoBehaviour
     private void CleanAbortServer()
     {
         int i = 0;
-        int initialSize = m_AvailableServers.Length;
-        int currentSize = initialSize;
+        int currentSize = m_AvailableServers.Length;
 
         float fTime = Time.time;
         while (i < currentSize)
