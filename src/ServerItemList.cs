@@ -45,11 +45,11 @@ public class ServerItemList : MonoBehaviour {
             if (ts != null)
                 ts.m_sTextID = "Multi_Join";
 
-            Vector3 vb = Vector3.zero;
-            vb.x = +300;
-            vb.y = -65;
-            vb.z = -5;
-            m_BtnGo.transform.localPosition = vb;
+            Vector3 vBtnPos = Vector3.zero;
+            vBtnPos.x = +300;
+            vBtnPos.y = -65;
+            vBtnPos.z = -5;
+            m_BtnGo.transform.localPosition = vBtnPos;
         }
         m_uiListItem = gameObject.GetComponent<UIListItem>();
     }
