@@ -191,53 +191,53 @@ public class ServerItemList : MonoBehaviour {
             m_LastClipRect[2] = vBottomLeft;
             m_LastPos = vPos;
 
-            Rect3D n = new Rect3D(vTopLeft, vTopRight, vBottomLeft);
+            Rect3D rClip = new Rect3D(vTopLeft, vTopRight, vBottomLeft);
 
             if (r.height != 0 && r.width != 0)
             {
                 if (m_BtnGo != null)
                 {
-                    m_BtnGo.ClippingRect = n;
+                    m_BtnGo.ClippingRect = rClip;
                     SpriteText goTxt = m_BtnGo.GetComponentInChildren<SpriteText>();
                     if (goTxt != null)
                     {
-                        goTxt.ClippingRect = n;
+                        goTxt.ClippingRect = rClip;
                     }
                 }
                 if (DateLabel != null)
                 {
-                    DateLabel.ClippingRect = n;
+                    DateLabel.ClippingRect = rClip;
                 }
                 if (TacticPs != null)
                 {
-                    TacticPs.ClippingRect = n;
+                    TacticPs.ClippingRect = rClip;
                 }
                 if (WeatherPs != null)
                 {
-                    WeatherPs.ClippingRect = n;
+                    WeatherPs.ClippingRect = rClip;
                 }
                 if (AttackPs != null)
                 {
-                    AttackPs.ClippingRect = n;
+                    AttackPs.ClippingRect = rClip;
                 }
                 if (RenfortPs != null)
                 {
-                    RenfortPs.ClippingRect = n;
+                    RenfortPs.ClippingRect = rClip;
                 }
 
                 for (int i = 0; i < SideInfoArray.Length; ++i)
                 {
                     if (SideInfoArray[i].Diff != null)
                     {
-                        SideInfoArray[i].Diff.ClippingRect = n;
+                        SideInfoArray[i].Diff.ClippingRect = rClip;
                     }
                     if (SideInfoArray[i].flag != null)
                     {
-                        SideInfoArray[i].flag.ClippingRect = n;
+                        SideInfoArray[i].flag.ClippingRect = rClip;
                     }
                     if (SideInfoArray[i].Army != null)
                     {
-                        SideInfoArray[i].Army.ClippingRect = n;
+                        SideInfoArray[i].Army.ClippingRect = rClip;
                     }
                 }
 
@@ -245,7 +245,7 @@ public class ServerItemList : MonoBehaviour {
                 {
                     if (StToClipArray[i] != null)
                     {
-                        StToClipArray[i].ClippingRect = n;
+                        StToClipArray[i].ClippingRect = rClip;
                     }
                 }
             }
