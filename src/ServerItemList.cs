@@ -120,12 +120,12 @@ public class ServerItemList : MonoBehaviour {
             {
                 SideInfoArray[0].Diff.Text = Tools.GetForceTextFromDifficulty( (GameDifficulty)m_Info.nClientDiff);
                 SideInfoArray[0].flag.PlayAnim(m_Info.bJoinNordist ? 0 : 1);
-                int nArmyAnim = ((m_Info.bJoinNordist?0:1) * 3) + m_Info.nClientDiff;
+                int nArmyAnim = ((m_Info.bJoinNordist?0:1) * (int)GameDifficulty.GDiff_Count) + m_Info.nClientDiff;
                 SideInfoArray[0].Army.PlayAnim(nArmyAnim);
 
                 SideInfoArray[1].Diff.Text = Tools.GetForceTextFromDifficulty((GameDifficulty)m_Info.nServerDiff);
                 SideInfoArray[1].flag.PlayAnim(m_Info.bJoinNordist ? 1 : 0);
-                nArmyAnim =((m_Info.bJoinNordist ? 1 : 0) * 3) + m_Info.nServerDiff;
+                nArmyAnim =((m_Info.bJoinNordist ? 1 : 0) * (int)GameDifficulty.GDiff_Count) + m_Info.nServerDiff;
                 SideInfoArray[1].Army.PlayAnim(nArmyAnim);
             }
 
