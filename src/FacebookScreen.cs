@@ -151,10 +151,10 @@ public class FacebookScreen : MonoBehaviour
 						sr.SetCamera();
 					}
 
-					PanelSkin[] srd = cam.GetComponentsInChildren<PanelSkin>(true);
-					foreach (PanelSkin psd in srd)
+					PanelSkin[] skins = cam.GetComponentsInChildren<PanelSkin>(true);
+					foreach (PanelSkin skin in skins)
 					{
-						psd.Skin();
+						skin.Skin();
 					}
 				}
 			}
