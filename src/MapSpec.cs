@@ -1668,7 +1668,7 @@ public class MapSpec : MonoBehaviour {
 			if(bShow == true) {
 				// The popup difficulty index is side*3 + difficulty. Example: South (1) at
 				// difficulty 2 gives 5.
-				int nDifficulty = (( (int)info.nSide) * 3) + GetSideDifficulty(info.nSide);
+				int nDifficulty = (( (int)info.nSide) * (int)GameDifficulty.GDiff_Count) + GetSideDifficulty(info.nSide);
 				m_ArmyInfoPopupArray[nIndex].SetInfo(info, GetCountry(info.nMapId), nDifficulty);
 			}
 		}
@@ -1685,7 +1685,7 @@ public class MapSpec : MonoBehaviour {
 			if(bFortAttack) {	// get country name
 				sCountryName = GetCountry(gameContext.m_FortInfo.nMapId).m_Infos.m_sName;
 			}
-			int nDifficulty = (( (int)As) * 3) + GetSideDifficulty(As);
+			int nDifficulty = (( (int)As) * (int)GameDifficulty.GDiff_Count) + GetSideDifficulty(As);
 			m_ArmyInfoPopupArray[nIndex].transform.localPosition = InfoPopupDefPos;
 			m_ArmyInfoPopupArray[nIndex].ShowDefender(bFortAttack, sCountryName, nDifficulty);
 		}
