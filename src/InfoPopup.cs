@@ -383,7 +383,7 @@ public class InfoPopup : MonoBehaviour
 			TranslationScript TS = m_PopupButton.gameObject.GetComponentInChildren<TranslationScript>();
 			
 			if(TS != null)
-			(TS as TranslationScript).TextID = sTxt;
+			TS.TextID = sTxt;
 		}
 	}
 }
