@@ -76,9 +76,7 @@ public class InfoPopup : MonoBehaviour
     {
 		m_PopType = PopupType.Pop_Ok;
 		
-		LangManager PtrLangManager = LangManager.GetInstance();
-		
-		SetText(  PtrLangManager.GetString(sId));
+		SetText(  LangManager.GetInstance().GetString(sId));
 	}
 	
 	public void SetText(string sText)
@@ -162,9 +160,7 @@ public class InfoPopup : MonoBehaviour
 
 	public void OpenYesNoPopupWithTxtId(string sTextId)
     {
-		LangManager PtrLangManager = LangManager.GetInstance();
-		
-		OpenYesNoPopup(  PtrLangManager.GetString(sTextId));
+		OpenYesNoPopup(  LangManager.GetInstance().GetString(sTextId));
 	}
 	
 	public void OpenYesNoPopup(string sText)
