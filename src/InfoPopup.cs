@@ -364,8 +364,8 @@ public class InfoPopup : MonoBehaviour
                 // The frame depends on whether the presser is the client and whether the server
                 // plays North; the two inequalities select frame 0 or 1.
                 bool bClient = bIsMe == gs.m_bClientGame;
-                bool bLocalNorth = gs.gameContext.m_NetInfo.GetServerSide() == ARMY_SIDE.AS_North;
-                int nFrame = bClient != bLocalNorth ? 0 : 1;
+                bool bServerNorth = gs.gameContext.m_NetInfo.GetServerSide() == ARMY_SIDE.AS_North;
+                int nFrame = bClient != bServerNorth ? 0 : 1;
                 
 				m_MultiClickInfo.TooglePs.PlayAnim(nFrame);
 			}
