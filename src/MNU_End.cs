@@ -392,7 +392,7 @@ public class MNU_End : MonoBehaviour
 			if (mode == MultiMode.Solo)
 			{
 				// GC_DifficultyWon
-				int nDeltaDiffWon = ((eWinner == ARMY_SIDE.ARMY_SIDE_NORTH) ? 0 : 3) + 
+				int nDeltaDiffWon = ((eWinner == ARMY_SIDE.ARMY_SIDE_NORTH) ? 0 : (int)GameDifficulty.GDiff_Count) + 
 									(int)((eWinner == ARMY_SIDE.ARMY_SIDE_NORTH) ? mapInfo.NorthDifficulty : mapInfo.SouthDifficulty);
 				gs.AddAchievement(GameCenterAchievement.GC_DifficultyWon, nDeltaDiffWon);
 			}
