@@ -32,10 +32,10 @@ public class CreditsScript : MonoBehaviour
 	{
 		if (m_bIsScrolling)
 		{
-			float a = Time.time - m_fTimer;
-			float b = a * PIXEL_BY_SECOND;
+			float fElapsed = Time.time - m_fTimer;
+			float fScrolled = fElapsed * PIXEL_BY_SECOND;
 			
-			float y = START_Y + b;
+			float y = START_Y + fScrolled;
 
 			if (y != m_y)
 			{
