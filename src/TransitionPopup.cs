@@ -75,20 +75,20 @@ public class TransitionPopup : MonoBehaviour
 			{
 				// Fraction through the current phase, 0 to 1; a zero-length phase would divide by
 				// zero.
-				float temp = timer / TRANSITION_TIME_ARRAY[i];
+				float fPhaseRatio = timer / TRANSITION_TIME_ARRAY[i];
 
 				Vector3 v = gameObject.transform.localPosition;
 				
 				switch (i)
 				{
 				case 0:
-					v.x = (1.0f - temp) * m_fStartX;
+					v.x = (1.0f - fPhaseRatio) * m_fStartX;
 					break;
 				case 1:
 					v.x = 0f;
 					break;
 				case 2:
-					v.x = temp * m_fEndX;
+					v.x = fPhaseRatio * m_fEndX;
 					break;
 				}
 
