@@ -24,7 +24,7 @@ public class MapClientListener : MonoBehaviour
 
     void Update()
     {
-        bool bP = false;
+        bool bPress = false;
         Vector2 vPos = Vector2.zero;
 
         if( GameSingleton.Instance.m_bClientGame )
@@ -35,22 +35,22 @@ public class MapClientListener : MonoBehaviour
             {
                 // On iPhone a press is any active touch, so a held finger resends every 0.3 s;
                 // elsewhere only the frame the mouse button goes down counts.
-                bP = (Input.touchCount >= 1);
+                bPress = (Input.touchCount >= 1);
                 if(Input.touchCount > 0)
                     vPos = Tools.GetTouchPosition(Input.touches[0].position, true);
             }
             else
             {
                 if(Input.GetMouseButtonDown(0))
-                    bP = true;
+                    bPress = true;
 
                 vPos = Tools.GetTouchPosition(Input.mousePosition, true);
             }
 
-            if(bP && fCurTime - m_fLastClickTime > TIME_TO_CLICK)
+            if(bPress && fCurTime - m_fLastClickTime > TIME_TO_CLICK)
             {
                 m_fLastClickTime = fCurTime;
-                SendPressAndPos(bP, vPos);
+                SendPressAndPos(bPress, vPos);
             }
 
             Vector2 vMove = Vector2.zero;
