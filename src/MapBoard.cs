@@ -188,22 +188,22 @@ public class MapBoard : MonoBehaviour
     public void ComputeRailStationCount()
     {
         m_nRailStationCount = 0;
-        List<int> tmpList = new List<int>();
+        List<int> stationIdList = new List<int>();
 
         foreach (RailWay rw in m_RailWayList)
         {
             Country beginCountry = GetCountry(rw.CountryIdArray[0]);
             Country endCountry = GetCountry(rw.CountryIdArray[rw.CountryIdArray.Length - 1]);
 
-            if (tmpList.IndexOf(beginCountry.m_Infos.m_nId) == -1)
+            if (stationIdList.IndexOf(beginCountry.m_Infos.m_nId) == -1)
             {
-                tmpList.Add(beginCountry.m_Infos.m_nId);
+                stationIdList.Add(beginCountry.m_Infos.m_nId);
                 m_nRailStationCount++;
             }
 
-            if (tmpList.IndexOf(endCountry.m_Infos.m_nId) == -1)
+            if (stationIdList.IndexOf(endCountry.m_Infos.m_nId) == -1)
             {
-                tmpList.Add(endCountry.m_Infos.m_nId);
+                stationIdList.Add(endCountry.m_Infos.m_nId);
                 m_nRailStationCount++;
             }           
         }
