@@ -154,8 +154,8 @@ public class MNU_Title : MNU_Common
         UpdateMultiIcone();
 		// Modulo 3 turns the stored profile back into a slot index, e.g. profile 4 gives slot B,
 		// so the popup opens on the same slot in either flow.
-		int nPlay = GameSingleton.Instance.saveData.m_OptionsInfo.nSelectedProfile %3;
-		ActivateProfile((PROFILE)nPlay,false);
+		int nSlot = GameSingleton.Instance.saveData.m_OptionsInfo.nSelectedProfile %3;
+		ActivateProfile((PROFILE)nSlot,false);
         if (m_OnlineJoinBtn != null)
         {
             // The join button is only shown in the online flow, where the start id is above zero.
