@@ -355,13 +355,13 @@ public class LangManager : MonoBehaviour
 
     private bool NeedChangeFont(string sLastLang, string sNewLang)
     {
-        int nSameIndex = 0;
+        int nLatinCount = 0;
         foreach (string sLang in latinLangs)
         {
             if (sLang == sLastLang || sLang == sNewLang)
-                nSameIndex++;
+                nLatinCount++;
         }
-        return nSameIndex < 2 ? true : false;
+        return nLatinCount < 2 ? true : false;
     }
     
     public bool IsInLatinLangue()
