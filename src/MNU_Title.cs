@@ -247,8 +247,8 @@ public class MNU_Title : MNU_Common
 		}
 		if (m_statusLabel != null)
 		{
-			string statusLabel = bIsProfilInProgress?"str_profiles_inprogress":"str_profiles_empty_game";
-			lang.SetText( m_statusLabel, lang.GetString(statusLabel) );
+			string sStatusTextId = bIsProfilInProgress?"str_profiles_inprogress":"str_profiles_empty_game";
+			lang.SetText( m_statusLabel, lang.GetString(sStatusTextId) );
 		}
 		
 		if (bPlaySound)
