@@ -76,9 +76,7 @@ public class InfoPopup : MonoBehaviour
     {
 		m_PopType = PopupType.Pop_Ok;
 		
-		LangManager PtrLangManager = LangManager.GetInstance();
-		
-		SetText(  PtrLangManager.GetString(sId));
+		SetText(  LangManager.GetInstance().GetString(sId));
 	}
 	
 	public void SetText(string sText)
@@ -162,9 +160,7 @@ public class InfoPopup : MonoBehaviour
 
 	public void OpenYesNoPopupWithTxtId(string sTextId)
     {
-		LangManager PtrLangManager = LangManager.GetInstance();
-		
-		OpenYesNoPopup(  PtrLangManager.GetString(sTextId));
+		OpenYesNoPopup(  LangManager.GetInstance().GetString(sTextId));
 	}
 	
 	public void OpenYesNoPopup(string sText)
@@ -368,8 +364,8 @@ public class InfoPopup : MonoBehaviour
                 // The frame depends on whether the presser is the client and whether the server
                 // plays North; the two inequalities select frame 0 or 1.
                 bool bClient = bIsMe == gs.m_bClientGame;
-                bool bLocalNorth = gs.gameContext.m_NetInfo.GetServerSide() == ARMY_SIDE.AS_North;
-                int nFrame = bClient != bLocalNorth ? 0 : 1;
+                bool bServerNorth = gs.gameContext.m_NetInfo.GetServerSide() == ARMY_SIDE.AS_North;
+                int nFrame = bClient != bServerNorth ? 0 : 1;
                 
 				m_MultiClickInfo.TooglePs.PlayAnim(nFrame);
 			}
@@ -383,7 +379,7 @@ public class InfoPopup : MonoBehaviour
 			TranslationScript TS = m_PopupButton.gameObject.GetComponentInChildren<TranslationScript>();
 			
 			if(TS != null)
-			(TS as TranslationScript).TextID = sTxt;
+			TS.TextID = sTxt;
 		}
 	}
 }
