@@ -58,7 +58,7 @@ public class BattleController
 			vTgt = Strat.m_TargetPos;
 			// The target square is 1.5 times the distance the unit covers this frame, so it cannot
 			// step over it. For example, speed 40 at deltaTime 0.02 gives a 1.2 wide square.
-			float fSize = (float)(config.UnitInfoArray[(int)uType].fUnitSpeed*Time.deltaTime*1.5f);
+			float fSize = config.UnitInfoArray[(int)uType].fUnitSpeed*Time.deltaTime*1.5f;
 			rTgt.width = fSize;rTgt.height = fSize;
 			rTgt.x = vTgt.x - fSize/2.0f; rTgt.y = vTgt.y - fSize/2.0f;
 			// bForceTgt is true, so the leg-height and edge-based tests are used instead of the
