@@ -292,7 +292,6 @@ public class BattleController
 				Vector2 Pos = new Vector3(uMefiredX,uMefiredY);
 				if(!rTgt.Contains(Pos))
 				{
-					float gfb = Mathf.Abs(RMe.GetfireOffsetX());
 					float hfb = Mathf.Abs(fOffsetY);
 					Vector2 vTgt = new Vector2(Pos.x,Pos.y);
 					if( Pos.y < rTgt.yMin)
