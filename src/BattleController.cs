@@ -283,8 +283,8 @@ public class BattleController
 			if(uMe != null)
 			{
 				float uMeX = uMe.GetPosX();
-				float uOfffiref = (Bs==BATTLE_SIDE.BS_Left?1:-1)*RMe.GetfireOffsetX();
-				float uMefiredX = uMeX + uOfffiref;
+				float fFireOffsetX = (Bs==BATTLE_SIDE.BS_Left?1:-1)*RMe.GetfireOffsetX();
+				float uMefiredX = uMeX + fFireOffsetX;
 				fOffsetY = RMe.GetfireOffsetY(i);
 				float uMefiredY = uMe.GetPosY()  + fOffsetY;
 				float firerangeL = fRange>0?uMefiredX:(uMefiredX + fRange);
@@ -292,25 +292,25 @@ public class BattleController
 				Vector2 Pos = new Vector3(uMefiredX,uMefiredY);
 				if(!rTgt.Contains(Pos))
 				{
-					float hfb = Mathf.Abs(fOffsetY);
+					float fAbsOffsetY = Mathf.Abs(fOffsetY);
 					Vector2 vTgt = new Vector2(Pos.x,Pos.y);
 					if( Pos.y < rTgt.yMin)
 					{
 						// The added 1 keeps the fire point strictly inside the zone after the y
 						// offset is removed.
-						vTgt.y = rTgt.yMin+hfb+1;
+						vTgt.y = rTgt.yMin+fAbsOffsetY+1;
 					}
 					else if( Pos.y > rTgt.yMax)
 					{
-						vTgt.y = rTgt.yMax-hfb-1;
+						vTgt.y = rTgt.yMax-fAbsOffsetY-1;
 					}
 					if(firerangeR < rTgt.xMax)
 					{
-						vTgt.x = rTgt.xMax - uOfffiref-(fRange>0?fRange:0);
+						vTgt.x = rTgt.xMax - fFireOffsetX-(fRange>0?fRange:0);
 					}
 					else if(firerangeL > rTgt.xMin)
 					{
-						vTgt.x = rTgt.xMin - uOfffiref-(fRange>0?0:fRange);
+						vTgt.x = rTgt.xMin - fFireOffsetX-(fRange>0?0:fRange);
 					}
 
 					if(vTgt != Pos) 
