@@ -364,9 +364,9 @@ public class BattleController
 			if(Reg != null && Reg.m_UType == UNIT_TYPE.UType_Cavalry && Reg.GetMoveMode() == RegMoveMode.Move_Charge)
 			{
 				// recentrer la cav
-				Vector2 vv = Reg.ComputeRegCenter();
-				vv.x = pArmy.GetBattleSide() == BATTLE_SIDE.BS_Right?Regiment.GetMapMinX():Regiment.GetMapMaxX();
-				Reg.SetUnitTargetPosition(vv,true,ChargeModif.Uncharge);
+				Vector2 vTgt = Reg.ComputeRegCenter();
+				vTgt.x = pArmy.GetBattleSide() == BATTLE_SIDE.BS_Right?Regiment.GetMapMinX():Regiment.GetMapMaxX();
+				Reg.SetUnitTargetPosition(vTgt,true,ChargeModif.Uncharge);
 				Strat.m_StratMove = RegStrategieMove.RSMove_Pos;
 			}
 			else
