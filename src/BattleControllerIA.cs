@@ -212,7 +212,7 @@ public class BattleControllerIA : BattleController
 	{
 		Vector2 ourPosi = pArmy.GetPointOfFire(Strat.m_ThisTroup);
 		float fDist = -1;
-		bool bNo = false;
+		bool bEnemyBehind = false;
 		BATTLE_SIDE bs = pArmy.GetBattleSide();
 		for(int i=0; i<3; ++i)
 		{
@@ -250,7 +250,7 @@ public class BattleControllerIA : BattleController
 					else
 					{
 						//le joueur est derriere et sa vie est preserve un peu plus longtemps
-						bNo = true;
+						bEnemyBehind = true;
 					}
 				}
 			}
@@ -260,7 +260,7 @@ public class BattleControllerIA : BattleController
 			Strat.m_TargetTroup = UNIT_TYPE.UType_Count;
 			// Returns true with no target when cavalry only saw enemies behind it, so the troop
 			// enters Attack with UType_Count.
-			return bNo;
+			return bEnemyBehind;
 		}
 		return true;
 	}
@@ -268,8 +268,8 @@ public class BattleControllerIA : BattleController
 	//test de fin de l'action
 	public bool IsAttackComplete(Army pOpponent, RegStrategieInfo Strat)
 	{
-		int nOructype = pOpponent.GetAliveType();
-		return (nOructype&(1<<(int)Strat.m_TargetTroup))==0;
+		int nAliveMask = pOpponent.GetAliveType();
+		return (nAliveMask&(1<<(int)Strat.m_TargetTroup))==0;
 	}
 	
 	public void UpdateAttack(Army pArmy, Army pOpponent, UNIT_TYPE uType, BattleField map)
