@@ -164,8 +164,7 @@ public class BattleControllerIA : BattleController
 			}
 			float currentTime = Time.time;
 			float deltaTime = currentTime-Strat.m_fLastTimeDecision;
-			TroupAction e = Strat.m_LastAction;
-			switch(e)
+			switch(Strat.m_LastAction)
 			{
 			case TroupAction.Act_Attack:
 				if(IsAttackComplete(pOpponent,Strat))
