@@ -534,8 +534,8 @@ public class Units
 
 		float MinHeightPose = Regiment.GetUnitMinY();
 		float MaxHeightPose = Regiment.GetUnitMaxY();
-		float MaxWidthPose = Regiment.GetUnitMinX();	
-		float MinWidthPose = Regiment.GetUnitMaxX();
+		float MinWidthPose = Regiment.GetUnitMinX();	
+		float MaxWidthPose = Regiment.GetUnitMaxX();
 
 		// y is too high.
 		if(vPos.y > MaxHeightPose) {
@@ -545,12 +545,12 @@ public class Units
 		if(vPos.y < MinHeightPose) {
 			vPos.y = MinHeightPose;
 		}
-		if(vPos.x > MinWidthPose) {
-			vPos.x = MinWidthPose;
+		if(vPos.x > MaxWidthPose) {
+			vPos.x = MaxWidthPose;
 		} 
 		// Gauche
-		if(vPos.x < MaxWidthPose) {
-			vPos.x = MaxWidthPose;
+		if(vPos.x < MinWidthPose) {
+			vPos.x = MinWidthPose;
 		}	
 		m_TargetPosition = vPos; 
 		m_AbsoluteTargetPosition = vPos;
