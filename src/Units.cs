@@ -334,8 +334,7 @@ public class Units
 			switch(mapReactor) {
 			case MapReactor.MapR_Block :
 				{
-					Vector2 vGTarget = GetPosFromRect(UnitRect);
-					vTargetPos = vGTarget - vParentOriginal;		
+					vTargetPos = GetPosFromRect(UnitRect) - vParentOriginal;		
 					vMove = vTargetPos - (Vector2)m_unit.transform.localPosition; 
 					SetLocalPosition(vTargetPos);
 					m_TargetPosition = vTargetPos;
@@ -507,8 +506,7 @@ public class Units
 	public Vector2 GetHitTopLeft() {
 		float scale = m_unit.transform.localScale.x * m_unit.transform.parent.localScale.x;
 		if(m_HitColliderBox != null) {
-			Vector2 vCorner = new Vector2(scale*m_HitColliderBox.center.x -m_HitColliderBox.size.x/2, m_HitColliderBox.center.y+m_HitColliderBox.size.y/2);
-			return vCorner;
+			return new Vector2(scale*m_HitColliderBox.center.x -m_HitColliderBox.size.x/2, m_HitColliderBox.center.y+m_HitColliderBox.size.y/2);
 		}
 		return (Vector2)m_unit.TopLeft;
 	}
@@ -516,8 +514,7 @@ public class Units
 	public Vector2 GetHitBottomRight() {
 		float scale = m_unit.transform.localScale.x * m_unit.transform.parent.localScale.x;
 		if(m_HitColliderBox != null) {
-			Vector2 vCorner  = new Vector2(scale*m_HitColliderBox.center.x +m_HitColliderBox.size.x/2, m_HitColliderBox.center.y-m_HitColliderBox.size.y/2);	
-			return vCorner;
+			return new Vector2(scale*m_HitColliderBox.center.x +m_HitColliderBox.size.x/2, m_HitColliderBox.center.y-m_HitColliderBox.size.y/2);
 		}
 		return (Vector2)m_unit.BottomRight;		
 	}
