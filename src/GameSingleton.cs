@@ -1111,22 +1111,22 @@ private const MultiMode MaxMultiModeAvailable = MultiMode.Online;
                // It's on battle map
                else if (nMapId == gameContext.m_BattleInfo.nMapId)
                {
-                  int nAttmpty = mi.ArmyArray[gameContext.m_BattleInfo.nArmyIdAtt].GetArmyStrength();
-                  int nDefmpty = mi.ArmyArray[gameContext.m_BattleInfo.nArmyIdDef].GetArmyStrength();
+                  int nAttStrength = mi.ArmyArray[gameContext.m_BattleInfo.nArmyIdAtt].GetArmyStrength();
+                  int nDefStrength = mi.ArmyArray[gameContext.m_BattleInfo.nArmyIdDef].GetArmyStrength();
 
                   // An attacker reduced to zero strength is queued once. The Contains check guards
                   // against a second army on the same cell adding it again.
-                  if (nAttmpty == 0 && aArmyListToRemove.Contains(gameContext.m_BattleInfo.nArmyIdAtt) == false)
+                  if (nAttStrength == 0 && aArmyListToRemove.Contains(gameContext.m_BattleInfo.nArmyIdAtt) == false)
                      aArmyListToRemove.Add(gameContext.m_BattleInfo.nArmyIdAtt);
 
-                  if (nDefmpty == 0)
+                  if (nDefStrength == 0)
                   {
                      if (aArmyListToRemove.Contains(gameContext.m_BattleInfo.nArmyIdDef) == false)
                         aArmyListToRemove.Add(gameContext.m_BattleInfo.nArmyIdDef);
 
                      // The attacker takes the cell only if the defender is wiped out and the
                      // attacker survived. It is then marked as having played this turn.
-                     if (nAttmpty != 0)
+                     if (nAttStrength != 0)
                      {
                         mi.SetCountrySide(nMapId, gameContext.m_BattleInfo.AttackerSide);
                         mi.ArmyArray[gameContext.m_BattleInfo.nArmyIdAtt].bAlreadyPlay = true;
@@ -1135,7 +1135,7 @@ private const MultiMode MaxMultiModeAvailable = MultiMode.Online;
 
                   // If both sides still have strength, the battle is treated as not having
                   // happened. The attacker goes back to its starting cell and may act again.
-                  if (nDefmpty != 0 && nAttmpty != 0)
+                  if (nDefStrength != 0 && nAttStrength != 0)
                   {
                      mi.ArmyArray[gameContext.m_BattleInfo.nArmyIdAtt].nMapId = gameContext.m_BattleInfo.nMapIdFrom;
                      mi.ArmyArray[gameContext.m_BattleInfo.nArmyIdAtt].bAlreadyPlay = false;
