@@ -1153,19 +1153,19 @@ private const MultiMode MaxMultiModeAvailable = MultiMode.Online;
             }
          }
 
-         int[] aBat = aArmyListToRemove.ToArray();
-         System.Array.Sort(aBat);
+         int[] aIdToRemove = aArmyListToRemove.ToArray();
+         System.Array.Sort(aIdToRemove);
          // Walks the sorted indices from highest to lowest so that moving the current last army
          // into a freed slot never moves an army that is still waiting to be removed. Example:
          // with 5 armies and removals {1, 4}, index 4 is the last and is simply cut off, then slot
          // 1 takes the army from slot 3 and the array shrinks to 3.
-         for (int i = aBat.Length - 1; i >= 0; --i)
+         for (int i = aIdToRemove.Length - 1; i >= 0; --i)
          {
-            if (aBat[i] != nArmyCount - 1) // Not the last !
+            if (aIdToRemove[i] != nArmyCount - 1) // Not the last !
             {
                // Swap-with-last removal keeps the array dense but changes array order, so any army
                // index stored elsewhere for the moved army no longer matches after this loop.
-               mi.ArmyArray[aBat[i]] = mi.ArmyArray[nArmyCount - 1];
+               mi.ArmyArray[aIdToRemove[i]] = mi.ArmyArray[nArmyCount - 1];
             }
             --nArmyCount;
             System.Array.Resize(ref mi.ArmyArray, nArmyCount);
