@@ -103,26 +103,26 @@ private const MultiMode MaxMultiModeAvailable = MultiMode.Online;
          // alive across scene changes.
          if( _instance == null )
          {
-            GameObject uo = new GameObject();
-            _instance = uo.AddComponent<GameSingleton>();
-            uo.name = "GameSingleton";
+            GameObject obj = new GameObject();
+            _instance = obj.AddComponent<GameSingleton>();
+            obj.name = "GameSingleton";
 
-            DontDestroyOnLoad(uo);
+            DontDestroyOnLoad(obj);
 
             _instance.m_SfxAudioSrcArray = new AudioSource[AUDIO_SOURCE_COUNT];
             for( int i = 0; i < AUDIO_SOURCE_COUNT; ++i )
             {
-               _instance.m_SfxAudioSrcArray[i] = uo.AddComponent<AudioSource>();
+               _instance.m_SfxAudioSrcArray[i] = obj.AddComponent<AudioSource>();
                _instance.m_SfxAudioSrcArray[i].playOnAwake = false;
             }
 
-            _instance.m_MusicAudioSource = uo.AddComponent<AudioSource>();
+            _instance.m_MusicAudioSource = obj.AddComponent<AudioSource>();
 
-            uo.AddComponent<OrientationScript>();
+            obj.AddComponent<OrientationScript>();
 				
-				_instance.m_UDPServer = uo.AddComponent<UDPConnection>();
+				_instance.m_UDPServer = obj.AddComponent<UDPConnection>();
 
-            _instance.m_NetLvlLoad = uo.AddComponent<NetworkLevelLoad>();
+            _instance.m_NetLvlLoad = obj.AddComponent<NetworkLevelLoad>();
 
             _instance.AssetHolder = (AssetHolder)MonoBehaviour.Instantiate(Resources.Load("AssetHolder", typeof(AssetHolder)));
             DontDestroyOnLoad(_instance.AssetHolder);
