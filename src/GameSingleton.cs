@@ -1181,8 +1181,7 @@ private const MultiMode MaxMultiModeAvailable = MultiMode.Online;
 
     public static void OnClosePopup()
     {
-        GameSingleton gs = GameSingleton.Instance;
-        gs.ShowInfoText(false, null, string.Empty, false);
+        GameSingleton.Instance.ShowInfoText(false, null, string.Empty, false);
     }
 
 }
