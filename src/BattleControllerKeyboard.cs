@@ -33,10 +33,10 @@ public class BattleControllerKeyboard : BattleController
 			{
 				pArmy.EndFire();
 			}
-			int mm = ArrowPress();
-			if(mm != 0)
+			int nMoveMask = ArrowPress();
+			if(nMoveMask != 0)
 			{
-				pArmy.Move(mm);
+				pArmy.Move(nMoveMask);
 			}
 		}
 	}
