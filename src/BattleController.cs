@@ -289,7 +289,7 @@ public class BattleController
 				float uMefiredY = uMe.GetPosY()  + fOffsetY;
 				float firerangeL = fRange>0?uMefiredX:(uMefiredX + fRange);
 				float firerangeR = fRange>0?(uMefiredX + fRange):uMefiredX;
-				Vector2 Pos = new Vector3(uMefiredX,uMefiredY);
+				Vector2 Pos = new Vector2(uMefiredX,uMefiredY);
 				if(!rTgt.Contains(Pos))
 				{
 					float fAbsOffsetY = Mathf.Abs(fOffsetY);
