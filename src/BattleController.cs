@@ -58,7 +58,7 @@ public class BattleController
 			vTgt = Strat.m_TargetPos;
 			// The target square is 1.5 times the distance the unit covers this frame, so it cannot
 			// step over it. For example, speed 40 at deltaTime 0.02 gives a 1.2 wide square.
-			float fSize = (float)(config.UnitInfoArray[(int)uType].fUnitSpeed*Time.deltaTime*1.5f);
+			float fSize = config.UnitInfoArray[(int)uType].fUnitSpeed*Time.deltaTime*1.5f;
 			rTgt.width = fSize;rTgt.height = fSize;
 			rTgt.x = vTgt.x - fSize/2.0f; rTgt.y = vTgt.y - fSize/2.0f;
 			// bForceTgt is true, so the leg-height and edge-based tests are used instead of the
@@ -283,35 +283,34 @@ public class BattleController
 			if(uMe != null)
 			{
 				float uMeX = uMe.GetPosX();
-				float uOfffiref = (Bs==BATTLE_SIDE.BS_Left?1:-1)*RMe.GetfireOffsetX();
-				float uMefiredX = uMeX + uOfffiref;
+				float fFireOffsetX = (Bs==BATTLE_SIDE.BS_Left?1:-1)*RMe.GetfireOffsetX();
+				float uMefiredX = uMeX + fFireOffsetX;
 				fOffsetY = RMe.GetfireOffsetY(i);
 				float uMefiredY = uMe.GetPosY()  + fOffsetY;
 				float firerangeL = fRange>0?uMefiredX:(uMefiredX + fRange);
 				float firerangeR = fRange>0?(uMefiredX + fRange):uMefiredX;
-				Vector2 Pos = new Vector3(uMefiredX,uMefiredY);
+				Vector2 Pos = new Vector2(uMefiredX,uMefiredY);
 				if(!rTgt.Contains(Pos))
 				{
-					float gfb = Mathf.Abs(RMe.GetfireOffsetX());
-					float hfb = Mathf.Abs(fOffsetY);
+					float fAbsOffsetY = Mathf.Abs(fOffsetY);
 					Vector2 vTgt = new Vector2(Pos.x,Pos.y);
 					if( Pos.y < rTgt.yMin)
 					{
 						// The added 1 keeps the fire point strictly inside the zone after the y
 						// offset is removed.
-						vTgt.y = rTgt.yMin+hfb+1;
+						vTgt.y = rTgt.yMin+fAbsOffsetY+1;
 					}
 					else if( Pos.y > rTgt.yMax)
 					{
-						vTgt.y = rTgt.yMax-hfb-1;
+						vTgt.y = rTgt.yMax-fAbsOffsetY-1;
 					}
 					if(firerangeR < rTgt.xMax)
 					{
-						vTgt.x = rTgt.xMax - uOfffiref-(fRange>0?fRange:0);
+						vTgt.x = rTgt.xMax - fFireOffsetX-(fRange>0?fRange:0);
 					}
 					else if(firerangeL > rTgt.xMin)
 					{
-						vTgt.x = rTgt.xMin - uOfffiref-(fRange>0?0:fRange);
+						vTgt.x = rTgt.xMin - fFireOffsetX-(fRange>0?0:fRange);
 					}
 
 					if(vTgt != Pos) 
@@ -365,9 +364,9 @@ public class BattleController
 			if(Reg != null && Reg.m_UType == UNIT_TYPE.UType_Cavalry && Reg.GetMoveMode() == RegMoveMode.Move_Charge)
 			{
 				// recentrer la cav
-				Vector2 vv = Reg.ComputeRegCenter();
-				vv.x = pArmy.GetBattleSide() == BATTLE_SIDE.BS_Right?Regiment.GetMapMinX():Regiment.GetMapMaxX();
-				Reg.SetUnitTargetPosition(vv,true,ChargeModif.Uncharge);
+				Vector2 vTgt = Reg.ComputeRegCenter();
+				vTgt.x = pArmy.GetBattleSide() == BATTLE_SIDE.BS_Right?Regiment.GetMapMinX():Regiment.GetMapMaxX();
+				Reg.SetUnitTargetPosition(vTgt,true,ChargeModif.Uncharge);
 				Strat.m_StratMove = RegStrategieMove.RSMove_Pos;
 			}
 			else

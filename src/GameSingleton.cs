@@ -103,26 +103,26 @@ private const MultiMode MaxMultiModeAvailable = MultiMode.Online;
          // alive across scene changes.
          if( _instance == null )
          {
-            GameObject uo = new GameObject();
-            _instance = uo.AddComponent<GameSingleton>();
-            uo.name = "GameSingleton";
+            GameObject obj = new GameObject();
+            _instance = obj.AddComponent<GameSingleton>();
+            obj.name = "GameSingleton";
 
-            DontDestroyOnLoad(uo);
+            DontDestroyOnLoad(obj);
 
             _instance.m_SfxAudioSrcArray = new AudioSource[AUDIO_SOURCE_COUNT];
             for( int i = 0; i < AUDIO_SOURCE_COUNT; ++i )
             {
-               _instance.m_SfxAudioSrcArray[i] = uo.AddComponent<AudioSource>();
+               _instance.m_SfxAudioSrcArray[i] = obj.AddComponent<AudioSource>();
                _instance.m_SfxAudioSrcArray[i].playOnAwake = false;
             }
 
-            _instance.m_MusicAudioSource = uo.AddComponent<AudioSource>();
+            _instance.m_MusicAudioSource = obj.AddComponent<AudioSource>();
 
-            uo.AddComponent<OrientationScript>();
+            obj.AddComponent<OrientationScript>();
 				
-				_instance.m_UDPServer = uo.AddComponent<UDPConnection>();
+				_instance.m_UDPServer = obj.AddComponent<UDPConnection>();
 
-            _instance.m_NetLvlLoad = uo.AddComponent<NetworkLevelLoad>();
+            _instance.m_NetLvlLoad = obj.AddComponent<NetworkLevelLoad>();
 
             _instance.AssetHolder = (AssetHolder)MonoBehaviour.Instantiate(Resources.Load("AssetHolder", typeof(AssetHolder)));
             DontDestroyOnLoad(_instance.AssetHolder);
@@ -1111,22 +1111,22 @@ private const MultiMode MaxMultiModeAvailable = MultiMode.Online;
                // It's on battle map
                else if (nMapId == gameContext.m_BattleInfo.nMapId)
                {
-                  int nAttmpty = mi.ArmyArray[gameContext.m_BattleInfo.nArmyIdAtt].GetArmyStrength();
-                  int nDefmpty = mi.ArmyArray[gameContext.m_BattleInfo.nArmyIdDef].GetArmyStrength();
+                  int nAttStrength = mi.ArmyArray[gameContext.m_BattleInfo.nArmyIdAtt].GetArmyStrength();
+                  int nDefStrength = mi.ArmyArray[gameContext.m_BattleInfo.nArmyIdDef].GetArmyStrength();
 
                   // An attacker reduced to zero strength is queued once. The Contains check guards
                   // against a second army on the same cell adding it again.
-                  if (nAttmpty == 0 && aArmyListToRemove.Contains(gameContext.m_BattleInfo.nArmyIdAtt) == false)
+                  if (nAttStrength == 0 && aArmyListToRemove.Contains(gameContext.m_BattleInfo.nArmyIdAtt) == false)
                      aArmyListToRemove.Add(gameContext.m_BattleInfo.nArmyIdAtt);
 
-                  if (nDefmpty == 0)
+                  if (nDefStrength == 0)
                   {
                      if (aArmyListToRemove.Contains(gameContext.m_BattleInfo.nArmyIdDef) == false)
                         aArmyListToRemove.Add(gameContext.m_BattleInfo.nArmyIdDef);
 
                      // The attacker takes the cell only if the defender is wiped out and the
                      // attacker survived. It is then marked as having played this turn.
-                     if (nAttmpty != 0)
+                     if (nAttStrength != 0)
                      {
                         mi.SetCountrySide(nMapId, gameContext.m_BattleInfo.AttackerSide);
                         mi.ArmyArray[gameContext.m_BattleInfo.nArmyIdAtt].bAlreadyPlay = true;
@@ -1135,7 +1135,7 @@ private const MultiMode MaxMultiModeAvailable = MultiMode.Online;
 
                   // If both sides still have strength, the battle is treated as not having
                   // happened. The attacker goes back to its starting cell and may act again.
-                  if (nDefmpty != 0 && nAttmpty != 0)
+                  if (nDefStrength != 0 && nAttStrength != 0)
                   {
                      mi.ArmyArray[gameContext.m_BattleInfo.nArmyIdAtt].nMapId = gameContext.m_BattleInfo.nMapIdFrom;
                      mi.ArmyArray[gameContext.m_BattleInfo.nArmyIdAtt].bAlreadyPlay = false;
@@ -1153,19 +1153,19 @@ private const MultiMode MaxMultiModeAvailable = MultiMode.Online;
             }
          }
 
-         int[] aBat = aArmyListToRemove.ToArray();
-         System.Array.Sort(aBat);
+         int[] aIdToRemove = aArmyListToRemove.ToArray();
+         System.Array.Sort(aIdToRemove);
          // Walks the sorted indices from highest to lowest so that moving the current last army
          // into a freed slot never moves an army that is still waiting to be removed. Example:
          // with 5 armies and removals {1, 4}, index 4 is the last and is simply cut off, then slot
          // 1 takes the army from slot 3 and the array shrinks to 3.
-         for (int i = aBat.Length - 1; i >= 0; --i)
+         for (int i = aIdToRemove.Length - 1; i >= 0; --i)
          {
-            if (aBat[i] != nArmyCount - 1) // Not the last !
+            if (aIdToRemove[i] != nArmyCount - 1) // Not the last !
             {
                // Swap-with-last removal keeps the array dense but changes array order, so any army
                // index stored elsewhere for the moved army no longer matches after this loop.
-               mi.ArmyArray[aBat[i]] = mi.ArmyArray[nArmyCount - 1];
+               mi.ArmyArray[aIdToRemove[i]] = mi.ArmyArray[nArmyCount - 1];
             }
             --nArmyCount;
             System.Array.Resize(ref mi.ArmyArray, nArmyCount);
@@ -1181,8 +1181,7 @@ private const MultiMode MaxMultiModeAvailable = MultiMode.Online;
 
     public static void OnClosePopup()
     {
-        GameSingleton gs = GameSingleton.Instance;
-        gs.ShowInfoText(false, null, string.Empty, false);
+        GameSingleton.Instance.ShowInfoText(false, null, string.Empty, false);
     }
 
 }
